@@ -1,0 +1,32 @@
+using System.Windows;
+using SELRELIA.CommonViews.Views;
+using SELRELIA.CommonViews.ViewModels;
+using SELRELIA.Translations;
+using SELRELIA.CommonViews.Controls;
+using SELRELIA.Library.Api;
+using SELRELIA.Library.Application;
+using PelleZo.ApiRequest;
+using PelleZo.ApiResponse;
+using SELRELIA.Imaging;
+using Caliburn.Micro;
+
+namespace SELRELIA.CommonViews.Common
+{
+    public static class OAHelper
+    {
+        public static bool AODeletePractitionerUserConfirmation()
+        {
+            return BaseTableEntryDeleteHelper.ActionConfirmation(Resources.deletePractOA, Resources.deletePractOAConfirm);
+        }
+
+        public static bool AODeleteAppTypeUserConfirmation()
+        {
+            return BaseTableEntryDeleteHelper.ActionConfirmation(Resources.deleteAppTypeAO, Resources.deleteAppTypeAOConfirm);
+        }
+
+        public static bool AODeleteAvailabilityUserConfirmation()
+        {
+            return BaseTableEntryDeleteHelper.ActionConfirmation(Resources.deleteAvailabilityAO, Resources.deleteAvailabilityAOConfirm);
+        }
+    }
+}

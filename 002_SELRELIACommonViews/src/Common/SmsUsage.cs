@@ -1,0 +1,11 @@
+using SELRELIA.Library.Settings;
+
+namespace SELRELIA.CommonViews.Common
+{
+    public class SmsUsage
+    {
+        public bool Appointment { get; set; } = true;
+        public bool Recall { get; set; } = true;
+        public bool Reminder { get; set; } = true;
+    }
+}

@@ -1,0 +1,28 @@
+using SELRELIA.Library.Classes.ClinicDataForProgramRun;
+using System.Windows.Controls;
+using System.Windows;
+using CommonViews.ClassesForCommonViews;
+using SELRELIA.CommonViews.ViewModels;
+using SELRELIA.Library.Classes.Localisation;
+using static SELRELIA.Library.ComGeneral;
+
+namespace SELRELIA.CommonViews.Views
+{
+    /// <summary>
+    /// Interaction logic for InvoiceJournalView.xaml
+    /// </summary>
+    public partial class InvoiceJournalView : Window
+    {
+
+        /// <summary>
+        /// Only the markup is loaded here. Named elements declared in the XAML exist as fields only
+        /// after InitializeComponent returns, so any code-behind added later has to come after this
+        /// call.
+        /// </summary>
+        public InvoiceJournalView()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

@@ -1,0 +1,23 @@
+using SELRELIA.Library.Classes.ClinicDataForProgramRun;
+using SELRELIA.Library.ComModels;
+using System.Windows;
+using System.Windows.Controls;
+using static SELRELIA.Library.ComGeneral;
+
+namespace SELRELIA.CommonViews.Views
+{
+    /// <summary>
+    /// Interaction logic for LaboratoryView.xaml
+    /// </summary>
+    public partial class LaboratoryView : Window
+    {
+        /// <summary>
+        /// Keep this constructor free of work beyond loading the markup; the window holds no fields
+        /// or handlers in this file.
+        /// </summary>
+        public LaboratoryView()
+        {
+            InitializeComponent();
+        }
+    }
+}
