@@ -27,7 +27,7 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = invoice.TotalAmount,
-                IdBookingCase = (int)BookingCases.Invoiced,
+                IdBookingCase = (int)BookingCase.TREATMENT,
                 BookingDate = invoice.InvoiceDate.Date,
                 IdInvoice = invoice.IdInvoice,
                 IdPerson = invoice.IdPerson,
@@ -41,12 +41,12 @@ namespace CalculationsService
                 IdAccountCode1 = (int)AccountCode.PATIENT,
                 IdAccountCode2 = (int)lines.Min(x => x.CatalogCode) switch
                 {
-                    (int)ArticleCatalogs.DENTOTAR => (int)AccountCode.INTAKE_DENTIST,
-                    (int)ArticleCatalogs.DHTarif => (int)AccountCode.INTAKE_DENTIST,
-                    (int)ArticleCatalogs.LaborTarif => (int)AccountCode.INTAKE_LAB,
-                    (int)ArticleCatalogs.DENTTarif => (int)AccountCode.INTAKE_DENTIST,
-                    (int)ArticleCatalogs.Artikel => (int)AccountCode.INTAKE_CLINIC,
-                    _ => (int)AccountCode.INTAKE_DENTIST,
+                    (int)ArticleCatalogs.DENTOTAR => (int)AccountCode.TREATMENT_Dentist,
+                    (int)ArticleCatalogs.DHTarif => (int)AccountCode.TREATMENT_Dentist,
+                    (int)ArticleCatalogs.LaborTarif => (int)AccountCode.TREATMENT_Laboratory,
+                    (int)ArticleCatalogs.DENTTarif => (int)AccountCode.TREATMENT_Dentist,
+                    (int)ArticleCatalogs.Artikel => (int)AccountCode.TREATMENT_Artikel,
+                    _ => (int)AccountCode.TREATMENT_Dentist,
                 },
                 //if all treatments are from catalog DENTOTAR --> account code 14;
                 //if all treatments are from catalog DHTariff or DENTTariff --> account code 14;
@@ -73,7 +73,7 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = payment.PaymentAmount,
-                IdBookingCase = (int)BookingCases.Payment,
+                IdBookingCase = (int)BookingCase.Payment,
                 BookingDate = payment.PaymentDate.Date,
                 IdInvoice = invoice.IdInvoice,
                 IdPerson = payment.IdPerson,
@@ -105,7 +105,7 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = ReminderAmount,
-                IdBookingCase = (int)BookingCases.Reminded,
+                IdBookingCase = (int)BookingCase.REMINDER,
                 BookingDate = DateTime.Today,
                 IdInvoice = invoice.IdInvoice,
                 IdPerson = invoice.IdPerson,
@@ -117,7 +117,7 @@ namespace CalculationsService
                 IdEmployeeUserInt = invoice.IdEmployeeInt,
 
                 IdAccountCode1 = (int)AccountCode.PATIENT,
-                IdAccountCode2 = (int)AccountCode.INTAKE_REMINDERS,
+                IdAccountCode2 = (int)AccountCode.REMINDER,
                 IdEmployeeUser = invoice.IdEmployee,
                 IdPayment = null,
                 Remarks = $"{reminderText} {invoice.ReminderNo + 1}"
@@ -134,7 +134,7 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = amount,
-                IdBookingCase = (int)BookingCases.Reminded,
+                IdBookingCase = (int)BookingCase.REMINDER,
                 BookingDate = DateTime.Today,
                 IdInvoice = invoice.IdInvoice,
                 IdPerson = invoice.IdPerson,
@@ -146,7 +146,7 @@ namespace CalculationsService
                 IdEmployeeUserInt = invoice.IdEmployeeInt,
 
                 IdAccountCode1 = (int)AccountCode.PATIENT,
-                IdAccountCode2 = (int)AccountCode.INTAKE_REMINDERS,
+                IdAccountCode2 = (int)AccountCode.REMINDER,
 
                 IdEmployeeUser = invoice.IdEmployee,
                 IdPayment = null
@@ -164,7 +164,7 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = interest,
-                IdBookingCase = (int)BookingCases.PartialPayment,
+                IdBookingCase = (int)BookingCase.PPINTEREST,
                 BookingDate = DateTime.Today,
                 IdInvoice = invoice.IdInvoice,
                 IdPerson = invoice.IdPerson,
@@ -176,7 +176,7 @@ namespace CalculationsService
                 IdEmployeeUserInt = invoice.IdEmployeeInt,
 
                 IdAccountCode1 = (int)AccountCode.PATIENT,
-                IdAccountCode2 = (int)AccountCode.INTAKE_INTEREST,
+                IdAccountCode2 = (int)AccountCode.PP_Interst,
 
                 IdEmployeeUser = invoice.IdEmployee,
                 IdPayment = null
@@ -199,14 +199,14 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = partlyPayment.Interes,
-                IdBookingCase = (int)BookingCases.PartialPayment,
+                IdBookingCase = (int)BookingCase.PPINTEREST,
                 BookingDate = DateTime.Today,
                 IdInvoice = partlyPayment.IdInvoice,
                 IdPerson = partlyPayment.IdPerson,
                 IdClinic = partlyPayment.IdClinic,
 
                 IdAccountCode1 = (int)AccountCode.PATIENT,
-                IdAccountCode2 = (int)AccountCode.INTAKE_INTEREST,
+                IdAccountCode2 = (int)AccountCode.PP_Interst,
 
                 IdEmployeeUser = partlyPayment.IdEmployeeUser,
                 IdPayment = null
@@ -225,7 +225,7 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = difference,
-                IdBookingCase = (int)BookingCases.Difference,
+                IdBookingCase = (int)BookingCase.LOSS,
                 BookingDate = DateTime.Today,
                 IdInvoice = invoice.IdInvoice,
                 IdPerson = invoice.IdPerson,
@@ -237,7 +237,7 @@ namespace CalculationsService
                 IdEmployeeUserInt = invoice.IdEmployeeInt,
 
                 IdAccountCode1 = (int)AccountCode.PATIENT,
-                IdAccountCode2 = (int)AccountCode.INTAKE_DIFFERENCE,
+                IdAccountCode2 = (int)AccountCode.LOSS_Difference,
                 IdEmployeeUser = invoice.IdEmployee,
                 IdPayment = null
             };
@@ -259,14 +259,14 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = paymentAmount,
-                IdBookingCase = (int)BookingCases.Advancement,
+                IdBookingCase = (int)BookingCase.ADVANCE,
                 BookingDate = DateTime.Today,
                 IdInvoice = null,
                 IdPerson = payment.IdPerson,
                 IdClinic = payment.IdClinic,
 
                 IdAccountCode1 = payment.IdAccountCode,
-                IdAccountCode2 = (int)AccountCode.CREDIT,
+                IdAccountCode2 = (int)AccountCode.PATIENT_ADVANCE_payment,
                 IdEmployeeUser = payment.IdEmployeeUser,
                 IdPayment = payment.IdPayment,
 
@@ -286,7 +286,7 @@ namespace CalculationsService
                 IdBooking = "",
                 BookingDate = DateTime.Today,
                 Amount = invoice.PrepaymentAmount.Value,
-                IdBookingCase = (int)BookingCases.PaymentOutOfAdvance,
+                IdBookingCase = (int)BookingCase.BACKADVANCE,
                 EntryDate = DateTime.Now,
                 IdInvoice = invoice.IdInvoice,
 
@@ -298,7 +298,7 @@ namespace CalculationsService
                 IdPerson = invoice.IdPerson,
                 IdClinic = invoice.IdClinic,
 
-                IdAccountCode1 = (int)AccountCode.CREDIT,
+                IdAccountCode1 = (int)AccountCode.PATIENT_ADVANCE_payment,
                 IdAccountCode2 = (int)AccountCode.PATIENT,
 
                 IdEmployeeUser = invoice.IdEmployee,
@@ -319,7 +319,7 @@ namespace CalculationsService
                 IdBooking = "",
                 EntryDate = DateTime.Now,
                 Amount = payment.PaymentAmount,
-                IdBookingCase = (int)BookingCases.Payment,
+                IdBookingCase = (int)BookingCase.Payment,
                 BookingDate = payment.PaymentDate.Date,
                 IdInvoice = invoice.IdInvoice,
                 IdPerson = payment.IdPerson,

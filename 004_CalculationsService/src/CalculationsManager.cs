@@ -22,9 +22,9 @@ namespace CalculationsService
             if (treatmentLines != null)
             {
                 // Points count only tariff lines, weighted by quantity.
-                TreatmentTotals.TotalPoints = (decimal)treatmentLines.Where(l => l.IdPriceType == (int)IdPriceType.Tariff).Sum(l => l.Points * Convert.ToDecimal(l.Quantity));
-                TreatmentTotals.TotalServices = treatmentLines.Where(l => l.IdPriceType == (int)IdPriceType.Tariff).Sum(l => l.Total);
-                TreatmentTotals.TotalOther = treatmentLines.Where(l => l.IdPriceType == (int)IdPriceType.Service).Sum(l => l.Total);
+                TreatmentTotals.TotalPoints = (decimal)treatmentLines.Where(l => l.IdPriceType == (int)PriceType.Points).Sum(l => l.Points * Convert.ToDecimal(l.Quantity));
+                TreatmentTotals.TotalServices = treatmentLines.Where(l => l.IdPriceType == (int)PriceType.Points).Sum(l => l.Total);
+                TreatmentTotals.TotalOther = treatmentLines.Where(l => l.IdPriceType == (int)PriceType.Price).Sum(l => l.Total);
                 TreatmentTotals.TotalNoDiscount = TreatmentTotals.TotalServices + TreatmentTotals.TotalOther;
                 // The discount is a percentage, so 10 on 200.00 gives 20.00.
                 TreatmentTotals.DiscountAmount = CalculateDiscount(TreatmentTotals.TotalServices, discount);
@@ -68,7 +68,7 @@ namespace CalculationsService
             {
                 IdClinic = treatment.IdClinic,
                 IdPerson = treatment.IdPerson,
-                IdInvoiceStatus = (int)InvoiceStatuses.Incompleted,
+                IdInvoiceStatus = (int)InvoiceStatuses.InWork,
                 IdEmployee = treatment.IdEmployee,
                 IdPersonGuarantor = treatment.IdPerson,
                 IdPersonGuarantorInt = treatment.IdPersonInt,
@@ -151,7 +151,7 @@ namespace CalculationsService
         {
             decimal total = 0;
 
-            if (line.IdPriceType == (int)IdPriceType.Service)
+            if (line.IdPriceType == (int)PriceType.Price)
             {
                 // Moves a stored value from Points to Price first, then sets PointValue to 1.
                 SetPriceIfFromDB(line);

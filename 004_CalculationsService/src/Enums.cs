@@ -1,3 +1,5 @@
+namespace Enums;
+
 public static class Enums
 {
     /// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using CalculationsService.CalcModel;
-using Enums;
+using static Enums.Enums;
 
 namespace CalculationsService;
 

@@ -1,5 +1,4 @@
 using ImageProcessor;
-using ImageProcessor.Common.Exceptions;
 using ImageProcessor.Imaging;
 using ImageProcessor.Imaging.Formats;
 using SkiaSharp;
