@@ -1,5 +1,4 @@
 using PelleZo.ApiResponse;
-using PelleZo.ApiResponse.HistoryAppointment;
 using System;
 using System.ComponentModel.DataAnnotations;
 

@@ -1,7 +1,3 @@
-using PelleZo.ApiResponse.DataMatrix;
-using PelleZo.ApiResponse.Enums;
-using PelleZo.ApiResponse.OrthoAnalysis;
-using PelleZo.ApiResponse.OrthoPlan;
 using System;
 using System.ComponentModel;
 
