@@ -1,5 +1,4 @@
 using PelleZo.ApiResponse;
-using PelleZo.Helper;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

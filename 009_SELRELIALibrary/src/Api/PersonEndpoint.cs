@@ -1,5 +1,6 @@
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
+using ProfileImage = PelleZo.ApiRequest.ProfileImage;
 using System.Net.Http.Formatting;
 
 namespace SELRELIA.Library.Api

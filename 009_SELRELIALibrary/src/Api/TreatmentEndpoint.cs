@@ -1,4 +1,3 @@
-using PelleZo.ApiModel;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
 using System.Net.Http.Headers;
@@ -6,7 +5,6 @@ using System.Net.Http.Formatting;
 using System.Text;
 using System.Text.Json;
 using Caliburn.Micro;
-using PelleZo.Core;
 using System.Globalization;
 
 namespace SELRELIA.Library.Api

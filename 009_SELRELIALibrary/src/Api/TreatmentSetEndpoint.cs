@@ -1,4 +1,3 @@
-using SELRELIA.Library.Apis.Helpers;
 using PelleZo.ApiResponse;
 using SELRELIA.Library;
 using Newtonsoft.Json;

@@ -1,6 +1,4 @@
-using SELRELIA.Library.Apis.Helpers;
 using PelleZo.ApiResponse;
-using PelleZo.ApiResponse.Helpers;
 using Newtonsoft.Json;
 using System.Text.Encodings.Web;
 

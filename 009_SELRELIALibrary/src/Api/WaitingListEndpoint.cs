@@ -1,5 +1,4 @@
 using SELRELIA.Library;
-using SELRELIA.Library.Apis.Helpers;
 using PelleZo.ApiResponse;
 using Newtonsoft.Json;
 

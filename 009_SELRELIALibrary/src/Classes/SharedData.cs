@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Utils;
-using SELRELIA.Library.ViewModels;
 using PelleZo;
 using PelleZo.ApiResponse;
 using Microsoft.AspNetCore.SignalR.Client;
