@@ -1,0 +1,10 @@
+namespace PelleZo.ApiResponse
+{
+    /// <summary>
+    /// Invoice form settings of a clinic.
+    /// </summary>
+    public class FormularInvoiceSettings
+    {
+        public string IdClinic { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace PelleZo.ApiResponse
+{
+    /// <summary>
+    /// Public holiday given by a numeric id, named in the language asked for.
+    /// </summary>
+    public class Holiday
+    {
+        public int IdHoliday { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace PelleZo.ApiResponse
+{
+    /// <summary>
+    /// How an invoice is delivered (printed, e-mail, agency export, Medidata), given by a numeric id.
+    /// </summary>
+    public class InvoiceDeliveryType
+    {
+        public int IdInvoiceDeliveryType { get; set; }
+        public string Name { get; set; }
+    }
+}

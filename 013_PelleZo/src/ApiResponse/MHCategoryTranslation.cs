@@ -1,0 +1,12 @@
+namespace PelleZo.ApiResponse
+{
+    /// <summary>
+    /// Translated name of a medical history category, keyed by category and language.
+    /// </summary>
+    public class MHCategoryTranslation
+    {
+        public int IdMHCategory { get; set; }
+        public int IdLanguage { get; set; }
+        public string Name { get; set; }
+    }
+}

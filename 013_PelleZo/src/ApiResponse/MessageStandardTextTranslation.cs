@@ -1,0 +1,11 @@
+namespace PelleZo.ApiResponse
+{
+    /// <summary>
+    /// Translated text of a standard message, keyed by message and language.
+    /// </summary>
+    public class MessageStandardTextTranslation
+    {
+        public int IdMessageStandardText { get; set; }
+        public int IdLanguage { get; set; }
+    }
+}

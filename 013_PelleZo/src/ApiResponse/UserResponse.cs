@@ -1,0 +1,11 @@
+namespace PelleZo.ApiResponse
+{
+    /// <summary>
+    /// Identity of the signed-in user as the clinics API reports it.
+    /// </summary>
+    public class UserResponse
+    {
+        public string Id { get; set; }
+        public string Username { get; set; }
+    }
+}
