@@ -1,4 +1,4 @@
-// Stand-in for Syncfusion.Licensing.SyncfusionLicenseProvider: keeps the key it is given; it checks and unlocks nothing.
+// Stand-in for Syncfusion.Licensing.SyncfusionLicenseProvider: takes the key it is given; it checks and unlocks nothing.
 namespace Syncfusion.Licensing;
 
 /// <summary>
