@@ -45,7 +45,7 @@ namespace PelleZo.Mapper
                 City = source.Person?.City,
                 Phone1 = source.Person?.PrefixPhone1 + (source.Person?.Phone1?.TrimStart('0')),
                 Phone2 = source.Person?.PrefixPhone2 + (source.Person?.Phone2?.TrimStart('0')),
-                Phone3 = source.Person?.PrefixPhone1 + (source.Person?.Phone3?.TrimStart('0')),
+                Phone3 = source.Person?.PrefixPhone3 + (source.Person?.Phone3?.TrimStart('0')),
                 Email = source.Person?.Email,
                 StopReminderUntil = source.Person?.StopReminderUntil?.ToString("dd.MM.yyyy"),
                 PersonNo = source.Person?.PersonNo,
