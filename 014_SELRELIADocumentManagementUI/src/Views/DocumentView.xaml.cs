@@ -4,7 +4,6 @@ using ImageProcessingService;
 using System.Drawing;
 using Image = System.Windows.Controls.Image;
 using Button = System.Windows.Controls.Button;
-using MessageBox = SELRELIA.CommonViews.Common.MessageBoxAdv;
 
 namespace SELRELIA.DocumentManagementUI.Views;
 
