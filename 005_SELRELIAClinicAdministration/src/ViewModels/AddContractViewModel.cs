@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using ColourManager;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
-using SELRELIA.Library.ViewModel;
 using PelleZo;
 using PelleZo.ApiResponse;
 using System;

@@ -6,7 +6,6 @@ using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using SELRELIA.Translations;
-using SELRELIA.Translations.Enums;
 using PelleZo;
 using PelleZo.ApiResponse;
 using System;
@@ -416,6 +415,26 @@ public class DashboardViewModel : Screen
             PrivilegeViewModel privilege = new PrivilegeViewModel(_endpointFactory, _currentUser);
             ViewModelBinder.Bind(privilege, privilegeView, null);
             privilegeView.ShowDialog();
+            IsDarkMode = false;
+        }
+        catch (Exception e)
+        {
+            IsDarkMode = false;
+            ExceptionHelper.ShowErrorView(e);
+        }
+    }
+
+    /// <summary>
+    /// Opens the dialog for the company's login users, their roles and clinics.
+    /// </summary>
+    public void Users(object sender, EventArgs args)
+    {
+        try
+        {
+            IsDarkMode = true;
+            UserView userView = new UserView();
+            ViewModelBinder.Bind(new UserViewModel(_currentUser, _endpointFactory), userView, null);
+            userView.ShowDialog();
             IsDarkMode = false;
         }
         catch (Exception e)
