@@ -15,6 +15,9 @@ public class CustomDatePicker : System.Windows.Controls.DatePicker
         System.Windows.Controls.Primitives.DatePickerTextBox textBox = GetTemplateChild("PART_TextBox") as System.Windows.Controls.Primitives.DatePickerTextBox;
         // The text box template has to be applied first, or PART_Watermark cannot be found in it.
         textBox.ApplyTemplate();
+        Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#1b717a");
+        BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#01b2c6");
+        FontSize = 14;
 
         // Find the watermark content control
         System.Windows.Controls.ContentControl watermarkControl = textBox.Template.FindName(

@@ -1,6 +1,5 @@
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
-using SELRELIA.Library.ViewModels;
 using System;
 using System.Windows.Threading;
 

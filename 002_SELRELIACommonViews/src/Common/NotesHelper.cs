@@ -2,12 +2,9 @@ using System.Windows;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.Translations;
-using SELRELIA.CommonViews.Controls;
 using SELRELIA.Library.Api;
-using SELRELIA.Library.Application;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
-using SELRELIA.Imaging;
 using Caliburn.Micro;
 
 namespace SELRELIA.CommonViews.Common

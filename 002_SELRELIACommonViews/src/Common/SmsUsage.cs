@@ -1,4 +1,3 @@
-using SELRELIA.Library.Settings;
 
 namespace SELRELIA.CommonViews.Common
 {

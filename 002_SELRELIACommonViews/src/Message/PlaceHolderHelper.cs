@@ -93,17 +93,17 @@ namespace SELRELIA.CommonViews.Message
             {
                 switch (idDataOwner)
                 {
-                    case (int)TextPlaceHolder.TextPlaceHolderDataOwnerEnum.Person://person contains more then one columns
+                    case (int)Placeholders.Person://person contains more then one columns
                         {
                             text = ReplacePlaceHolderForPerson(placeHolderString, columnName, text, parameters);
                             break;
                         }
-                    case (int)TextPlaceHolder.TextPlaceHolderDataOwnerEnum.Salutation:
+                    case (int)Placeholders.Salutation:
                         {
                             text = ReplacePlaceHolderForSalutation(placeHolderString, columnName, text, parameters);
                             break;
                         }
-                    case (int)TextPlaceHolder.TextPlaceHolderDataOwnerEnum.Appointment:
+                    case (int)Placeholders.Appointment:
                         {
                             text = ReplacePlaceHolderForAppointment(placeHolderString, columnName, text, parameters);
                             break;

@@ -1,10 +1,8 @@
 using SELRELIA.CommonViews.ViewModels;
-using SELRELIA.Library.Classes.Localisation;
 using System.Net.Http;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;
-using static SELRELIA.Library.ComGeneral;
 
 namespace SELRELIA.CommonViews.Views
 {

@@ -7,9 +7,6 @@ namespace SELRELIA.CommonViews.Views;
 /// </summary>
 public partial class ShortInfoView : Window
 {
-    /// <summary>
-    /// The XAML holds only an empty Grid, so this window has no controls.
-    /// </summary>
     public ShortInfoView()
     {
         InitializeComponent();

@@ -125,7 +125,7 @@ namespace SELRELIA.ViewModels
             {
                 // The command is created once and is always executable, so validation happens
                 // inside Login.
-                return _clickCommand ?? (_clickCommand = new CommandHandler(async (o) => { await Login(o); }, () =>
+                return _clickCommand ?? (_clickCommand = new RelayCommand(async (o) => { await Login(o); }, (o) =>
                 {
                     return true;
                 }));
