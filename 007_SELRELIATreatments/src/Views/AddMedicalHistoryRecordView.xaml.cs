@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ColourManager;
-using SELRELIALibrary;
 using Microsoft.Win32;
 using System.Resources;
 using System.Text.Json;

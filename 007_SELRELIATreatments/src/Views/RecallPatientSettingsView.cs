@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using SELRELIALibrary;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using ColourManager;
