@@ -340,6 +340,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 {
                     if (SelectedBankAccount != null)
                     {
+                        SelectedBankAccount.Name = BankName;
                         SelectedBankAccount.Zip = PLC;
                         SelectedBankAccount.Street = Street;
                         SelectedBankAccount.QRIban = QrIban;

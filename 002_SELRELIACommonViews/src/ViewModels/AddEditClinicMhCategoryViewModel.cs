@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using SELRELIA.CommonViews.Common;
-using SELRELIA.CommonViews.UserControls;
 using SELRELIA.Library.Api;
 using PelleZo.ApiResponse;
 using System;

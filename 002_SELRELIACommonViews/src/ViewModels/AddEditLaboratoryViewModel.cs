@@ -213,8 +213,7 @@ namespace SELRELIA.CommonViews.ViewModels
         }
 
         /// <summary>
-        /// Exactly one match sets only the laboratory's city, not the bound City, so Save writes
-        /// City back over it; no match changes nothing.
+        /// Exactly one match fills City; several let the user pick one; no match changes nothing.
         /// </summary>
         public async Task FindCity()
         {
@@ -222,7 +221,7 @@ namespace SELRELIA.CommonViews.ViewModels
 
             if (postalCodes.Count() == 1)
             {
-                SelectedLaboratory.City = postalCodes.First().City;
+                City = postalCodes.First().City;
             }
             else if (postalCodes.Count() > 1)
             {

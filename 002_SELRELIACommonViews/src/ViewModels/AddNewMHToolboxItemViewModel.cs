@@ -151,9 +151,6 @@ namespace SELRELIA.CommonViews.ViewModels
                     // throws here.
                     int value = int.Parse(Colour.Remove(0, 1), NumberStyles.HexNumber);
                     item.ButtonColour = value.ToString();
-                    // This overwrites the ButtonActionText set a few lines up, so a new button is
-                    // always inserted with an empty action text.
-                    item.ButtonActionText = "";
 
                     await _endpointFactory.ClinicMHEndpoint.InsertClinicMHToolboxItem(item);
                     DisplayInfoHelper.ShowShortInfoMessage(Resources.MHToolboxItemSaved, true, InfoType.Success); ;

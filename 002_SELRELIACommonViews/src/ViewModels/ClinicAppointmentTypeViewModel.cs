@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Api;
-using SELRELIA.Library.Common;
 using PelleZo.ApiResponse;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,8 @@
 using Caliburn.Micro;
-using SELRELIA.CommonLogic.CommonExceptions;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
-using SELRELIA.Library.Protocol.Common;
 using SELRELIA.Library.Utils;
 using SELRELIA.Translations;
 using PelleZo.ApiRequest;

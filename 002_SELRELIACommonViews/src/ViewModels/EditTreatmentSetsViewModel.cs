@@ -1,11 +1,7 @@
 using Caliburn.Micro;
 using SELRELIA.CommonViews.Common;
-using SELRELIA.IServices;
 using SELRELIA.Library.Api;
-using SELRELIA.Library.Cache;
-using SELRELIA.Services;
 using PelleZo.ApiResponse;
-using MaterialDesignThemes.Wpf;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

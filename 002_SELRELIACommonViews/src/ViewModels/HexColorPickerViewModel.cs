@@ -10,7 +10,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Input;
 using Caliburn.Micro;
-using MaterialDesignThemes.Wpf;
 using SELRELIA.CommonViews.Common;
 using Image = System.Windows.Controls.Image;
 

@@ -475,7 +475,7 @@ namespace SELRELIA.CommonViews.ViewModels
 
         public async Task<bool> CheckIfGroupCanBeDeleted()
         {
-            return await _endpointFactory.ClinicMHEndpoint.CanDeleteMHToolboxGroupItem(SelectedMHGroup.IdClinicMHToolboxGroup);
+            return await _endpointFactory.ClinicMHEndpoint.CanDeleteMHToolboxGroup(SelectedMHGroup.IdClinicMHToolboxGroup);
         }
 
         public async Task DeleteRecord()

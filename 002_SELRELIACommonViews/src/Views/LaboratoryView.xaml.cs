@@ -1,8 +1,5 @@
-using SELRELIA.Library.Classes.ClinicDataForProgramRun;
-using SELRELIA.Library.ComModels;
 using System.Windows;
 using System.Windows.Controls;
-using static SELRELIA.Library.ComGeneral;
 
 namespace SELRELIA.CommonViews.Views
 {

@@ -1,4 +1,3 @@
-using CommonViews.ClassesForCommonViews;
 using System.Windows;
 using System.Windows.Controls;
 
