@@ -15,7 +15,6 @@ using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Treatments.Common;
 using SELRELIA.Treatments.Model;
-using static SELRELIA.Library.Classes.Enums;
 using CalculationsService.Models;
 using CalculationsService;
 using PelleZo.Mapper;
@@ -25,12 +24,12 @@ using System.Linq.Expressions;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using System.IO;
-using CalculationsService.CalcModel;
 using PelleZo.Utils;
 using Microsoft.IdentityModel.Tokens;
 
 namespace SELRELIA.Treatments.ViewModels
 {
+    using Enums = global::Enums.Enums;
     public class AddTreatmentViewModel : Conductor<IScreen>.Collection.OneActive
     {
         #region Props

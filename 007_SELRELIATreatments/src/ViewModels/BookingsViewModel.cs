@@ -1,5 +1,6 @@
 using CalculationsService;
-using CalculationsService.CalcModel;
+using InvoiceBookingDetails = CalculationsService.CalcModel.InvoiceBookingDetails;
+using PatientTotals = CalculationsService.CalcModel.PatientTotals;
 using CalculationsService.Helpers;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;

@@ -1,5 +1,6 @@
 using Caliburn.Micro;
-using CalculationsService.CalcModel;
+using InvoiceBookingDetails = CalculationsService.CalcModel.InvoiceBookingDetails;
+using PaymentInstruction = CalculationsService.CalcModel.PaymentInstruction;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;

@@ -1,5 +1,5 @@
 using Caliburn.Micro;
-using CalculationsService.CalcModel;
+using TreatmentTotals = CalculationsService.CalcModel.TreatmentTotals;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
@@ -28,6 +28,7 @@ using static SELRELIA.CommonViews.Common.ExceptionHelper;
 
 namespace SELRELIA.Treatments.ViewModels
 {
+    using Enums = global::Enums.Enums;
     public class InvoiceViewModel : Screen
     {
         private EndpointFactory _endpointFactory;

@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using SELRELIA.Library.Api;
-using Enums = SELRELIA.Library.Enums;
 using PelleZo.ApiResponse;
 using SELRELIA.CommonViews.Common;
 using System.Windows;

@@ -1,10 +1,10 @@
 using Caliburn.Micro;
 using System.Windows;
-using Enums = SELRELIA.Library.Enums;
 
 
 namespace SELRELIA.Treatments.ViewModels
 {
+    using Enums = global::Enums.Enums;
     /// <summary>
     /// Offers only the transition away from the current status; anything not Open counts as closed
     /// and gets the open button.
