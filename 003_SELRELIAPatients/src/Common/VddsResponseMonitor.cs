@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Timers;
+using Timer = System.Timers.Timer;
 
 namespace SELRELIA.Patients.Common
 {

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using ColourManager;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;
-using SELRELIA.Library.Log;
 using SELRELIA.Library.Services;
 using SELRELIA.Library.Utils;
 using SELRELIA.Patients.Common;
@@ -29,7 +28,7 @@ namespace SELRELIA.Patients.ViewModels
         #region Properties
 
         #region Objects
-        private PelleZo.User _currentUser;
+        private User _currentUser;
         public EndpointFactory _endpointFactory;
         private Clinic _selectedClinic;
         public Clinic SelectedClinic
@@ -156,7 +155,7 @@ namespace SELRELIA.Patients.ViewModels
         #endregion
 
         #region Constructor
-        public AppointmentsViewModel(PelleZo.User currentUser, 
+        public AppointmentsViewModel(User currentUser, 
                                        EndpointFactory endpointFactory,
                                        Clinic selectedClinic, SELRELIA.Library.Services.LiveUpdateService liveUpdateService, Window ownerWindow)
         {

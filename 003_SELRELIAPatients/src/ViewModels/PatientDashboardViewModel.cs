@@ -20,7 +20,6 @@ using SELRELIA.Treatments.Views;
 using PelleZo;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
-using PelleZo.Enums;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -1991,7 +1990,7 @@ namespace SELRELIA.Patients.ViewModels
                 {
                     IdClinic = SharedData.SelectedClinic.IdClinic,
                     IdPerson = Person.IdPerson,
-                    IdCategory = (int)DocumentCategory.Image
+                    IdCategory = (int)Enums.DocumentCategory.PatientMedical
                 });
 
                 if (ImagesList == null || ImagesList.Count == 0)

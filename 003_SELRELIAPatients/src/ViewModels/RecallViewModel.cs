@@ -14,7 +14,6 @@ using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
-using SELRELIA.Library.Enums;
 using SELRELIA.Library.Services;
 using SELRELIA.Patients.Views;
 using SELRELIA.Translations;

@@ -13,7 +13,6 @@ using SELRELIA.Library.Api;
 using SELRELIA.CommonViews.Message;
 using SELRELIA.CommonViews.Common;
 using System.Threading.Tasks;
-using SELRELIA.Patients.Extensions;
 using SELRELIA.CommonViews.Classes;
 using System.Windows;
 using SELRELIA.CommonViews.Views;
