@@ -14,7 +14,6 @@ using SELRELIA.Library.Services;
 using SELRELIA.Translations;
 using ImageProcessingService;
 using SELRELIA.DocumentManagementUI.Views;
-using SELRELIA.Library.ApiRequestResponseObjects.EmployeePatientRequestRespones;
 using PelleZo.ApiResponse;
 using SELRELIA.Views;
 using SELRELIA.ViewModels;
@@ -333,7 +332,7 @@ public class UploadDocumentViewModel : Screen
                 //if there is setting for image data, we have to allow only image file selection
                 if (SelectedCategory.IdDocumentTypeThumbnail != null)
                 {
-                    if (!fileName.IsImage())
+                    if (!ImageManager.IsImage(fileName))
                     {
                         SELRELIA.CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.OnlyImageUploadIsAllowed);
                         return;
