@@ -1,10 +1,9 @@
-using Enums;
+using static Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using SELRELIA.Translations;
 using System.Resources;
-using static Enums.Enums;
 
 namespace CalculationsService
 {

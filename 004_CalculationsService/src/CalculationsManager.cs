@@ -1,8 +1,7 @@
-using Enums;
+using static Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Enums.Enums;
 
 namespace CalculationsService
 {

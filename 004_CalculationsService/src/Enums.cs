@@ -1,5 +1,3 @@
-namespace Enums;
-
 public static class Enums
 {
     /// <summary>

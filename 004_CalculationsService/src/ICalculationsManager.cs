@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using CalculationsService.CalcModel;
-using static Enums.Enums;
+using static Enums;
 
 namespace CalculationsService;
 

@@ -2,7 +2,6 @@ using CalculationsService.CalcModel;
 
 namespace CalculationsService
 {
-    using Enums;
     /// <summary>
     /// Classifies one incoming payment against an invoice's remaining amount and builds the booking
     /// instruction for it. GetPaymentInstruction must run before

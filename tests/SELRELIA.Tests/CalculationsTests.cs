@@ -1,6 +1,6 @@
 using CalculationsService;
 using CalculationsService.CalcModel;
-using static Enums.Enums;
+using static Enums;
 
 namespace SELRELIA.Tests;
 

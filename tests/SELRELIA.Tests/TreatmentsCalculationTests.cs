@@ -1,6 +1,6 @@
 using CalculationsService;
 using PelleZo.Mapper;
-using static Enums.Enums;
+using static Enums;
 using Api = PelleZo.ApiResponse;
 
 namespace SELRELIA.Tests;

@@ -1,6 +1,5 @@
 namespace CalculationsService.CalcModel
 {
-    using Enums;
     /// <summary>
     /// Splits an invoice's remain into the base part and the reminder and PP fee parts. Every
     /// derived value reads the live Invoice.Remain.

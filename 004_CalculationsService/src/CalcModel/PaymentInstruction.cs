@@ -1,6 +1,5 @@
 namespace CalculationsService.CalcModel
 {
-    using Enums;
     /// <summary>
     /// The result of classifying a payment. The Book amounts are what to post to each account.
     /// InvoiceUpdatedByPayment and IBDAfterPayment point to the same objects the manager changed.

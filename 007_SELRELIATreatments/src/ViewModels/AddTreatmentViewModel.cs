@@ -29,7 +29,6 @@ using Microsoft.IdentityModel.Tokens;
 
 namespace SELRELIA.Treatments.ViewModels
 {
-    using Enums = global::Enums.Enums;
     public class AddTreatmentViewModel : Conductor<IScreen>.Collection.OneActive
     {
         #region Props

@@ -28,7 +28,6 @@ using static SELRELIA.CommonViews.Common.ExceptionHelper;
 
 namespace SELRELIA.Treatments.ViewModels
 {
-    using Enums = global::Enums.Enums;
     public class InvoiceViewModel : Screen
     {
         private EndpointFactory _endpointFactory;

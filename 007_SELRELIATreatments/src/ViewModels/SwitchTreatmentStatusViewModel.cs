@@ -4,7 +4,6 @@ using System.Windows;
 
 namespace SELRELIA.Treatments.ViewModels
 {
-    using Enums = global::Enums.Enums;
     /// <summary>
     /// Offers only the transition away from the current status; anything not Open counts as closed
     /// and gets the open button.
