@@ -1,0 +1,36 @@
+using SELRELIA.Patients.Common;
+
+namespace SELRELIA.Tests;
+
+public class PatientsRulesTests
+{
+    // The imaging program answers in the exchange file the dashboard wrote: READY=1 with no error
+    // level, or level 0, hands the file on; any other level keeps waiting.
+    [Theory]
+    [InlineData("READY=1\nERRORLEVEL=0", true)]
+    [InlineData("ready=1", true)]
+    [InlineData("READY=1\nERRORLEVEL=3", false)]
+    [InlineData("READY=0", false)]
+    public async Task ImagingAnswerIsReadyOnlyWithoutAnErrorLevel(string answer, bool ready)
+    {
+        var file = Path.Combine(Path.GetTempPath(), $"patient_{Guid.NewGuid():N}.ini");
+        File.WriteAllText(file, "[PATIENT]\nPATID=1");
+        File.SetLastWriteTime(file, DateTime.Now.AddMinutes(-1));
+        var answered = new TaskCompletionSource<string>();
+        var monitor = new VddsResponseMonitor(file) { OnReady = path => answered.TrySetResult(path) };
+        try
+        {
+            File.WriteAllText(file, answer);
+            var first = await Task.WhenAny(answered.Task, Task.Delay(ready ? 10000 : 4500));
+            Assert.Equal(ready, first == answered.Task);
+            if (ready)
+                Assert.Equal(file, answered.Task.Result);
+        }
+        finally
+        {
+            if (!ready)
+                monitor.Stop();
+            File.Delete(file);
+        }
+    }
+}
