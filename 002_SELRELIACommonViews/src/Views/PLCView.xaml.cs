@@ -1,10 +1,7 @@
-using SELRELIA.Library.ComModels;
 using System.Windows;
 using System.Windows.Controls;
-using static SELRELIA.Library.ComGeneral;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.Library;
-using SELRELIA.Library.Classes.ClinicDataForProgramRun;
 
 namespace SELRELIA.CommonViews.Views
 {
