@@ -1,7 +1,6 @@
 using PelleZo.ApiRequest;
 using Newtonsoft.Json;
 using System.Net.Http.Formatting;
-using Enums;
 using CalculationsService.CalcModel;
 using PelleZo.ApiResponse;
 
