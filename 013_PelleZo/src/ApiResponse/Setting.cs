@@ -20,7 +20,7 @@ namespace PelleZo.ApiResponse
         /// Returns a boxed int or bool when Type is "int" or "bool", or null if Value does not
         /// convert, e.g. "abc". Any other Type returns Value as a string.
         /// </summary>
-        public object GetDynamic(Type type)
+        public dynamic GetDynamic(Type type)
         {
             object converted;
             if (Type == "int")
