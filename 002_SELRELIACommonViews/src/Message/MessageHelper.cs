@@ -73,7 +73,7 @@ namespace SELRELIA.CommonViews.Message
         {
             EnterPhoneNumberView view = new EnterPhoneNumberView();
 
-            EnterPhoneNumberViewModel viewModel = new EnterPhoneNumberViewModel(endpointFactory, sms);
+            EnterPhoneNumberViewModel viewModel = new EnterPhoneNumberViewModel(endpointFactory, sms, null);
 
             ViewModelBinder.Bind(viewModel, view, null);
 
