@@ -21,10 +21,10 @@ using Microsoft.Web.WebView2.Wpf;
 using SELRELIA.Library.Classes;
 using Syncfusion.UI.Xaml.TreeView.Engine;
 using PelleZo.ApiRequest;
-using Enums = SELRELIA.Library.Classes.Enums;
 
 namespace SELRELIA.DocumentManagementUI.ViewModels
 {
+    using Enums = SELRELIA.Library.Classes.Enums;
     /// <summary>
     /// Screen for one person's documents, shown as a tree of main categories, their categories and
     /// the documents in each. Selection can come from the tree binding, from separate category and
@@ -961,7 +961,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                 // afterwards so it matches the server.
                 await _endpointFactory.DocumentEndpoint.UpdateDocument(SelectedDocument);
                 await LoadDocuments(SelectedCategory);
-                DisplayInfoHelper.ShowShortInfoMessage(Resources.documentUpdated);
+                DisplayInfoHelper.ShowShortInfoMessage(Resources.documentUpdated, true, InfoType.Success);
             }
         }
 
@@ -1069,7 +1069,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
 
                         await LoadDocuments(SelectedCategory);
                         DocumentsInSelectedCategory = new BindableCollection<Document>(SelectedCategory.Documents);
-                        DisplayInfoHelper.ShowShortInfoMessage(Resources.documentUploaded);
+                        DisplayInfoHelper.ShowShortInfoMessage(Resources.documentUploaded, true, InfoType.Success);
                     }
                 }
             }

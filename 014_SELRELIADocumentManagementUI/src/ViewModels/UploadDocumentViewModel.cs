@@ -334,7 +334,7 @@ public class UploadDocumentViewModel : Screen
                 {
                     if (!ImageManager.IsImage(fileName))
                     {
-                        SELRELIA.CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.OnlyImageUploadIsAllowed);
+                        SELRELIA.CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.OnlyImageUploadIsAllowed, true, InfoType.Info);
                         return;
                     }
                 }
