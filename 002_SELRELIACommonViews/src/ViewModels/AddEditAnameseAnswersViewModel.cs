@@ -7,6 +7,7 @@ using PelleZo.ApiResponse;
 
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Classes;
+using Microsoft.IdentityModel.Tokens;
 using System.Windows.Automation;
 
 namespace SELRELIA.CommonViews.ViewModels
@@ -162,7 +163,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 {
                     // An empty answer id marks a record not yet stored, so it is inserted; others
                     // are updated with today's date.
-                    if (string.IsNullOrEmpty(item.AnamneseAnswer.IdAnamneseAnswer))
+                    if (item.AnamneseAnswer.IdAnamneseAnswer.IsNullOrEmpty())
                     {
                         await SharedData.EndpointFactory.AnamneseEndpoint.InsertAnamneseAnswer(item.AnamneseAnswer);
                     }
