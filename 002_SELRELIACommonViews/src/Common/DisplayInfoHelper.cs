@@ -64,7 +64,7 @@ public static class DisplayInfoHelper
         infoView.ShowDialog();
     }
 
-    public static void ShowShortInfoMessage(string message, bool closeAutomatically, InfoType infoType)
+    public static void ShowShortInfoMessage(string message, bool closeAutomatically = true, InfoType infoType = InfoType.Info)
     {
         ShortInfoViewModel infoViewModel = new(message, closeAutomatically, infoType);
         var infoView = new ShortInfoView();
