@@ -1,4 +1,8 @@
+using PelleZo.ApiResponse;
 using SELRELIA.CommonViews.Classes;
+using SELRELIA.CommonViews.Common;
+using SELRELIA.CommonViews.Message;
+using SELRELIA.Library.Classes;
 
 namespace SELRELIA.Tests;
 
@@ -44,5 +48,53 @@ public class CommonViewsTests
     public void RecallPhoneIsShownInternational(string phone, string shown)
     {
         Assert.Equal(shown, PhoneNumberUtils.PhoneNumberConverterInternational(phone));
+    }
+
+    // Recall, reminder and appointment SMS texts: each $Name# placeholder is filled from the object
+    // its owner names (Placeholders: Person 1, Appointment 4, Salutation 7).
+    [Fact]
+    public void SmsTextPlaceholdersAreFilledFromPersonSalutationAndAppointment()
+    {
+        SharedData.TextPlaceHolders = new List<TextPlaceHolder>
+        {
+            new TextPlaceHolder { PlaceHolder = "$Anrede#", ColumnName = "SalutationOnLetter", IdDataOwner = (int)Placeholders.Salutation },
+            new TextPlaceHolder { PlaceHolder = "$LastName#", ColumnName = "LastName", IdDataOwner = (int)Placeholders.Person },
+            new TextPlaceHolder { PlaceHolder = "$Time#", ColumnName = "TimeFrom", IdDataOwner = (int)Placeholders.Appointment },
+        };
+        SharedData.Salutations = new List<Salutation> { new Salutation { IdSalutation = 2, SalutationOnLetter = "Dear Mrs" } };
+        var person = new Person { LastName = "Muster", IdSalutation = 2 };
+        var appointment = new Appointment { TimeFrom = new DateTime(2024, 5, 6, 14, 30, 0) };
+
+        string text = PlaceHolderHelper.ReplacePlaceHolders("$Anrede# $LastName#, see you at $Time#. $Unknown# stays.",
+            new List<object> { person, appointment });
+
+        Assert.Equal("Dear Mrs Muster, see you at 14:30. $Unknown# stays.", text);
+    }
+
+    // Saving a record someone else changed answers 428; the treatment and invoice screens reload on it.
+    [Theory]
+    [InlineData("{\"StatusCode\":428,\"ErrorClasses\":[]}", true)]
+    [InlineData("\"{\\\"StatusCode\\\":428}\"", true)]
+    [InlineData("{\"StatusCode\":500}", false)]
+    [InlineData("The stand-in has no route", false)]
+    public void ConcurrencyConflictIsStatus428(string message, bool conflict)
+    {
+        Assert.Equal(conflict, ExceptionHelper.IsConcurrencyException(new Exception(message)));
+    }
+
+    // Reminder SMS numbers: the prefix picks the country, one leading zero goes, and the number
+    // comes out as dialled from Switzerland.
+    [Theory]
+    [InlineData("+41", "0791234567", "0791234567")]
+    [InlineData("+387", "061123456", "+38761123456")]
+    public void ReminderNumberIsJoinedFromPrefixAndPhone(string prefix, string phone, string full)
+    {
+        SharedData.Countries = new List<Country>
+        {
+            new Country { PhonePrefix = "+41", Code2Letters = "CH" },
+            new Country { PhonePrefix = "+387", Code2Letters = "BA" },
+        };
+
+        Assert.Equal(full, Phone.CreateFullPhoneNumber(prefix, phone));
     }
 }
