@@ -14,7 +14,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
     public class AddClinicAppTypesViewModel : Screen
     {
         public EndpointFactory _endpointFactory;
-        PelleZo.User _currentUser;
+        User _currentUser;
         BindableCollection<int> _durations;
 
         public BindableCollection<int> Durations

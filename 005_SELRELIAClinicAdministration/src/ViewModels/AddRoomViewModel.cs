@@ -93,7 +93,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
             // The dialog closes with true whether or not the save succeeded.
             TryCloseAsync(true);

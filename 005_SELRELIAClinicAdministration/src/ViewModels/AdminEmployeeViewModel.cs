@@ -1014,7 +1014,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                     }
                 }
 
-                DisplayInfoHelper.ShowShortInfoMessage(Resources.employeeSavedSuccessfully, true, InfoType.Good);
+                DisplayInfoHelper.ShowShortInfoMessage(Resources.employeeSavedSuccessfully, true, InfoType.Success);
             }
             catch (Exception ex)
             {
@@ -1078,7 +1078,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
 
         void TabEmployee_SelectedIndexChanged(object sender, EventArgs e)
         {
-            DisplayInfoHelper.ShowShortInfoMessage(Resources.indexChangedSuccessfully, true, InfoType.Good);
+            DisplayInfoHelper.ShowShortInfoMessage(Resources.indexChangedSuccessfully, true, InfoType.Success);
         }
 
         /// <summary>
@@ -1188,7 +1188,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             }
             catch (Exception)
             {
-                DisplayInfoHelper.ShowShortInfoMessage(Resources.cameraNotAvailable, true, InfoType.Bad);
+                DisplayInfoHelper.ShowShortInfoMessage(Resources.cameraNotAvailable, true, InfoType.Error);
             }
             finally
             {
