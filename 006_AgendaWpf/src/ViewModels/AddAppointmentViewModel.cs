@@ -1146,7 +1146,7 @@ namespace AgendaWpf.ViewModels
                     DisplayInfoHelper.ShowShortInfoMessage(Resources.appointmentCardPrinterSettings, true, InfoType.Warning);
 
                 await AppCardPrintingManager.PrintAppointmentCard(Appointment, _endpointFactory, false);
-                DisplayInfoHelper.ShowShortInfoMessage(Resources.appointmentCardPrinted, true, InfoType.Save);
+                DisplayInfoHelper.ShowShortInfoMessage(Resources.appointmentCardPrinted, true, InfoType.Success);
             }
             catch (Exception e)
             {
@@ -1217,7 +1217,7 @@ namespace AgendaWpf.ViewModels
                     await _endpointFactory.AppointmentEndpoint.Update(Appointment);
                 }
 
-                DisplayInfoHelper.ShowShortInfoMessage(Resources.appointmentSavedSuccessfully, true, InfoType.Save);
+                DisplayInfoHelper.ShowShortInfoMessage(Resources.appointmentSavedSuccessfully, true, InfoType.Success);
             }
             catch (Exception e)
             {

@@ -7,7 +7,7 @@ using SELRELIA.Library.Classes;
 using SELRELIA.Library.Utils;
 using SELRELIA.Translations;
 using PelleZo.ApiResponse;
-using Enums;
+using static Enums;
 using Microsoft.IdentityModel.Tokens;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Services;
 using SELRELIA.Translations;
-using SELRELIA.Translations.Localization;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
 using MaterialDesignThemes.Wpf;

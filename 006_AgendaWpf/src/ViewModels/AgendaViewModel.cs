@@ -22,7 +22,6 @@ using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using SELRELIA.Library.Services;
 using SELRELIA.Library.Utils;
-using SELRELIA.Patients.Messaging;
 using SELRELIA.Patients.ViewModels;
 using SELRELIA.Patients.Views;
 using PelleZo;
@@ -2510,13 +2509,13 @@ namespace AgendaWpf.ViewModels
         {
             try
             {
-                this.Monday    = this.SelectedDate.GetLastWeekday(DayOfWeek.Monday);
+                this.Monday    = DateManager.GetLastWeekday(this.SelectedDate, DayOfWeek.Monday);
                 this.Tuesday   = this.Monday.AddDays(1);
                 this.Wednesday = this.Monday.AddDays(2);
                 this.Thursday  = this.Monday.AddDays(3);
                 this.Friday    = this.Monday.AddDays(4);
                 this.Saturday  = this.Monday.AddDays(5);
-                this.Sunday    = this.SelectedDate.GetNextWeekday(DayOfWeek.Sunday);
+                this.Sunday    = DateManager.GetNextWeekday(this.SelectedDate, DayOfWeek.Sunday);
                 this.SelectedWeek       = this.SetIntervalString(this.Monday, this.Sunday);
             }
             catch (Exception ex)

@@ -9,13 +9,8 @@ using System.Windows.Controls;
 using SELRELIA.Library.Classes;
 using AgendaWpf.Common;
 using MaterialDesignThemes;
-using SELRELIA.Library.Xml;
-using SELRELIA.Library.Capturing;
 using MaterialDesignThemes.Wpf;
 using System.Windows.Input;
-using SELRELIA.Translations.Services;
-using SELRELIA.Library.Api.Security;
-using SELRELIA.Library.Images;
 
 namespace AgendaWpf.ViewModels
 {

@@ -13,18 +13,14 @@ using AgendaWpf.Views;
 using System.IO;
 using ColourManager;
 using PelleZo.ApiResponse;
-using PelleZo.Request;
 using SELRELIA.Library.Classes;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Utils;
-using SELRELIA.Library.Message;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.Message;
-using CalculationService;
 using System.Windows.Threading;
 using SELRELIA.Library.Services;
-using SELRELIA.Library.Events;
 using Microsoft.IdentityModel.Tokens;
 using SELRELIA.Translations;
 using Control = System.Windows.Controls.Control;
@@ -187,7 +183,7 @@ namespace AgendaWpf.ViewModels
             TextColor = Brushes.Navy;
             InfoMarkVisible = Visibility.Visible;
             Appointment = app as Appointment;
-            if (mode == AgendaViewModel.Mode.AgendaView)
+            if (mode == AgendaViewModel.Mode.ClinicView)
             {
                 Room = AgendaVM.Rooms.IndexOf(AgendaVM.Rooms.Where(p => p.IdRoom == Appointment.IdRoom).FirstOrDefault());
             }
@@ -218,7 +214,7 @@ namespace AgendaWpf.ViewModels
             TextColor = Brushes.White;
             RemarkStarVisible = Visibility.Visible;
             AgendaRemark = app as AgendaRemark;
-            if (mode == AgendaViewModel.Mode.AgendaView)
+            if (mode == AgendaViewModel.Mode.ClinicView)
             {
                 Room = AgendaVM.Rooms.IndexOf(AgendaVM.Rooms.Where(p => p.IdRoom == AgendaRemark.IdRoom).FirstOrDefault());
             }
@@ -1187,7 +1183,7 @@ namespace AgendaWpf.ViewModels
             Appointment.TimeTo = ConvertToTimeEnd(Row, RowSpan, targetDate);
             Intervals = Row.ToString() + "-" + (Row + RowSpan).ToString();
             var currentMode = AgendaVM.CurrentMode;
-            if (currentMode == AgendaViewModel.Mode.AgendaView)
+            if (currentMode == AgendaViewModel.Mode.ClinicView)
             {
                 CheckIfPractitionerChanged();
             }
@@ -1758,8 +1754,8 @@ namespace AgendaWpf.ViewModels
             SendAppointmentSMSHelper.SendAppointmentConfirmationSMS(Appointment, AgendaVM._endpointFactory, null);
         }
         /// <summary>
-        /// For appointments the record is deactivated (IsActive = false) and saved, not deleted.
-        /// Remarks are deleted through the endpoint only after confirmation.
+        /// Only after confirmation: appointments are deactivated (IsActive = false) and saved, not
+        /// deleted; remarks are deleted through the endpoint.
         /// </summary>
         public async Task DeleteItem(object source)
         {
@@ -1777,10 +1773,9 @@ namespace AgendaWpf.ViewModels
                     {
                         AgendaVM.WorkingGrid.Children.Remove((source as AppointmentViewModel).GetView() as UIElement);
                         TryCloseAsync();
+                        Appointment.IsActive = false;
+                        await AgendaVM.UpdateAppointment(Appointment);
                     }
-
-                    Appointment.IsActive = false;
-                    await AgendaVM.UpdateAppointment(Appointment);
                 }
                 else
                 {

@@ -271,7 +271,7 @@ namespace AgendaWpf.ViewModels
                     // Insert is awaited before the reload so the new note is in the fetched list.
                     await _endpointFactory.NoteEndpoint.Insert(addNewNoteViewModel.Note);
                     await LoadNotes();
-                    _ = DisplayInfoHelper.ShowShortInfoMessage(Resources.noteSavedSuccessfully, true, SELRELIA.CommonViews.Common.InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Resources.noteSavedSuccessfully, true, SELRELIA.CommonViews.Common.InfoType.Success);
                 }
             }
             catch (Exception ex)
@@ -294,7 +294,7 @@ namespace AgendaWpf.ViewModels
                 {
                     await _endpointFactory.NoteEndpoint.Update(addNewNoteViewModel.Note);
                     await LoadNotes();
-                    _ = DisplayInfoHelper.ShowShortInfoMessage(Resources.noteUpdatedSuccessfully, true, SELRELIA.CommonViews.Common.InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Resources.noteUpdatedSuccessfully, true, SELRELIA.CommonViews.Common.InfoType.Success);
                 }
             }
             catch (Exception ex)

@@ -154,7 +154,7 @@ namespace AgendaWpf.ViewModels
 
                 switch (mode)
                 {
-                    case Mode.Clinic:
+                    case Mode.ClinicView:
                         {
                             // DayOfWeek runs Sunday=0..Saturday=6; Sunday is moved to 7 and one is
                             // subtracted, giving Monday=0 .. Sunday=6.

@@ -143,7 +143,7 @@ namespace AgendaWpf.ViewModels
             {
                 _dateFromString = value;
                 /// check if dateIn has correct length
-                if (!CollectionUtilities.IsNullOrEmpty(value) && (value.Length == 8 || value.Length == 10))
+                if (!value.IsNullOrEmpty() && (value.Length == 8 || value.Length == 10))
                 {
                     DateTime parsedDate;
                     bool success = DateTime.TryParseExact(DateFromString, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedDate);
@@ -194,7 +194,7 @@ namespace AgendaWpf.ViewModels
             {
                 _dateToString = value;
                 /// check if dateIn has correct length
-                if (!CollectionUtilities.IsNullOrEmpty(value) && (value.Length == 8 || value.Length == 10))
+                if (!value.IsNullOrEmpty() && (value.Length == 8 || value.Length == 10))
                 {
                     DateTime parsedDate;
                     bool success = DateTime.TryParseExact(DateToString, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedDate);
@@ -433,13 +433,13 @@ namespace AgendaWpf.ViewModels
                 log.Contact = sms.To;
                 log.IdClinic = SharedData.SelectedClinic.IdClinic;
                 log.IdPerson = person.IdPerson;
-                log.IdMessageType = (int)PelleZo.ApiResponse.Enums.MessageTypes.SMS;
-                log.Title = PelleZo.ApiResponse.Enums.MessageTypes.SMS.ToString();
+                log.IdMessageType = (int)Enums.MessageTypes.Sms;
+                log.Title = Enums.MessageTypes.Sms.ToString();
                 log.Text = sms.Text;
                 log.Date = DateTime.Now;
                 // Marked delivered because this method only runs after TrySendSms reports success.
                 log.Delivered = true;
-                log.IdMessageCategory = (int)PelleZo.ApiResponse.Enums.MessageCategory.ReminderAgenda;
+                log.IdMessageCategory = (int)Enums.MessageCategory.AppointmentReminder;
                 log.IdPractitoner = "";
                 await SharedData.EndpointFactory.MessagesEndPoint.InsertMessageLog(log);
             } catch(Exception ex)
@@ -461,7 +461,7 @@ namespace AgendaWpf.ViewModels
                 // FirstOrDefault returns null when there is no reminder template.
                 // SendAppointmentReminderSMS then fails for every appointment, and the sent count
                 // stays 0.
-                var reminderSMSTextTemplate = SharedData.StandardMessages.Where(sm => sm.IdMessageCategory == Convert.ToInt32(PelleZo.ApiResponse.Enums.MessageCategory.ReminderAgenda)).FirstOrDefault();
+                var reminderSMSTextTemplate = SharedData.StandardMessages.Where(sm => sm.IdMessageCategory == Convert.ToInt32(Enums.MessageCategory.AppointmentReminder)).FirstOrDefault();
 
                 // The messages are sent one at a time in list order; a null Appointments list
                 // throws and is reported by the catch below.

@@ -12,10 +12,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Common = SELRELIA.CommonViews.Common;
 
 namespace AgendaWpf.ViewModels
 {
+    using Common = SELRELIA.CommonViews.Common;
     public class WorkingTimeCalendarViewModel : Screen
     {
         #region Variables
@@ -707,7 +707,7 @@ namespace AgendaWpf.ViewModels
                 // confirmation. A series entry goes through the dialog, which performs the
                 // deletion itself, and the calendar is only reloaded when the dialog reports a
                 // delete.
-                if (CollectionUtilities.IsNullOrEmpty(PractitionerWorkingTime.IdWorkingTimeHeader))
+                if (PractitionerWorkingTime.IdWorkingTimeHeader.IsNullOrEmpty())
                 {
                     //Show Dialog Delete working Time only for 1 day
                     if (WorkingTimeHelper.WorkingTimeDeleteUserConfirmation())
