@@ -13,7 +13,7 @@ namespace PelleZo.ApiResponse
         public string Zip { get; set; }
         public string City { get; set; }
         public string IdCountry { get; set; }
-        public int IdRegion { get; set; }
+        public int? IdRegion { get; set; }
         public string Iban { get; set; }
         public string QRIban { get; set; }
         public string ReferenceNo { get; set; }
