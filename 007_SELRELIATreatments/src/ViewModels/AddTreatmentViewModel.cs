@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
-using SELRELIA.Library.Model;
 using SELRELIA.Library.Utils;
 using Caliburn.Micro;
 using System.Windows.Controls;
@@ -14,8 +13,6 @@ using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Treatments.Common;
-using SELRELIA.Treatments.Model;
-using CalculationsService.Models;
 using CalculationsService;
 using PelleZo.Mapper;
 using PelleZo.ApiRequest;
@@ -24,7 +21,6 @@ using System.Linq.Expressions;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using System.IO;
-using PelleZo.Utils;
 using Microsoft.IdentityModel.Tokens;
 
 namespace SELRELIA.Treatments.ViewModels

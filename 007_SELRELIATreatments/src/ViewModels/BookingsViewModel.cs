@@ -1,14 +1,11 @@
 using CalculationsService;
 using InvoiceBookingDetails = CalculationsService.CalcModel.InvoiceBookingDetails;
 using PatientTotals = CalculationsService.CalcModel.PatientTotals;
-using CalculationsService.Helpers;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using SELRELIA.Library.Services;
-using SELRELIA.Treatments.Helpers;
-using SELRELIA.Treatments.Shared;
 using SELRELIA.Treatments.Views;
 using SELRELIA.Translations;
 using PelleZo.ApiRequest;
@@ -377,9 +374,9 @@ namespace SELRELIA.Treatments.ViewModels
                 // bookings inherit this order because they are filtered from BookingsAll.
                 bookings.Reverse();
                 BookingsAll = new Caliburn.Micro.BindableCollection<Booking>(bookings);
-                var incommingPrepayments = BookingsAll.Where(b => b.IdBookingCase == (int)BookingCase.Prepayment);
+                var incommingPrepayments = BookingsAll.Where(b => b.IdBookingCase == (int)Enums.BookingCase.ADVANCE);
                 Prepayments = new Caliburn.Micro.BindableCollection<Booking>(incommingPrepayments);
-                var incommingPrepaymentsInBackBooking = BookingsAll.Where(b => b.IdBookingCase == (int)BookingCase.PrepaymentBackBooking);
+                var incommingPrepaymentsInBackBooking = BookingsAll.Where(b => b.IdBookingCase == (int)Enums.BookingCase.BACKADVANCE);
                 PrepaymentsBackBooked = new Caliburn.Micro.BindableCollection<Booking>(incommingPrepaymentsInBackBooking);
 
                 var payments = await taskPayments;
@@ -420,14 +417,14 @@ namespace SELRELIA.Treatments.ViewModels
                 Invoices = new Caliburn.Micro.BindableCollection<SelreliaInvoice>(invoices.OrderByDescending(I => I.InvoiceDate));
 
 
-                // Printed means any status except in work, ignored or credit note. The
+                // Printed means any status except in work, waiting or ready to print. The
                 // in-work-with-prepayment list below is the exact complement, restricted to a
                 // positive prepayment, and feeds the reserved-prepayment total.
                 InvoicesPrinted = new Caliburn.Micro.BindableCollection<SelreliaInvoice>(Invoices.Where(i =>
-                !(i.IdInvoiceStatus == (int)InvoiceStatus.InWork || i.IdInvoiceStatus == (int)InvoiceStatus.Ignored || i.IdInvoiceStatus == (int)InvoiceStatus.CreditNote)
+                !(i.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork || i.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Waiting || i.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint)
                 ));
 
-                InvoicesInWorkWithPrepayment = new Caliburn.Micro.BindableCollection<SelreliaInvoice>(Invoices.Where(i => (i.IdInvoiceStatus == (int)InvoiceStatus.InWork || i.IdInvoiceStatus == (int)InvoiceStatus.Ignored || i.IdInvoiceStatus == (int)InvoiceStatus.CreditNote) && i.PrepaymentAmount > 0));
+                InvoicesInWorkWithPrepayment = new Caliburn.Micro.BindableCollection<SelreliaInvoice>(Invoices.Where(i => (i.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork || i.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Waiting || i.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint) && i.PrepaymentAmount > 0));
 
                 InvoicesPrintedWithPrepayment = new Caliburn.Micro.BindableCollection<SelreliaInvoice>(InvoicesPrinted.Where(i => i.PrepaymentAmount > 0));
 
@@ -523,7 +520,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             else
             {
-                if (!(Invoice.IdInvoiceStatus == (int)InvoiceStatus.Openstanding || Invoice.IdInvoiceStatus == (int)InvoiceStatus.Reminder) || Invoice.Remain == 0)
+                if (!(Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Printed || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.PartlyPaid) || Invoice.Remain == 0)
                 {
                     CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.invoiceMustBePrintedAndOpened, true, CommonViews.Common.InfoType.Warning); return;
                 }
@@ -546,7 +543,7 @@ namespace SELRELIA.Treatments.ViewModels
         }
 
 		/// <summary>
-		/// Payment is allowed only for open or reminder invoices; other statuses get a warning
+		/// Payment is allowed only for open (printed or partly paid) invoices; other statuses get a warning
 		/// instead of the dialog.
 		/// </summary>
 		public async Task OpenPayInvoiceView()
@@ -557,7 +554,7 @@ namespace SELRELIA.Treatments.ViewModels
                 {
                     return;
                 }
-                if (Invoice.IdInvoiceStatus == (int)InvoiceStatus.Openstanding || Invoice.IdInvoiceStatus == (int)InvoiceStatus.Reminder)
+                if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Printed || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.PartlyPaid)
                 {
                     var enterPaymentView = new EnterPaymentView();
                     enterPaymentView.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.Name);
@@ -760,7 +757,7 @@ namespace SELRELIA.Treatments.ViewModels
             {
                 if (SelectedBooking != null)
                 {
-                    if (SelectedBooking.IdBookingCase == (int)BookingCase.Account)
+                    if (SelectedBooking.IdBookingCase == (int)Enums.BookingCase.TREATMENT)
                     {
                         CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.initialBookingCantBeDeleted, true, CommonViews.Common.InfoType.Warning);
                         return;

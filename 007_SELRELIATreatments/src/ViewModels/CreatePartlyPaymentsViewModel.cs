@@ -12,14 +12,12 @@ using SELRELIA.CommonViews.Common;
 using SELRELIA.Translations;
 using SELRELIA.Library.Classes;
 using System.Windows.Input;
-using SELRELIA.Library.Enums;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using SELRELIA.Library.Utils;
 using System.Text.RegularExpressions;
 using Microsoft.IdentityModel.Tokens;
-using SELRELIA.Library.UserControls.Dialogs;
 
 namespace SELRELIA.Treatments.ViewModels
 {

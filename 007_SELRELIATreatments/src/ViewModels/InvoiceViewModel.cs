@@ -11,7 +11,6 @@ using SELRELIA.Treatments.Views;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
 using PelleZo.Mapper;
-using PelleZo.WebSockets;
 using Microsoft.IdentityModel.Tokens;
 using System;
 using System.Collections.Generic;
@@ -845,7 +844,7 @@ namespace SELRELIA.Treatments.ViewModels
                     var accounts = await _endpointFactory.ClinicBookingAccountEndpoint.GetBankAccountsByIdClinic(Invoice.IdClinic);
                     if (accounts.FirstOrDefault(b => !string.IsNullOrEmpty(b.QRIban)) == null)
                     {
-                        DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.bankAccountForQRPayment, false, InfoType.Information);
+                        DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.bankAccountForQRPayment, false, InfoType.Info);
                         return false;
                     }
                 }
@@ -888,16 +887,16 @@ namespace SELRELIA.Treatments.ViewModels
                     var accounts = await _endpointFactory.ClinicBookingAccountEndpoint.GetBankAccountsByIdClinic(Invoice.IdClinic);
                     if (accounts.FirstOrDefault(b => !string.IsNullOrEmpty(b.QRIban)) == null)
                     {
-                        DisplayInfoHelper.ShowShortInfoMessage("Bank account for QR payment is not set up!", false, InfoType.Information);
+                        DisplayInfoHelper.ShowShortInfoMessage("Bank account for QR payment is not set up!", false, InfoType.Info);
                         return false;
                     }
                 }
-                if (Invoice.IdCostEstimateStatus == (int)Enums.CostEstimateStatuses.New)
+                if (Invoice.IdCostEstimateStatus == (int)Enums.CostEstimateStatuses.Open)
                 {
                     SetInvoiceTextData();
 
                     Invoice.InvoiceDate = DateTime.Today;
-                    Invoice.IdInvoiceStatus = (int)Enums.TreatmentStatus.Printed;
+                    Invoice.IdInvoiceStatus = (int)Enums.InvoiceStatuses.Printed;
                     Invoice.IdCostEstimateStatus = (int)Enums.CostEstimateStatuses.Sent;
                     Invoice.IdInvoiceDeliveryType = isEmail ? 2 : 1;// 1-paper, 2-mail
 
@@ -1146,7 +1145,7 @@ namespace SELRELIA.Treatments.ViewModels
                 string fileName = response.Item2;
                 if (pdfByte.Length == 0)
                 {
-                    DisplayInfoHelper.ShowShortInfoMessage(SELRELIA.Translations.Resources.errorCreatingReminderPDF, true, InfoType.Information);
+                    DisplayInfoHelper.ShowShortInfoMessage(SELRELIA.Translations.Resources.errorCreatingReminderPDF, true, InfoType.Info);
                     return "";
                 }
                 else
@@ -1187,9 +1186,9 @@ namespace SELRELIA.Treatments.ViewModels
                     attachmentPath = await CreateAndDownloadInvoicePDF();
                 }
                 Attachment attachment = new Attachment() { Name = Path.GetFileName(attachmentPath), Path = attachmentPath };
-                ClinicMessageStandardText SMTPStandardText = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(SharedData.SelectedClinic.IdClinic, (int)Enums.Contracts.ContractMessageTypes.MailingSMTP, (int)Enums.MessageCategory.Invoice);
+                ClinicMessageStandardText SMTPStandardText = (await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(SharedData.SelectedClinic.IdClinic, (int)Enums.MessageTypes.Email, (int)Enums.MessageCategory.Invoice)).FirstOrDefault();
 
-                Enums.MessageCategory category = Invoice.IsCostEstimate ? Enums.MessageCategory.PrimaryCostEstimate : Enums.MessageCategory.PrimaryInvoice;
+                Enums.MessageCategory category = Invoice.IsCostEstimate ? Enums.MessageCategory.CE : Enums.MessageCategory.Invoice;
 
                 SendMessageView view2 = new SendMessageView();
                 SendMessageViewModel vm2 = new SendMessageViewModel(_endpointFactory, Invoice.Person, category, true, new List<Attachment>(1) { attachment }, false);
@@ -1229,7 +1228,7 @@ namespace SELRELIA.Treatments.ViewModels
 
 						SharedData.treatmentChangedSelfSource = true;
 
-			            Invoice.IdInvoiceStatus = (int)Enums.TreatmentStatus.Payed;
+			            Invoice.IdInvoiceStatus = (int)Enums.InvoiceStatuses.Paid;
 			            Invoice.WithPaymentFormular = false;
 						UpdateTreatmentDateFromAndTo();
 						var editedInvoice = await _endpointFactory.InvoiceEndpoint.PrintInvoice(Invoice, vm.SelectedMethod.IdAccountCode);
@@ -1272,7 +1271,7 @@ namespace SELRELIA.Treatments.ViewModels
 
                     UpdateTreatmentDateFromAndTo();
 
-					Invoice = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.TreatmentStatus.ReadyToPrint);
+					Invoice = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.InvoiceStatuses.ReadyToPrint);
 					TryCloseAsync(true);
                 }
             }
@@ -1301,13 +1300,13 @@ namespace SELRELIA.Treatments.ViewModels
                 UpdateTreatmentDateFromAndTo();
 
                 Invoice invoiceUpdated = null;
-                if (Invoice.IdInvoiceStatus == (int)Enums.TreatmentStatus.ReadyToPrint || Invoice.IdInvoiceStatus == (int)Enums.TreatmentStatus.Waiting)
+                if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Waiting)
                 {
-                    invoiceUpdated = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.TreatmentStatus.InWork);
+                    invoiceUpdated = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.InvoiceStatuses.InWork);
                 }
-                else if (Invoice.IdInvoiceStatus == (int)Enums.TreatmentStatus.Printed)
+                else if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Printed)
                 {
-                    invoiceUpdated = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, (int)Enums.TreatmentStatus.InWork);
+                    invoiceUpdated = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, (int)Enums.InvoiceStatuses.InWork);
                    
                 }
                 Invoice = invoiceUpdated;
@@ -1354,13 +1353,13 @@ namespace SELRELIA.Treatments.ViewModels
                 Invoice invoiceUpdated = null;
                 UpdateTreatmentDateFromAndTo();
 
-                if (Invoice.IdInvoiceStatus == (int)Enums.TreatmentStatus.Printed)
+                if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Printed)
                 {
-                    invoiceUpdated = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, (int)Enums.TreatmentStatus.Waiting);
+                    invoiceUpdated = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, (int)Enums.InvoiceStatuses.Waiting);
                 }
-                else if (Invoice.IdInvoiceStatus == (int)Enums.TreatmentStatus.ReadyToPrint || Invoice.IdInvoiceStatus == (int)Enums.TreatmentStatus.InWork)
+                else if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork)
                 {
-                    invoiceUpdated = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.TreatmentStatus.Waiting);
+                    invoiceUpdated = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.InvoiceStatuses.Waiting);
                 }
                 Invoice = invoiceUpdated;
 				StatusHasChanged = true;
@@ -1464,7 +1463,7 @@ namespace SELRELIA.Treatments.ViewModels
                 string fileName = response.Item2;
                 if (pdfByte.Length == 0)
                 {
-                    DisplayInfoHelper.ShowShortInfoMessage(SELRELIA.Translations.Resources.errorCreatingReminderPDF, true, InfoType.Information);
+                    DisplayInfoHelper.ShowShortInfoMessage(SELRELIA.Translations.Resources.errorCreatingReminderPDF, true, InfoType.Info);
                     return "";
                 }
                 else

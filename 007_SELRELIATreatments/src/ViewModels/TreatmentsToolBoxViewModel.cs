@@ -998,7 +998,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1051,7 +1051,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1084,7 +1084,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1145,7 +1145,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1175,7 +1175,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1211,7 +1211,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1242,7 +1242,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1297,7 +1297,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1348,7 +1348,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1382,7 +1382,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1413,7 +1413,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1468,7 +1468,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1497,7 +1497,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1531,7 +1531,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1562,7 +1562,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1620,7 +1620,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1649,7 +1649,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1683,7 +1683,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1715,7 +1715,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1770,7 +1770,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1799,7 +1799,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1832,7 +1832,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1864,7 +1864,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -1927,7 +1927,7 @@ namespace SELRELIA.Treatments.ViewModels
                     }
                     catch (Exception e)
                     {
-                        e.ShowErrorView();
+                        ExceptionHelper.ShowErrorView(e);
                     }
                 }
 
@@ -1949,7 +1949,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -2037,7 +2037,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ShowErrorView();
+                ExceptionHelper.ShowErrorView(ex);
             }
         }
 
@@ -2057,7 +2057,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 
@@ -2077,7 +2077,7 @@ namespace SELRELIA.Treatments.ViewModels
                 result.Total = _calculationsManager.GetLineTotalRounded2Dec(result.MapToCalcModel());
             }
             else
-                DisplayInfoHelper.ShowShortInfoMessage(Resources.priceNotFoundForArticleNo + article.No + " ID: " + article.IdArticle, showWindow: true, infoType: InfoType.Error);
+                DisplayInfoHelper.ShowShortInfoMessage(Resources.priceNotFoundForArticleNo + article.No + " ID: " + article.IdArticle, closeAutomatically: true, infoType: InfoType.Error);
 
             return result;
         }
@@ -2256,7 +2256,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ShowErrorView();
+                ExceptionHelper.ShowErrorView(ex);
             }
         }
 
@@ -2279,7 +2279,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                e.ShowErrorView();
+                ExceptionHelper.ShowErrorView(e);
             }
         }
 

@@ -3,8 +3,6 @@ using CalculationsService;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
-using SELRELIA.Library.Helpers;
-using SELRELIA.Library.ServiceLink;
 using SELRELIA.Translations;
 using SELRELIA.Treatments.Views;
 using PelleZo;

@@ -4,7 +4,6 @@ using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using PelleZo.ApiResponse;
-using PelleZo.ApiSend;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -664,7 +663,7 @@ namespace SELRELIA.Treatments.Views
             }
             catch (Exception ex)
             {
-                ex.ErrorHandling("Saving recall failed");
+                ExceptionHelper.ErrorHandling(ex, "Saving recall failed");
             }
         }
 
