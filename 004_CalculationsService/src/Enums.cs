@@ -165,13 +165,16 @@ public static class Enums
         Invoice,
         CE,
         Installment,
+        InternalMessage,
+        FileTransfer,
     }
 
     public enum MessageTypes
     {
         Sms = 1,
         Email = 2,
-        Letter = 3
+        Letter = 3,
+        Info = 4
     }
     /// <summary>
     /// Has no explicit values and starts at 0. Reordering the members changes the stored values.

@@ -24,7 +24,6 @@ using PelleZo.ApiRequest;
 
 namespace SELRELIA.DocumentManagementUI.ViewModels
 {
-    using Enums = SELRELIA.Library.Classes.Enums;
     /// <summary>
     /// Screen for one person's documents, shown as a tree of main categories, their categories and
     /// the documents in each. Selection can come from the tree binding, from separate category and
@@ -961,7 +960,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                 // afterwards so it matches the server.
                 await _endpointFactory.DocumentEndpoint.UpdateDocument(SelectedDocument);
                 await LoadDocuments(SelectedCategory);
-                DisplayInfoHelper.ShowShortInfoMessage(Resources.documentUpdated, true, InfoType.Success);
+                DisplayInfoHelper.ShowShortInfoMessage(Resources.documentUpdated);
             }
         }
 
@@ -1032,7 +1031,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
 
 
                 // The result of this call is not used.
-                await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(SharedData.SelectedClinic.IdClinic, (int)Enums.MessageType.Email, (int)Enums.MessageCategory.InternalMessage);
+                await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(SharedData.SelectedClinic.IdClinic, (int)Enums.MessageTypes.Email, (int)Enums.MessageCategory.InternalMessage);
 
                 SendMessageView view = new SendMessageView();
                 SendMessageViewModel vm = new SendMessageViewModel(_endpointFactory, Person, Enums.MessageCategory.InternalMessage, true, new List<Attachment>(1) { attachment }, true);
@@ -1069,7 +1068,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
 
                         await LoadDocuments(SelectedCategory);
                         DocumentsInSelectedCategory = new BindableCollection<Document>(SelectedCategory.Documents);
-                        DisplayInfoHelper.ShowShortInfoMessage(Resources.documentUploaded, true, InfoType.Success);
+                        DisplayInfoHelper.ShowShortInfoMessage(Resources.documentUploaded);
                     }
                 }
             }

@@ -805,7 +805,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
 
                 // The clinic standard text for file transfers is fetched, but the message dialog
                 // below is not given it.
-                var selectedClinicText = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(SharedData.SelectedClinic.IdClinic, (int)Enums.MessageType.Info, (int)Enums.MessageCategory.FileTransfer);
+                var selectedClinicText = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(SharedData.SelectedClinic.IdClinic, (int)Enums.MessageTypes.Info, (int)Enums.MessageCategory.FileTransfer);
                 var sendMessageView = new SELRELIA.CommonViews.Views.SendMessageView();
                 // The dialog gets the current person and one attachment that points at the local
                 // copy written by DownloadFile.
@@ -844,7 +844,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                     Path = filePath,
                 };
 
-                var selectedClinicText = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(SharedData.SelectedClinic.IdClinic, (int)Enums.MessageType.Info, (int)Enums.MessageCategory.FileTransfer);
+                var selectedClinicText = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(SharedData.SelectedClinic.IdClinic, (int)Enums.MessageTypes.Info, (int)Enums.MessageCategory.FileTransfer);
                 var sendMessageView = new SELRELIA.CommonViews.Views.SendMessageView();
                 SELRELIA.CommonViews.ViewModels.SendMessageViewModel sendMEssageViewModel = new SELRELIA.CommonViews.ViewModels.SendMessageViewModel(
                     _endpointFactory,
