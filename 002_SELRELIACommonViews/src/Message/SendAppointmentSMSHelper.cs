@@ -27,7 +27,7 @@ namespace SELRELIA.CommonViews.Message
             try
             {
                 SendMessageView sendMessageView = new SendMessageView();
-                SendMessageViewModel sendMessageViewModel = new SendMessageViewModel(endpointFactory, appointment.Person, appointment, phone);
+                SendMessageViewModel sendMessageViewModel = new SendMessageViewModel(endpointFactory, appointment.Person, appointment, phone, true, Enums.MessageCategory.AppointmentConfirmation);
                 ViewModelBinder.Bind(sendMessageViewModel, sendMessageView, null);
                 sendMessageView.ShowDialog();
             }

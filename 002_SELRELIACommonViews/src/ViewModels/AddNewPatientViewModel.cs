@@ -4,7 +4,6 @@ using SELRELIA.CommonViews.Views;
 using Microsoft.IdentityModel.Tokens;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
-using SELRELIA.Library.Tools;
 using SELRELIA.Library.Utils;
 using PelleZo.ApiResponse;
 using SELRELIA.Translations;

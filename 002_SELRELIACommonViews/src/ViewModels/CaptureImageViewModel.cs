@@ -4,8 +4,6 @@ using Caliburn.Micro;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library;
 using SELRELIA.Library.Api;
-using SELRELIA.Library.Common;
-using SELRELIA.Library.Windows.Common;
 using SELRELIA.Translations;
 using System;
 using System.Windows;

@@ -4,7 +4,6 @@ using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
-using MaterialDesignThemes.Wpf.Transitions;
 using System;
 using System.Threading.Tasks;
 
@@ -161,24 +160,24 @@ namespace SELRELIA.CommonViews.ViewModels
                 {
                     if (ThisGrWt)
                     {
-                        deleteWorkingTimeRequest.DeleteOption = Delete.NORMAL;
+                        deleteWorkingTimeRequest.DeleteOption = Delete.RepeatingWorkingTime;
                         // To is not set here, so this option only sends a start date.
                         deleteWorkingTimeRequest.From = practitionerWorkingTime.Date;
                     }
                     else if(ThisGrWtFt)
                     {
-                        deleteWorkingTimeRequest.DeleteOption = Delete.NORMAL_WITH_FROMTO;
+                        deleteWorkingTimeRequest.DeleteOption = Delete.RepeatingWorkingTimeForPeriod;
                         deleteWorkingTimeRequest.From = SelectedDateFrom;
                         deleteWorkingTimeRequest.To = SelectedDateTo;
                     }
                     else if (AllWt)
                     {
                         // No dates are sent for this option.
-                        deleteWorkingTimeRequest.DeleteOption = Delete.GROUPED;
+                        deleteWorkingTimeRequest.DeleteOption = Delete.AllForContract;
                     }
                     else if (AllWtFt)
                     {
-                        deleteWorkingTimeRequest.DeleteOption = Delete.GROUPED_WITH_FROMTO;
+                        deleteWorkingTimeRequest.DeleteOption = Delete.ForContractForPeriod;
                         deleteWorkingTimeRequest.From = SelectedDateFrom1;
                         deleteWorkingTimeRequest.To = SelectedDateTo1;
                     }

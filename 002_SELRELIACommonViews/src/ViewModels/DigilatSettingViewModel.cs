@@ -3,7 +3,6 @@ using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using PelleZo.ApiResponse;
-using ImageProcessingService.Models;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

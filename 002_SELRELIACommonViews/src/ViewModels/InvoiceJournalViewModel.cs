@@ -81,11 +81,11 @@ public class InvoiceJournalViewModel : Screen
             // A cleared date falls back to today.
             if (Date.HasValue)
             {
-                request.Date = Date.Value;
+                request.DateTo = Date.Value;
             }
             else
             {
-                request.Date = DateTime.Now;
+                request.DateTo = DateTime.Now;
             }
 
             request.IdClinic = SharedData.SelectedClinic.IdClinic;

@@ -463,7 +463,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// Opens the chosen entry's text, category and contact in a modal send dialog so the
         /// message can be sent again.
         /// </summary>
-        public async Task OpenSelectedMessage(DataGrid dg, System.Windows.Forms.MouseEventArgs args)
+        public async Task OpenSelectedMessage(DataGrid dg, System.Windows.Input.MouseButtonEventArgs args)
         {
             var selected = dg.SelectedItem as MessageLog;
             if (selected == null)

@@ -15,7 +15,6 @@ using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using PHC = SELRELIA.CommonViews.Common.PhoneHandlingClass;
 using Resource = SELRELIA.Translations.Resources;
 
 namespace SELRELIA.CommonViews.ViewModels

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Input;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Utils;
-using PHC = SELRELIA.CommonViews.Common.PhoneHandlingClass;
 using Resource = SELRELIA.Translations.Resources;
 using System.Threading.Tasks;
 

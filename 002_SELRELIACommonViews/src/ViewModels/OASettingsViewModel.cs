@@ -28,7 +28,6 @@ using System.Net.Http;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.IdentityModel.Tokens;
 using Microsoft.Win32;
-using ColourManager.ViewModels;
 
 namespace SELRELIA.CommonViews.ViewModels
 {

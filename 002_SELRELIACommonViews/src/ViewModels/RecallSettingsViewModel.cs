@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using SELRELIA.CommonViews.Common;
-using SELRELIA.CommonViews._Base;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Classes;
 using PelleZo;

@@ -1,20 +1,11 @@
 using Caliburn.Micro;
 using SELRELIA.CommonViews.Common;
-using SELRELIA.CommonViews.Validators;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
-using SELRELIA.Library.ViewModels;
 using PelleZo;
 using PelleZo.ApiResponse;
-using PelleZo.Shared;
-using PelleZo.Shared.Appointment;
-using PelleZo.Shared.ClinicAcceptorCompany;
-using PelleZo.Shared.ImageClassification;
-using PelleZo.Shared.Patient;
-using PelleZo.Utils;
-using HelperLibrary.Shared.Classes;
 using MaterialDesignThemes.Wpf;
 using Newtonsoft.Json;
 using PhoneNumbers;
@@ -32,7 +23,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using AForge.Video;
 using AForge.Video.DirectShow;
-using PelleZo.Requests.ForeignerCompany;
 
 namespace SELRELIA.CommonViews.ViewModels
 {

@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using SELRELIA.CommonViews.Common;
-using SELRELIA.CommonViews.EventModels;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;

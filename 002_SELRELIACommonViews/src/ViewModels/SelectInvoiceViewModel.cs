@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using SELRELIA.CommonViews.EventModels;
 using SELRELIA.CommonViews.Views;
 using PelleZo.ApiResponse;
 using MaterialDesignThemes.Wpf;

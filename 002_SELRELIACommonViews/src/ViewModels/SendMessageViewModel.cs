@@ -203,7 +203,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ShowErrorView();
+                ExceptionHelper.ShowErrorView(ex);
             }
         }
 
@@ -446,7 +446,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ShowErrorView();
+                ExceptionHelper.ShowErrorView(ex);
             }
         }
 
@@ -458,7 +458,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ShowErrorView();
+                ExceptionHelper.ShowErrorView(ex);
             }
         }
 
@@ -475,7 +475,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ErrorHandling("Error on selecting phone");
+                ExceptionHelper.ErrorHandling(ex, "Error on selecting phone");
             }
         }
 
@@ -500,7 +500,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ShowErrorView();
+                ExceptionHelper.ShowErrorView(ex);
             }
         }
         public void UnSelectPerson()
@@ -617,7 +617,7 @@ namespace SELRELIA.CommonViews.ViewModels
             {
                 // A log entry is written only after a successful send, and the dialog closes
                 // without waiting for the log call.
-                InsertMessageLog(sms.Text, sms.To, Enums.MessageTypes.SMS);
+                InsertMessageLog(sms.Text, sms.To, Enums.MessageTypes.Sms);
                 this.TryCloseAsync();
             }
         }
@@ -645,7 +645,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ErrorHandling("Failed to insert message log");
+                ExceptionHelper.ErrorHandling(ex, "Failed to insert message log");
             }
         }
 
@@ -696,7 +696,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ShowErrorView();
+                ExceptionHelper.ShowErrorView(ex);
             }
 
         }

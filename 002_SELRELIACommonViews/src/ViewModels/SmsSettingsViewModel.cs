@@ -8,7 +8,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using SELRELIA.CommonViews.Common;
-using SELRELIA.Library.DataValidation.ValidationRules;
 using SELRELIA.Translations;
 using SELRELIA.CommonViews.Views;
 using System.Reflection.Metadata;

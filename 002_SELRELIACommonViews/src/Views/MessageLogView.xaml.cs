@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Net.Http;
 using SELRELIA.CommonViews.ViewModels;
-using SELRELIA.Library.Classes.Localisation;
 using System.Security.Cryptography;
-using static SELRELIA.Library.ComGeneral;
 
 namespace SELRELIA.CommonViews.Views
 {

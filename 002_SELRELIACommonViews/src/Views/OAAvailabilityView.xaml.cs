@@ -1,8 +1,5 @@
-using SELRELIA.Library.Classes.ClinicDataForProgramRun;
 using System.Windows;
 using System.Windows.Controls;
-using SELRELIA.Library.Classes.Localisation;
-using static SELRELIA.Library.ComGeneral;
 
 namespace SELRELIA.CommonViews.Views
 {

@@ -1,4 +1,3 @@
-using SELRELIA.Library.Classes.ClinicDataForProgramRun;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,10 +1,6 @@
-using SELRELIA.Library.Classes.ClinicDataForProgramRun;
 using System.Windows.Controls;
 using System.Windows;
-using CommonViews.ClassesForCommonViews;
 using SELRELIA.CommonViews.ViewModels;
-using SELRELIA.Library.Classes.Localisation;
-using static SELRELIA.Library.ComGeneral;
 
 namespace SELRELIA.CommonViews.Views
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using SELRELIA.CommonViews.ViewModels;
-using SELRELIA.Library.Classes.ComPrograms;
 
 namespace SELRELIA.CommonViews.Views
 {
