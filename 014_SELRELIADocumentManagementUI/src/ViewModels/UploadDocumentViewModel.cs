@@ -332,7 +332,7 @@ public class UploadDocumentViewModel : Screen
                 //if there is setting for image data, we have to allow only image file selection
                 if (SelectedCategory.IdDocumentTypeThumbnail != null)
                 {
-                    if (!ImageManager.IsImage(fileName))
+                    if (!ImageProcessingService.ImageManager.IsImage(fileName))
                     {
                         SELRELIA.CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.OnlyImageUploadIsAllowed, true, InfoType.Info);
                         return;
