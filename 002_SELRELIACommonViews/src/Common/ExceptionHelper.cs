@@ -29,7 +29,7 @@ public static class ExceptionHelper
         }
         
     }
-    public static void ShowErrorView(Exception ex)
+    public static void ShowErrorView(this Exception ex)
     {
         ErrorView errorView = new ();
         ErrorViewModel errorViewModel = new(SharedData.EndpointFactory, Resources.errorPopupTitle, Resources.errorPopupHeaderMessage,ex, null);

@@ -14,7 +14,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
     public class AddClinicAppTypesViewModel : Screen
     {
         public EndpointFactory _endpointFactory;
-        User _currentUser;
+        PelleZo.User _currentUser;
         BindableCollection<int> _durations;
 
         public BindableCollection<int> Durations

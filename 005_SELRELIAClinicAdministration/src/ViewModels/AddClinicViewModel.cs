@@ -14,7 +14,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
     public class AddClinicViewModel : Screen
     {
         public EndpointFactory _endpointFactory;
-        User _currentUser;
+        PelleZo.User _currentUser;
         BindableCollection<Region> _regions;
         Region _region;
         BindableCollection<Language> _languages;
@@ -64,7 +64,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             { _actionText = value; NotifyOfPropertyChange(() => ActionText); }
         }
        
-        public AddClinicViewModel(User currentUser, EndpointFactory endpointFactory, Clinic clinic, string actionText)
+        public AddClinicViewModel(PelleZo.User currentUser, EndpointFactory endpointFactory, Clinic clinic, string actionText)
         {
             _endpointFactory = endpointFactory;
             _currentUser = currentUser;

@@ -188,7 +188,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                 // If a load fails, the error is shown and the code below still runs. If
                 // Salutations or EmployeeFunctions are still null, the Where calls throw inside
                 // this unawaited task.
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
 
             if (employee != null)
@@ -239,7 +239,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
             // The dialog closes with true even when the save threw, so the caller cannot tell
             // success from failure by the result.

@@ -304,7 +304,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -330,7 +330,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
 
             // The dialog closes with true in both modes and even after an error.
@@ -351,7 +351,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
             TryCloseAsync(true);
         }
@@ -370,7 +370,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
 
             TryCloseAsync(true);

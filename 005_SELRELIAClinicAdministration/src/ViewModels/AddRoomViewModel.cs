@@ -93,7 +93,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
             // The dialog closes with true whether or not the save succeeded.
             TryCloseAsync(true);

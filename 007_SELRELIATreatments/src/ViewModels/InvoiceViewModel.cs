@@ -754,7 +754,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception ex)
             {
-                ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
 
@@ -784,7 +784,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception ex)
             {
-                ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
 
@@ -1380,7 +1380,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception ex)
             {
-                ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
 

@@ -998,7 +998,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1051,7 +1051,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1084,7 +1084,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1145,7 +1145,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1175,7 +1175,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1211,7 +1211,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1242,7 +1242,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1297,7 +1297,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1348,7 +1348,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1382,7 +1382,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1413,7 +1413,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1468,7 +1468,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1497,7 +1497,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1531,7 +1531,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1562,7 +1562,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1620,7 +1620,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1649,7 +1649,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1683,7 +1683,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1715,7 +1715,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1770,7 +1770,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1799,7 +1799,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1832,7 +1832,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1864,7 +1864,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -1927,7 +1927,7 @@ namespace SELRELIA.Treatments.ViewModels
                     }
                     catch (Exception e)
                     {
-                        ExceptionHelper.ShowErrorView(e);
+                        e.ShowErrorView();
                     }
                 }
 
@@ -1949,7 +1949,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -2037,7 +2037,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
 
@@ -2057,7 +2057,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 
@@ -2256,7 +2256,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
 
@@ -2279,7 +2279,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHelper.ShowErrorView(e);
+                e.ShowErrorView();
             }
         }
 

@@ -1,4 +1,4 @@
-namespace PelleZo.ApiResponse
+namespace PelleZo
 {
     /// <summary>
     /// The signed-in user: id, name, company and clinic from the token's claims, and the access
