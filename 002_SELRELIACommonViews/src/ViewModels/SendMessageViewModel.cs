@@ -203,7 +203,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
 
@@ -446,7 +446,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
 
@@ -458,7 +458,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
 
@@ -500,7 +500,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ShowErrorView(ex);
+                ex.ShowErrorView();
             }
         }
         public void UnSelectPerson()
@@ -696,7 +696,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ShowErrorView(ex);
+                ex.ShowErrorView();
             }
 
         }
