@@ -1474,7 +1474,7 @@ namespace SELRELIA.Patients.ViewModels
             var messageView = new SendMessageView();
             messageView.Owner = GetView() as PatientDashboardView;
 
-            var smsVM = new SendMessageViewModel(_endpointFactory, Person, MessageCategory.Email, true, null, false);
+            var smsVM = new SendMessageViewModel(_endpointFactory, Person, Enums.MessageCategory.Individual, true, null, false);
 
             ViewModelBinder.Bind(smsVM, messageView, null);
             messageView.ShowDialog();
@@ -2426,7 +2426,7 @@ namespace SELRELIA.Patients.ViewModels
                             }
                         }
                     }
-                    else if (AddTreatmentVM.mode == AddTreatmentViewModel.Mode.Add && AddTreatmentVM.savingState == AddTreatmentViewModel.SavingState.NotSaved)
+                    else if (AddTreatmentVM.mode == AddTreatmentViewModel.Mode.New && AddTreatmentVM.savingState == AddTreatmentViewModel.SavingState.Unsaved)
                     {
                         if (TreatmentHelper.TreatmentAddNewUserConfirmation())
                         {
@@ -2476,7 +2476,7 @@ namespace SELRELIA.Patients.ViewModels
 
             try
             {
-                if (source != null && AddTreatmentVM.mode == AddTreatmentViewModel.Mode.Add && AddTreatmentVM.savingState == AddTreatmentViewModel.SavingState.NotSaved && SelectedIndex != 1)
+                if (source != null && AddTreatmentVM.mode == AddTreatmentViewModel.Mode.New && AddTreatmentVM.savingState == AddTreatmentViewModel.SavingState.Unsaved && SelectedIndex != 1)
                 {
                     await EditTreatmentButtonClick(SelectedTreatment, null);
                 }
