@@ -1352,7 +1352,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                         // files are rejected before any bytes are read.
                         if (SelectedCategory.IdDocumentTypeThumbnail != null)
                         {
-                            if (!ImageManager.IsImage(item))
+                            if (!ImageProcessingService.ImageManager.IsImage(item))
                             {
                                 SELRELIA.CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.OnlyImageUploadIsAllowed, true, InfoType.Info);
                                 return;
