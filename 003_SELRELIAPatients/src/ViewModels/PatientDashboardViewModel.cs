@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using ColourManager;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
@@ -7,7 +6,6 @@ using SELRELIA.DocumentManagementUI.ViewModels;
 using SELRELIA.DocumentManagementUI.Views;
 using SELRELIA.ImageViewer.Models;
 using SELRELIA.ImageViewer.Views;
-using SELRELIA.Library;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using SELRELIA.Library.Services;

@@ -3,7 +3,6 @@ using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using SELRELIA.Library.Services;
-using SELRELIA.Library.Utils;
 using SELRELIA.Patients.Views;
 using SELRELIA.Translations;
 using PelleZo.ApiRequest;

@@ -3,7 +3,6 @@ using SELRELIA.Library.Classes;
 using SELRELIA.Library.Services;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
-using PelleZo.Mapper;
 using SELRELIA.CommonViews.Classes;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.ViewModels;
@@ -18,7 +17,6 @@ using System.Windows.Controls;
 using System.Diagnostics;
 using Caliburn.Micro;
 using SELRELIA.Translations;
-using SELRELIA.Library.Utils;
 using SELRELIA.Patients.Views;
 
 namespace SELRELIA.Patients.ViewModels
