@@ -1,3 +1,6 @@
+using PelleZo.ApiResponse;
+using SELRELIA.Library.Classes;
+using SELRELIA.Library.Utils;
 using SELRELIA.Patients.Common;
 
 namespace SELRELIA.Tests;
@@ -32,5 +35,25 @@ public class PatientsRulesTests
                 monitor.Stop();
             File.Delete(file);
         }
+    }
+
+    // The dashboard's medical history reads newest first, shows each day's date on its first line
+    // only and names the practitioner by initials.
+    [Fact]
+    public void MedicalHistoryLinesShowEachDayOnceNewestFirst()
+    {
+        SharedData.AllEmployees ??= new List<Employee>();
+        SharedData.AllEmployees.Add(new Employee { IdEmployee = "mh-emp", Initials = "AB" });
+        var category = new ClinicMHCategory { ShortName = "TX" };
+        var lines = new List<MedicalHistory>
+        {
+            new() { IdMedicalHistory = "old", Date = new DateTime(2024, 5, 9), MHCategory = category },
+            new() { IdMedicalHistory = "morning", Date = new DateTime(2024, 5, 10, 9, 0, 0), MHCategory = category, IdEmployee = "mh-emp" },
+            new() { IdMedicalHistory = "noon", Date = new DateTime(2024, 5, 10, 12, 0, 0), MHCategory = category },
+        }.FillDateString();
+
+        Assert.Equal(new[] { "noon", "morning", "old" }, lines.Select(l => l.IdMedicalHistory));
+        Assert.Equal(new[] { new DateTime(2024, 5, 10).ToShortDateString(), "", new DateTime(2024, 5, 9).ToShortDateString() }, lines.Select(l => l.DateString));
+        Assert.Equal("AB", lines[1].Behandler);
     }
 }
