@@ -24,7 +24,7 @@ namespace SELRELIA.Patients.ViewModels
         #region Properties
 
         #region Objects
-        private User _currentUser;
+        private PelleZo.User _currentUser;
         public EndpointFactory _endpointFactory;
         private Clinic _selectedClinic;
         public Clinic SelectedClinic
@@ -151,7 +151,7 @@ namespace SELRELIA.Patients.ViewModels
         #endregion
 
         #region Constructor
-        public AppointmentsViewModel(User currentUser, 
+        public AppointmentsViewModel(PelleZo.User currentUser, 
                                        EndpointFactory endpointFactory,
                                        Clinic selectedClinic, SELRELIA.Library.Services.LiveUpdateService liveUpdateService, Window ownerWindow)
         {
