@@ -1,15 +1,7 @@
-using Caliburn.Micro;
-using CalculationsService;
 using SELRELIA.Common;
-using SELRELIA.CommonViews.Classes;
-using SELRELIA.ViewModels;
 using Microsoft.Identity.Client;
-using Microsoft.IdentityModel.Tokens;
-using System.Collections.Generic;
 using System;
 using System.Windows;
-using WPFLocalizeExtension.Engine;
-using Syncfusion.Licensing;
 
 namespace SELRELIA
 {

@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using SELRELIA.Common;
 using SELRELIA.ViewModels;
 using Syncfusion.Licensing;
 using System.Reflection;

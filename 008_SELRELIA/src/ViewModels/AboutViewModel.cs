@@ -1,10 +1,8 @@
 using Caliburn.Micro;
 using SELRELIA.CommonViews.Classes;
-using SELRELIA.CommonViews.Common;
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Windows;
 
 namespace SELRELIA.ViewModels
 {

@@ -1,5 +1,3 @@
-using AgendaWpf.Common;
-
 using Caliburn.Micro;
 
 using CalculationsService;
@@ -15,7 +13,7 @@ using SELRELIA.Views;
 
 using PelleZo.ApiResponse;
 
-using Enums;
+using static Enums;
 
 using Microsoft.Identity.Client;
 
@@ -137,7 +135,6 @@ namespace SELRELIA.ViewModels
             Loader = Visibility.Hidden;
             SetRegionalSettings();
             var url = ConfigurationManager.AppSettings["ServiceUrl"];
-            AgendaWpf.Common.ImageManager.endpointFactory = EF;
             CommonViews.Common.ImageManager.endpointFactory = EF;
 
 
@@ -266,6 +263,7 @@ namespace SELRELIA.ViewModels
                     // _signedInfo is set.
                     EF = new EndpointFactory(url, app, App.ApiScopes, authResult.AccessToken);
                     EF.ApiCallManager.SetRequestHeaderWithToken(authResult.AccessToken);
+                    CommonViews.Common.ImageManager.endpointFactory = EF;
                     _signedInfo = true;
                 }
                 else

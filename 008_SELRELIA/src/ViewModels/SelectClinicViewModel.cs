@@ -1,12 +1,3 @@
-using Caliburn.Micro;
-using SELRELIA.Library;
-using SELRELIA.Library.Interfaces;
-using SELRELIA.Library.Services;
-using SELRELIA.Validation.Selection;
-using PelleZo.ApiResponse;
-using PelleZo.Company;
-using System.Windows;
-using SELRELIA.Library.Messages;
 namespace SELRELIA.ViewModels
 {
     internal class SelectClinicViewModel

@@ -8,7 +8,6 @@ using SELRELIA.Library.Services;
 using PelleZo;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
-using PelleZo.MasterData;
 using SELRELIA.Patients.ViewModels;
 using SELRELIA.Patients.Views;
 using System;
@@ -16,11 +15,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
-using static SELRELIA.CommonViews.Common.NetNotificationAlertHelper;
-using SELRELIA.Library;
-using System.Windows.Interop;
-using AgendaWpf;
-using SELRELIA.Treatments.ViewModels;
 
 namespace SELRELIA.ViewModels
 {

@@ -12,9 +12,7 @@ using Caliburn.Micro;
 using System.Threading.Tasks;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Common;
-using SELRELIA.Library.Api.DataEndpoints;
 using SELRELIA.Library.Services;
-using SELRELIA.Library.Enums;
 
 namespace SELRELIA.ViewModels
 {
@@ -288,6 +286,24 @@ namespace SELRELIA.ViewModels
                 IsDarkMode = true;
                 var v = new EditArticlesView();
                 var vm = new EditArticlesViewModel(_endpointFactory, _clinics[0]);
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
+                IsDarkMode = false;
+            }
+            catch (Exception ex)
+            {
+                IsDarkMode = false;
+                ExceptionHelper.ShowErrorView(ex);
+            }
+        }
+
+        public void OpenTreatmentSets()
+        {
+            try
+            {
+                IsDarkMode = true;
+                var v = new EditTreatmentSetsView();
+                var vm = new EditTreatmentSetsViewModel(_endpointFactory, _clinics[0]);
                 ViewModelBinder.Bind(vm, v, null);
                 v.ShowDialog();
                 IsDarkMode = false;
