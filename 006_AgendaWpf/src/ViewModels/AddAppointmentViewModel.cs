@@ -23,7 +23,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using AgendaWpf.Common;
 using AgendaWpf.Views;
 using ColourManager;
 using Microsoft.IdentityModel.Tokens;
@@ -161,7 +160,7 @@ namespace AgendaWpf.ViewModels
                 _selectedPractitioner = value;
                 if (_selectedPractitioner != null)
                 {
-                    PractImage = AgendaWpf.Common.ImageManager.GetPractitionerImageFromLocalFolder(value);
+                    PractImage = SELRELIA.CommonViews.Common.ImageManager.GetPractitionerImageFromLocalFolder(value);
                     PractitionerChangedAsync();
                 }
                 NotifyOfPropertyChange(() => SelectedPractitioner);

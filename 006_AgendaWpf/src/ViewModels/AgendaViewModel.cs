@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using AgendaWpf.Common;
 using AgendaWpf.Views;
 using Caliburn.Micro;
 using SELRELIA.CommonViews.Common;
@@ -3384,7 +3383,7 @@ namespace AgendaWpf.ViewModels
                 var rooms = await this._endpointFactory.ClinicEndpoint.RoomsByClinic(IdSelectedClinic);
                 var message = "";
 
-                var vm     = new ApplyWorkingTimeViewModel(this._endpointFactory, clickDate, this.Rooms, message, this.IdSelectedClinic, this.IdSelectedPractitioner);
+                var vm     = new ApplyWorkingTimeViewModel(this._endpointFactory, clickDate, this.Rooms, message, this.IdSelectedClinic, this.IdSelectedPractitioner, null);
                 var view   = new ApplyWorkingTimeView();
 
                 
@@ -3402,7 +3401,7 @@ namespace AgendaWpf.ViewModels
 
         public async Task SearchPractitioner(object sender, EventArgs args)
         {
-            var vm = new SelectDoctorViewModel(this._endpointFactory, this.SelectedDoctor, this.ActivePractitioners);
+            var vm = new SelectDoctorViewModel(this._endpointFactory, this.SelectedDoctor, this.ActivePractitioners, null, null, false, false, null);
             var view = new SelectDoctorView();
             ViewModelBinder.Bind(vm, view, null);
             Point clickPos;
@@ -3437,7 +3436,7 @@ namespace AgendaWpf.ViewModels
 
         public async Task SearchClinic(object sender, EventArgs args)
         {
-            var viewModel = new SelectDoctorViewModel(this._endpointFactory, null, null, this.SelectedClinic, new BindableCollection<Clinic>(SharedData.UserClinics), true);
+            var viewModel = new SelectDoctorViewModel(this._endpointFactory, null, null, this.SelectedClinic, new BindableCollection<Clinic>(SharedData.UserClinics), true, false, null);
             var view      = new SelectDoctorView();
             ViewModelBinder.Bind(viewModel, view, null);
             Point clickPos;

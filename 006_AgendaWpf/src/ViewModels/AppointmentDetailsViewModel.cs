@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using SELRELIA.Library.Classes;
-using AgendaWpf.Common;
 using MaterialDesignThemes;
 using MaterialDesignThemes.Wpf;
 using System.Windows.Input;
@@ -206,13 +205,13 @@ namespace AgendaWpf.ViewModels
             {
                 // Save errors are swallowed. The read below then returns whatever file already
                 // sits at that path, or null if none does.
-                AgendaWpf.Common.ImageManager.SaveImageToPath(_practitioner.Image, appDataFolder + @"\SELRELIA\Images", _practitioner.IdEmployee.ToString(), "png");
+                SELRELIA.CommonViews.Common.ImageManager.SaveImageToPath(_practitioner.Image, appDataFolder + @"\SELRELIA\Images", _practitioner.IdEmployee.ToString(), "png");
             }
             catch { }
 
             try
             {
-                System.Windows.Controls.Image prtImage = AgendaWpf.Common.ImageManager.GetWpfImageFromPath(fullPath);
+                System.Windows.Controls.Image prtImage = SELRELIA.CommonViews.Common.ImageManager.GetWpfImageFromPath(fullPath);
                 return prtImage;
             }
             catch
@@ -260,7 +259,7 @@ namespace AgendaWpf.ViewModels
         {
             // Returns null rather than throwing when no appointment is set.
             if (this.Appointment == null) { return null; }
-            return await AgendaWpf.Common.ImageManager.GetImageForPatientAsync(Appointment.Person);
+            return await SELRELIA.CommonViews.Common.ImageManager.GetImageForPatientAsync(Appointment.Person);
         }
 
         public System.Windows.Controls.Image GetPatientImage()
@@ -272,12 +271,12 @@ namespace AgendaWpf.ViewModels
             string fullPath = appDataFolder + @"\SELRELIA\Images\" + Appointment.Person.ImageFileName + ".png";
             // As with the practitioner image, a failed save is ignored and the load below decides
             // the result.
-            try {AgendaWpf.Common.ImageManager.SaveImageToPath(Appointment.Person.Image, appDataFolder + @"\SELRELIA\Images", Appointment.Person.ImageFileName, "png");}
+            try {SELRELIA.CommonViews.Common.ImageManager.SaveImageToPath(Appointment.Person.Image, appDataFolder + @"\SELRELIA\Images", Appointment.Person.ImageFileName, "png");}
             catch {}
 
             try
             {
-                System.Windows.Controls.Image patImage = AgendaWpf.Common.ImageManager.GetWpfImageFromPath(fullPath);
+                System.Windows.Controls.Image patImage = SELRELIA.CommonViews.Common.ImageManager.GetWpfImageFromPath(fullPath);
                 return patImage;
             }
             catch

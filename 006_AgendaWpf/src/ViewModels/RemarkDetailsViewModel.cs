@@ -1,4 +1,3 @@
-using AgendaWpf.Common;
 using ColourManager;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;

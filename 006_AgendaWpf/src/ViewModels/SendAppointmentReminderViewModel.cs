@@ -1,4 +1,3 @@
-using AgendaWpf.Common;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
