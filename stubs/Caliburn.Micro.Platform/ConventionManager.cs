@@ -73,7 +73,8 @@ namespace Caliburn.Micro
                 }
                 return;
             }
-            if (!viewModelType.GetMethods().Any(method => method.Name == element.Name))
+            // An element whose actions Message.Attach names already runs them; the name adds none.
+            if (!string.IsNullOrEmpty(Message.GetAttach(element)) || !viewModelType.GetMethods().Any(method => method.Name == element.Name))
                 return;
             ActionMessage.Wire(element, convention.EventName, element.Name, null);
             var guard = FindProperty(viewModelType, "Can" + element.Name);

@@ -7,6 +7,14 @@ namespace PelleZo.ApiResponse
     {
         public string IdLaboratory { get; set; }
         public string IdCompany { get; set; }
+        public string Name { get; set; }
+        public string ShortName { get; set; }
+        public string GLN { get; set; }
+        public bool Active { get; set; }
+        public string ContactPerson { get; set; }
+        public string Phone { get; set; }
+        public string Email { get; set; }
+        public string Address { get; set; }
         public string PLC { get; set; }
         public string City { get; set; }
     }
