@@ -334,7 +334,7 @@ public class UploadDocumentViewModel : Screen
                 {
                     if (!ImageProcessingService.ImageManager.IsImage(fileName))
                     {
-                        SELRELIA.CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.OnlyImageUploadIsAllowed, true, InfoType.Info);
+                        SELRELIA.CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.OnlyImageUploadIsAllowed);
                         return;
                     }
                 }
