@@ -4,7 +4,6 @@ using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Views;
 using SELRELIA.Library.Services;
-using SELRELIA.Translations;
 using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
 using MaterialDesignThemes.Wpf;
@@ -18,7 +17,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Xaml;
 using ExceptionHelper = SELRELIA.CommonViews.Common.ExceptionHelper;
 
 namespace AgendaWpf.ViewModels

@@ -3,11 +3,8 @@ using SELRELIA.CommonViews.Common;
 using PelleZo.ApiResponse;
 using SELRELIA.Library.Api;
 using System;
-using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Controls;
 using SELRELIA.Library.Classes;
-using MaterialDesignThemes;
 using MaterialDesignThemes.Wpf;
 using System.Windows.Input;
 

@@ -16,16 +16,13 @@ using PelleZo.ApiResponse;
 using SELRELIA.Library.Classes;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Utils;
-using SELRELIA.CommonViews.ViewModels;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.CommonViews.Message;
 using System.Windows.Threading;
 using SELRELIA.Library.Services;
-using Microsoft.IdentityModel.Tokens;
 using SELRELIA.Translations;
 using Control = System.Windows.Controls.Control;
 using Panel = System.Windows.Controls.Panel;
-using System.Windows.Automation;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
 

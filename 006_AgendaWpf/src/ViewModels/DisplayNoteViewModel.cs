@@ -8,7 +8,6 @@ using SELRELIA.Translations;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows;
 using System.Windows.Input;
 
 namespace AgendaWpf.ViewModels

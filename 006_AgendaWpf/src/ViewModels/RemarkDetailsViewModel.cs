@@ -1,14 +1,11 @@
 using ColourManager;
 using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;
-using PelleZo.ApiRequest;
 using PelleZo.ApiResponse;
 using System;
-using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using System.Windows;
 using System.Windows.Controls;
 
 namespace AgendaWpf.ViewModels

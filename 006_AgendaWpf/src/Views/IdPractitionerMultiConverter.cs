@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Caliburn.Micro;
 using PelleZo.ApiResponse;
-using System.Windows;
 using System.Windows.Data;
 
 namespace AgendaWpf.Views;
