@@ -1,20 +1,12 @@
 using System;
-using System.Xml.Serialization;
 
 // ReSharper disable once CheckNamespace
 namespace SELRELIA.CommonViews.Classes
 {
     /// <summary>
-    /// The update offered by the update feed: the &lt;item&gt; that AutoUpdaterCore reads, with the
-    /// new version and the installer's download address.
+    /// The update that ParseUpdateInfoEventArgs hands on; no caller reads any of its members yet.
     /// </summary>
-    [XmlRoot("item")]
     public class UpdateInfoEventArgs : EventArgs
     {
-        [XmlElement("version")]
-        public string CurrentVersion { get; set; }
-
-        [XmlElement("url")]
-        public string DownloadURL { get; set; }
     }
 }
