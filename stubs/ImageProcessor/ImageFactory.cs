@@ -14,13 +14,10 @@ namespace ImageProcessor
         private SKEncodedImageFormat _encoding = SKEncodedImageFormat.Png;
         private int _quality = 100;
 
-        // SkiaSharp writes no EXIF block, so the flag is kept for the callers' sake only.
+        // SkiaSharp writes no EXIF block, so the flag is taken for the callers' sake only.
         public ImageFactory(bool preserveExifData = false)
         {
-            PreserveExifData = preserveExifData;
         }
-
-        public bool PreserveExifData { get; }
 
         public ImageFactory Load(Stream stream)
         {

@@ -29,8 +29,6 @@ public class PdfLoadedFormFieldCollection : IEnumerable<PdfLoadedField>
     public PdfLoadedField this[string name] =>
         name != null && _byName.TryGetValue(name, out var field) ? field : null;
 
-    public int Count => _fields.Count;
-
     public IEnumerator<PdfLoadedField> GetEnumerator() => _fields.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

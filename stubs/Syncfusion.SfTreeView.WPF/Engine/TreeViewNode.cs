@@ -26,11 +26,6 @@ public class TreeViewNode
     }
 
     /// <summary>
-    /// The data the item shows.
-    /// </summary>
-    public object Content => _data is TreeViewItem item ? item.Header : _data;
-
-    /// <summary>
     /// The nodes of the item's children.
     /// </summary>
     public IList<TreeViewNode> ChildNodes
