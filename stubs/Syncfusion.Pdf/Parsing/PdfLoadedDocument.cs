@@ -10,7 +10,7 @@ using PdfSharp.Pdf.IO;
 /// An existing PDF read from a stream, whose form fields can be filled and which can be saved
 /// again.
 /// </summary>
-public class PdfLoadedDocument : PdfDocumentBase
+public class PdfLoadedDocument
 {
     private PdfDocument _document;
     private PdfLoadedForm _form;
@@ -32,7 +32,7 @@ public class PdfLoadedDocument : PdfDocumentBase
 
     private PdfDocument Document => _document ?? throw new ObjectDisposedException(nameof(PdfLoadedDocument));
 
-    public override void Save(Stream stream)
+    public void Save(Stream stream)
     {
         var document = Document;
         if (_form != null && _form.Flatten)
@@ -43,7 +43,7 @@ public class PdfLoadedDocument : PdfDocumentBase
         document.Save(stream, false);
     }
 
-    public override void Close(bool completely)
+    public void Close(bool completely)
     {
         _document?.Dispose();
         _document = null;
