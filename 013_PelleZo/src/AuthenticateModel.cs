@@ -5,7 +5,5 @@ namespace PelleZo
     /// </summary>
     public class AuthenticateModel
     {
-        public string Username { get; set; }
-        public string Password { get; set; }
     }
 }

@@ -5,7 +5,5 @@ namespace PelleZo.ApiResponse
     /// </summary>
     public class Holiday
     {
-        public int IdHoliday { get; set; }
-        public string Name { get; set; }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace PelleZo.ApiResponse
 {
     /// <summary>
@@ -7,7 +5,5 @@ namespace PelleZo.ApiResponse
     /// </summary>
     public class HolidayDate
     {
-        public int IdHoliday { get; set; }
-        public DateTime Date { get; set; }
     }
 }

@@ -5,7 +5,5 @@ namespace PelleZo.ApiResponse
     /// </summary>
     public class InvoiceDeliveryType
     {
-        public int IdInvoiceDeliveryType { get; set; }
-        public string Name { get; set; }
     }
 }

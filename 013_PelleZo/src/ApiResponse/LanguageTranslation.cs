@@ -5,8 +5,5 @@ namespace PelleZo.ApiResponse
     /// </summary>
     public class LanguageTranslation
     {
-        public int IdLanguageOrig { get; set; }
-        public int IdLanguageTranslation { get; set; }
-        public string Name { get; set; }
     }
 }

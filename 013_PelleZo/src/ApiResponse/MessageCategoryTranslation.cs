@@ -5,8 +5,5 @@ namespace PelleZo.ApiResponse
     /// </summary>
     public class MessageCategoryTranslation
     {
-        public int IdMessageCategory { get; set; }
-        public int IdLanguage { get; set; }
-        public string Name { get; set; }
     }
 }

@@ -5,8 +5,5 @@ namespace PelleZo.ApiResponse
     /// </summary>
     public class MessageStandardText
     {
-        public int IdMessageStandardText { get; set; }
-        public int IdMessageType { get; set; }
-        public int IdMessageCategory { get; set; }
     }
 }

@@ -5,7 +5,5 @@ namespace PelleZo.ApiResponse
     /// </summary>
     public class MessageStandardTextTranslation
     {
-        public int IdMessageStandardText { get; set; }
-        public int IdLanguage { get; set; }
     }
 }

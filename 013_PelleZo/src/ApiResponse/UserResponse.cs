@@ -5,7 +5,5 @@ namespace PelleZo.ApiResponse
     /// </summary>
     public class UserResponse
     {
-        public string Id { get; set; }
-        public string Username { get; set; }
     }
 }
