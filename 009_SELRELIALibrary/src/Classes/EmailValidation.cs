@@ -8,7 +8,7 @@ namespace SELRELIA.Library.Classes
         /// Something without '@' or whitespace, one '@', then a domain with at least one '.'; null
         /// or empty is not valid.
         /// </summary>
-        public const string EmailPattern = @"^[^@\s]+@[^@\s]+\.[^@\s]+$";
+        private const string EmailPattern = @"^[^@\s]+@[^@\s]+\.[^@\s]+$";
 
         public static bool IsValidEmailFormat(this string email)
         {
