@@ -1,6 +1,4 @@
-using SELRELIA.CommonViews.Views;
-using SELRELIA.CommonViews.ViewModels;
-using Caliburn.Micro;
+using SELRELIA.Translations;
 
 namespace SELRELIA.CommonViews.Common
 {
@@ -11,10 +9,7 @@ namespace SELRELIA.CommonViews.Common
         /// </summary>
         public static bool LogOutConfirmation()
         {
-            var view = new ActionConfirmationView();
-            var vm = new ActionConfirmationViewModel("LOG OUT", "Sign out and close the program?");
-            ViewModelBinder.Bind(vm, view, null);
-            return view.ShowDialog() == true;
+            return BaseTableEntryDeleteHelper.ActionConfirmation(Resources.logOut, Resources.logOutConfirm);
         }
     }
 }
