@@ -151,12 +151,12 @@ namespace SELRELIA.CommonViews.ViewModels
                 if (_selecteClinicMHCategories.IdClinicMHCategory == "")
                 {
                     await _endpointFactory.ClinicMHEndpoint.InsertClinicMHCategory(_selecteClinicMHCategories);
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicMHCategorySaved, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicMHCategorySaved, true);
                 }
                 else
                 {
                     await _endpointFactory.ClinicMHEndpoint.UpdateClinicMHCategory(_selecteClinicMHCategories);
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicMHCategoryUpdated, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicMHCategoryUpdated, true);
                 }
 
             }

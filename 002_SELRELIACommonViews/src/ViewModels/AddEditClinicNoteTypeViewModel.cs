@@ -137,12 +137,12 @@ namespace SELRELIA.CommonViews.ViewModels
                 if (SelectedClinicNoteTypes.IdClinicNoteType == 0)
                 {
                     await _endpointFactory.ClinicNoteTypeEndpoint.InsertClinicNoteType(SelectedClinicNoteTypes);
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicNoteTypeSaved, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicNoteTypeSaved, true);
                 }
                 else
                 {
                     await _endpointFactory.ClinicNoteTypeEndpoint.UpdateClinicNoteType(SelectedClinicNoteTypes);
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicNoteTypeUpdated, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicNoteTypeUpdated, true);
                 }
 
             }

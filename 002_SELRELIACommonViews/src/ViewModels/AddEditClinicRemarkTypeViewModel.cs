@@ -202,12 +202,12 @@ namespace SELRELIA.CommonViews.ViewModels
                 if (SelectedClinicRemarkType.IdAgendaRemarkType == 0)
                 {
                     await _endpointFactory.AgendaRemarkTypeEndpoint.InsertAgendaRemarkType(SelectedClinicRemarkType);
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.remarkTypeSaved, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.remarkTypeSaved, true);
                 }
                 else
                 {
                     await _endpointFactory.AgendaRemarkTypeEndpoint.UpdateAgendaRemarkType(SelectedClinicRemarkType);
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.remarkTypeUpdated, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.remarkTypeUpdated, true);
                 }
             }
             catch (Exception e)

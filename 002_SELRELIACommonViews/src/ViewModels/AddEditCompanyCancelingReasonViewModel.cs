@@ -107,13 +107,13 @@ namespace SELRELIA.CommonViews.ViewModels
                 { 
                     await _endpointFactory.CompanyCancelingReasonEndpoint.InsertCompanyCancelingReason(SelectedCompanyCancelingReason);
 
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.cancelingReasonSaved, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.cancelingReasonSaved, true);
                 }
                 else 
                 {
                     await _endpointFactory.CompanyCancelingReasonEndpoint.UpdateCompanyCancelingReason(SelectedCompanyCancelingReason);
 
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.cancelingReasonUpdated, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.cancelingReasonUpdated, true);
                 }
 
             }

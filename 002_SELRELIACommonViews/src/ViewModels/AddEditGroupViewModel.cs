@@ -129,13 +129,13 @@ namespace SELRELIA.CommonViews.ViewModels
                 {
                     await _endpointFactory.ArticleGroupEndPoint.InsertCustomArticleGroup(_customArticleGroup);
 
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.groupSaved, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.groupSaved, true);
                 }
                 else
                 {
                     await _endpointFactory.ArticleGroupEndPoint.UpdateCustomArticleGroup(_customArticleGroup);
 
-                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.groupUpdated, true, InfoType.Success);
+                    DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.groupUpdated, true);
                 }
 
             }
