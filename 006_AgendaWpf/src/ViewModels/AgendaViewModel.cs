@@ -2508,13 +2508,13 @@ namespace AgendaWpf.ViewModels
         {
             try
             {
-                this.Monday    = DateManager.GetLastWeekday(this.SelectedDate, DayOfWeek.Monday);
+                this.Monday    = this.SelectedDate.GetLastWeekday(DayOfWeek.Monday);
                 this.Tuesday   = this.Monday.AddDays(1);
                 this.Wednesday = this.Monday.AddDays(2);
                 this.Thursday  = this.Monday.AddDays(3);
                 this.Friday    = this.Monday.AddDays(4);
                 this.Saturday  = this.Monday.AddDays(5);
-                this.Sunday    = DateManager.GetNextWeekday(this.SelectedDate, DayOfWeek.Sunday);
+                this.Sunday    = this.SelectedDate.GetNextWeekday(DayOfWeek.Sunday);
                 this.SelectedWeek       = this.SetIntervalString(this.Monday, this.Sunday);
             }
             catch (Exception ex)

@@ -139,7 +139,7 @@ namespace AgendaWpf.ViewModels
             {
                 _dateFromString = value;
                 /// check if dateIn has correct length
-                if (!value.IsNullOrEmpty() && (value.Length == 8 || value.Length == 10))
+                if (!CollectionUtilities.IsNullOrEmpty(value) && (value.Length == 8 || value.Length == 10))
                 {
                     DateTime parsedDate;
                     bool success = DateTime.TryParseExact(DateFromString, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedDate);
@@ -190,7 +190,7 @@ namespace AgendaWpf.ViewModels
             {
                 _dateToString = value;
                 /// check if dateIn has correct length
-                if (!value.IsNullOrEmpty() && (value.Length == 8 || value.Length == 10))
+                if (!CollectionUtilities.IsNullOrEmpty(value) && (value.Length == 8 || value.Length == 10))
                 {
                     DateTime parsedDate;
                     bool success = DateTime.TryParseExact(DateToString, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedDate);

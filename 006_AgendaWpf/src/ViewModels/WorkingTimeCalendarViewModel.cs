@@ -707,7 +707,7 @@ namespace AgendaWpf.ViewModels
                 // confirmation. A series entry goes through the dialog, which performs the
                 // deletion itself, and the calendar is only reloaded when the dialog reports a
                 // delete.
-                if (PractitionerWorkingTime.IdWorkingTimeHeader.IsNullOrEmpty())
+                if (CollectionUtilities.IsNullOrEmpty(PractitionerWorkingTime.IdWorkingTimeHeader))
                 {
                     //Show Dialog Delete working Time only for 1 day
                     if (WorkingTimeHelper.WorkingTimeDeleteUserConfirmation())

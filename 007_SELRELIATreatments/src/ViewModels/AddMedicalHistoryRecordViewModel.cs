@@ -170,7 +170,7 @@ namespace SELRELIA.Treatments.ViewModels
                 // Only 8- or 10-character text is parsed, for example "1.2.2024" or "01.02.2024";
                 // lengths 9 and below 8 turn the border red, and text longer than 10 characters
                 // leaves the border as it was.
-                if (!Microsoft.IdentityModel.Tokens.SequenceExtensions.IsNullOrEmpty(value) && (value.Length == 8 || value.Length == 10))
+                if (!Microsoft.IdentityModel.Tokens.CollectionUtilities.IsNullOrEmpty(value) && (value.Length == 8 || value.Length == 10))
                 {
                     if (DateTime.TryParse(DateString, out _))
                         DateBorder = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#fc9ac7"));

@@ -6,7 +6,7 @@ namespace SELRELIA.Library.Utils
 {
     public static class DateManager
     {
-        public static DateTime GetLastWeekday(DateTime start, DayOfWeek day)
+        public static DateTime GetLastWeekday(this DateTime start, DayOfWeek day)
         {
             // A Monday start returns the same day for any requested day, so this only behaves
             // correctly when day is Monday.
@@ -20,7 +20,7 @@ namespace SELRELIA.Library.Utils
             }
         }
 
-        public static DateTime GetNextWeekday(DateTime start, DayOfWeek day)
+        public static DateTime GetNextWeekday(this DateTime start, DayOfWeek day)
         {
             // A Sunday start returns the same day whatever day was asked for; on other days a
             // start already on the requested day gives 0 days to add.

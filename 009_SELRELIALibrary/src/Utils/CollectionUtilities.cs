@@ -1,10 +1,10 @@
-// The IsNullOrEmpty extension the views call after `using Microsoft.IdentityModel.Tokens;`, which that package no longer makes public.
+// The IsNullOrEmpty the views call as CollectionUtilities.IsNullOrEmpty(x) or x.IsNullOrEmpty() after `using Microsoft.IdentityModel.Tokens;`, which that package no longer makes public.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Microsoft.IdentityModel.Tokens
 {
-    public static class SequenceExtensions
+    public static class CollectionUtilities
     {
         /// <summary>
         /// True when the sequence is null or has no items; a string counts as a sequence of its
