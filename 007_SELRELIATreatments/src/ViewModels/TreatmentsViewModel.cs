@@ -394,9 +394,21 @@ namespace SELRELIA.Treatments.ViewModels
             Filter(Word);
         }
 
+        /// <summary>
+        /// Opens the selected treatment in the treatment editor, in a window of its own, as the
+        /// patient dashboard opens one: once the editor has loaded, InitView with the treatment,
+        /// its person and whether it is a cost estimate. Nothing selected opens nothing.
+        /// </summary>
         public void OpenAddTreatmentView()
         {
-
+            var treatment = SelectedTreatment;
+            if (treatment is null)
+                return;
+            var viewModel = new AddTreatmentViewModel(_endpointFactory, SelectedClinic, null, Practitioners, SharedData.CalculationsManager);
+            var view = new AddTreatmentView();
+            ViewModelBinder.Bind(viewModel, view, null);
+            view.Loaded += async (sender, args) => await viewModel.InitView(treatment, treatment.Person, treatment.IsCostEstimate);
+            new System.Windows.Window { Content = view }.ShowDialog();
         }
 
         public void OpenDashboard(object sender, EventArgs args)

@@ -6,5 +6,6 @@ namespace PelleZo.ApiResponse
     public class FormularInvoiceSettings
     {
         public string IdClinic { get; set; }
+        public string LineST { get; set; }
     }
 }
