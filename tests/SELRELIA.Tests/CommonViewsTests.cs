@@ -9,6 +9,7 @@ namespace SELRELIA.Tests;
 // Part 002's rules that load without WPF. Its dialogs (ExceptionHelper.ShowErrorView -> ErrorView,
 // YesNoHelper.AskYesNo -> YesNoView -> Yes/No -> ShowDialog() == true) need WPF and are followed
 // through the code instead.
+[Collection(nameof(SharedData))]
 public class CommonViewsTests
 {
     // The teeth chart reads jaw, kind and root count from the tooth number.

@@ -499,8 +499,8 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                DisplayInfoHelper.ShowInfoMessage(Resources.mhcDelete, ex.Message);
-                ExceptionHelper.ErrorHandling(ex, Resources.mhcDelete);
+                DisplayInfoHelper.ShowInfoMessage(Resources.subGroupDelete, ex.Message);
+                ExceptionHelper.ErrorHandling(ex, Resources.subGroupDelete);
             }
             finally
             {
@@ -509,12 +509,12 @@ namespace SELRELIA.CommonViews.ViewModels
         }
 
         /// <summary>
-        /// Asks the server with the selected subgroup's id, so a subgroup must be selected before
-        /// Delete is called.
+        /// A group that still has custom articles under it cannot be deleted, so a subgroup must be
+        /// selected before Delete is called.
         /// </summary>
         public async Task<bool> CheckIfSubGroupCanBeDeleted()
         {
-            return await _endpointFactory.ClinicMHEndpoint.CanDeleteMHToolboxGroupItem(SelectedCustomArticleGroup.IdCustomArticleGroup);
+            return !(await _endpointFactory.ArticleEndPoint.GetCustomArticlesByIdCustomArticleGroup(SelectedCustomArticleGroup.IdCustomArticleGroup)).Any();
         }
 
         public async Task DeleteRecord()

@@ -405,8 +405,8 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                DisplayInfoHelper.ShowInfoMessage(Translations.Resources.mhcDelete, ex.Message);
-                ExceptionHelper.ErrorHandling(ex, Translations.Resources.mhcDelete);
+                DisplayInfoHelper.ShowInfoMessage(Translations.Resources.mGroupDelete, ex.Message);
+                ExceptionHelper.ErrorHandling(ex, Translations.Resources.mGroupDelete);
                 return;
             }
             finally
@@ -417,9 +417,8 @@ namespace SELRELIA.CommonViews.ViewModels
 
         public async Task<bool> CheckIfMainGroupCanBeDeleted()
         {
-            // The id of the selected group is sent to the server, which decides whether the group
-            // is still in use.
-            return await _endpointFactory.ClinicMHEndpoint.CanDeleteMHToolboxGroup(SelectedCustomArticleMainGroup.IdCustomArticleMainGroup);
+            // A main group that still has custom article groups under it cannot be deleted.
+            return !(await _endpointFactory.ArticleGroupEndPoint.GetCustomArticleGroupByIdCustomArticleMainGroup(SelectedCustomArticleMainGroup.IdCustomArticleMainGroup)).Any();
         }
 
         public async Task DeleteRecord()

@@ -1,4 +1,5 @@
 using Caliburn.Micro;
+using SELRELIA.CommonViews.Common;
 using SELRELIA.Library.Api;
 using SELRELIA.Library.Classes;
 using SELRELIA.Library.Utils;
@@ -8,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Documents;
 
 namespace SELRELIA.CommonViews.ViewModels
 {
@@ -141,8 +144,40 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
 
+        /// <summary>
+        /// The contract's week, headed by the practitioner, the clinic and the week: as text, day by
+        /// day, and as a graphic, a table with a column per weekday; printed or previewed.
+        /// </summary>
         public async Task PrintPreviewForContract(Employee_Clinic contract)
         {
+            await GetAppointments(contract);
+            Week week = DateManager.GetWeek(SelectedDateFrom);
+            string title = $"{contract.PractitionerName}, {Clinics.FirstOrDefault(c => c.IdClinic == contract.IdClinic)?.Name}, {week.Monday:d} - {week.Sunday:d}";
+            var document = new FlowDocument(new Paragraph(new Run(title)) { FontWeight = FontWeights.Bold });
+            var headerRow = new TableRow();
+            var dayRow = new TableRow();
+            var table = new Table { RowGroups = { new TableRowGroup { Rows = { headerRow, dayRow } } } };
+            for (DateTime day = week.Monday.Date; day <= week.Sunday.Date; day = day.AddDays(1))
+            {
+                var lines = Appointments.Where(a => a.TimeFrom.Date == day).OrderBy(a => a.TimeFrom)
+                    .Select(a => new Paragraph(new Run($"{a.TimeFrom:HH:mm}-{a.TimeTo:HH:mm} {a.Person?.FirstName} {a.Person?.LastName}, {a.ClinicAppointmentType?.Name}")));
+                if (IsTextChecked)
+                {
+                    document.Blocks.Add(new Paragraph(new Run(day.ToLongDateString())) { FontWeight = FontWeights.Bold });
+                    document.Blocks.AddRange(lines);
+                }
+                if (IsGraphicChecked)
+                {
+                    table.Columns.Add(new TableColumn());
+                    headerRow.Cells.Add(new TableCell(new Paragraph(new Run($"{day:ddd d.M.}"))) { FontWeight = FontWeights.Bold });
+                    var cell = new TableCell();
+                    cell.Blocks.AddRange(lines);
+                    dayRow.Cells.Add(cell);
+                }
+            }
+            if (IsGraphicChecked)
+                document.Blocks.Add(table);
+            PrintHelper.PrintOrPreview(document, title, print);
         }
 
         public async Task GetAppointments(Employee_Clinic p)

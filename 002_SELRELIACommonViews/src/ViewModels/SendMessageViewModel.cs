@@ -522,7 +522,6 @@ namespace SELRELIA.CommonViews.ViewModels
 
         public async Task EditPatient()
         {
-            await TestNotesAsync();
             if (SelectedPatient != null)
             {
                 var personWithMaxPersonNo = SharedData.People.Aggregate((p1, p2) => p1.PersonNo > p2.PersonNo ? p1 : p2);

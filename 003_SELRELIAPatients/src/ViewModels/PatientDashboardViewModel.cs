@@ -2321,12 +2321,23 @@ namespace SELRELIA.Patients.ViewModels
         {
             try
             {
+                // The medicament is asked for first; a cancelled or empty entry prints nothing.
+                var medicamentView = new AddEditOneWordView();
+                var medicamentVM = new AddEditOneWordViewModel(_endpointFactory, _selectedClinic, null, Resources.medicament);
+                ViewModelBinder.Bind(medicamentVM, medicamentView, null);
+                IsDarkMode = true;
+                var entered = medicamentView.ShowDialog() == true && !string.IsNullOrWhiteSpace(medicamentVM.ChangingString);
+                IsDarkMode = false;
+                if (!entered)
+                    return;
+                // The practitioner of the dashboard's medical history, else the employee signed
+                // in to the advanced mode.
                 DocumentRequest request = new DocumentRequest()
                 {
                     IdPerson = Person.IdPerson, //Patient identifier
                     IdClinic = Person.IdClinic, //Clinic identifier
-                    IdEmployee = SharedData.AllEmployees[0].IdEmployee,
-                    MedicamentName = "Medicament Name 500mg"
+                    IdEmployee = AddMedicalHistoryVM.SelectedPractitioner?.IdEmployee ?? SharedData.AdvanceMode?.IdEmployee,
+                    MedicamentName = medicamentVM.ChangingString
                 };
                 // An empty file name from the server is replaced by a time-stamped one, for
                 // example Rezept_20240301_142500.pdf. The file goes to the temp folder and is

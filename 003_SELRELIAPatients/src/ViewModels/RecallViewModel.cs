@@ -5,6 +5,7 @@ using System.Net.Mail;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using Caliburn.Micro;
 using SELRELIA.CommonViews.Classes;
 using SELRELIA.CommonViews.Common;
@@ -747,6 +748,9 @@ namespace SELRELIA.Patients.ViewModels
         }
         public async Task PrintLetter(Recall recall)
         {
+            var letter = await GetLetter(recall);
+            if (letter == null || !PrintHelper.PrintOrPreview(new FlowDocument(letter), Resources.recallLetters, true))
+                return;
             recall.LastRecallDate = DateTime.Today;
             recall.LetterDate = DateTime.Today;
             recall.NoAppRecallNo = recall.NoAppRecallNo + 1;
@@ -758,8 +762,20 @@ namespace SELRELIA.Patients.ViewModels
         }
         public async Task PrintLetterToAll()
         {
-            // Recalls with an invalid address are neither updated nor removed; they stay selected
-            // for handling another way.
+            // Recalls with an invalid address get no letter and are neither updated nor removed;
+            // they stay selected for handling another way. The letters print as one document, a
+            // page each.
+            var letters = new FlowDocument();
+            foreach (Recall recall in SelectRecalls.Where(x => !x.AddressNotValid))
+            {
+                var letter = await GetLetter(recall);
+                if (letter == null)
+                    return;
+                letter.BreakPageBefore = letters.Blocks.Count > 0;
+                letters.Blocks.Add(letter);
+            }
+            if (letters.Blocks.Count == 0 || !PrintHelper.PrintOrPreview(letters, Resources.recallLetters, true))
+                return;
             foreach (Recall recall in SelectRecalls.Where(x => !x.AddressNotValid))
             {
                 recall.LastRecallDate = DateTime.Today;
@@ -773,6 +789,30 @@ namespace SELRELIA.Patients.ViewModels
             // it is enumerated.
             SelectRecalls.RemoveRange(SelectRecalls.Where(x => !x.AddressNotValid).ToList());
             Count = SelectRecalls.Count;
+        }
+        /// <summary>
+        /// The recall type's letter text with its placeholders filled for the recall's person, as
+        /// SendSMS makes its text; null, after a notice, when the type has no letter text.
+        /// </summary>
+        private async Task<Paragraph> GetLetter(Recall recall)
+        {
+            try
+            {
+                var clinicRecallType = ClinicRecallTypes.FirstOrDefault(x => x.IdClinicRecallType == recall.IdClinicRecallType);
+                var msg = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextById(clinicRecallType.IdMessageLetter);
+                if (string.IsNullOrEmpty(msg.Text))
+                {
+                    NoMessageText(Resources.letter);
+                    return null;
+                }
+                var person = await _endpointFactory.PersonEndpoint.GetPersonById(recall.IdPerson);
+                return new Paragraph(new Run(PlaceHolderHelper.ReplacePlaceHolders(msg.Text, new List<object> { _clinic, person })));
+            }
+            catch (Exception exe)
+            {
+                ExceptionHelper.ErrorHandling(exe, Resources.recallError);
+                return null;
+            }
         }
         public void SMSSelected()
         {

@@ -1806,10 +1806,10 @@ namespace SELRELIA.ClinicAdministration.ViewModels
 
                 {
                     // if the user confirmed the deletion
-
+                    //Clear Ids in DB
+                    this.AppCardSettings.Logo = null;
+                    await _endpointFactory.FormularEndpoint.UpdateFormularAppCardSettings(AppCardSettings);
                     await _endpointFactory.DocumentEndpoint.DeleteDocument(Logo);
-                    // Unlike DeleteHeaderLogo, the app card settings are not updated here, so they
-                    // keep the old document id.
                     Logo = null;
 
                     this.LogoNotExistingVisibility = Visibility.Visible;

@@ -72,6 +72,14 @@ namespace AgendaWpf.ViewModels
         #region INIT
         public async Task WindowLoaded()
         {
+            try
+            {
+                this.PatientImage = await GetPatientImage1Async();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
         }
         #endregion
 

@@ -345,9 +345,9 @@ namespace SELRELIA.Treatments.ViewModels
             }
         }
 
-        public void EditButtonClick(object sender, EventArgs args)
+        public async Task EditButtonClick(object sender, EventArgs args)
         {
-            OpenAddTreatmentView();
+            await OpenAddTreatmentView();
         }
 
         public void CloseButtonClick(object sender, EventArgs args)
@@ -419,8 +419,11 @@ namespace SELRELIA.Treatments.ViewModels
             Filter(Word);
         }
 
-        public void OpenAddTreatmentView()
+        public async Task OpenAddTreatmentView()
         {
+            // A cost estimate is an invoice of its treatment; the dashboard opens it in the
+            // invoice editor like any invoice.
+            await InvoicesViewModel.OpenAddInvoiceView(_endpointFactory, SelectedInvoice);
         }
 
         public async Task OpenDashboard(object sender, EventArgs args)

@@ -403,9 +403,9 @@ namespace SELRELIA.Treatments.ViewModels
         }
 
 
-        public void EditButtonClick(object sender, EventArgs args)
+        public async Task EditButtonClick(object sender, EventArgs args)
         {
-            OpenAddInvoiceView();
+            await OpenAddInvoiceView(_endpointFactory, SelectedInvoice);
         }
 
         public void CloseButtonClick(object sender, EventArgs args)
@@ -484,9 +484,30 @@ namespace SELRELIA.Treatments.ViewModels
         }
 
 
-        public void OpenAddInvoiceView()
+        /// <summary>
+        /// Opens the invoice or cost estimate in the invoice editor with its lines and its
+        /// treatment's catalog, as the patient dashboard's EditInvoice does. The list's initial
+        /// empty selection opens nothing.
+        /// </summary>
+        public static async Task OpenAddInvoiceView(EndpointFactory endpointFactory, Invoice invoice)
         {
-
+            try
+            {
+                if (string.IsNullOrEmpty(invoice?.IdInvoice))
+                    return;
+                Treatment treatment = await endpointFactory.TreatmentEndpoint.GetTreatmentById(invoice.IdTreatment);
+                List<TreatmentLine> lines = await endpointFactory.TreatmentEndpoint.GetInvoiceTreatmentLinesExtended(invoice);
+                var articleCatalog = SharedData.ArticleCatalogs.Where(c => c.IdArticleCatalog == treatment.IdArticleCatalog).FirstOrDefault();
+                InvoiceView iw = new InvoiceView();
+                iw.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.Name);
+                InvoiceViewModel vm = new InvoiceViewModel(endpointFactory, invoice, new BindableCollection<TreatmentLine>(lines), articleCatalog);
+                ViewModelBinder.Bind(vm, iw, null);
+                iw.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
         }
 
         public async Task OpenDashboard(object sender, EventArgs args)

@@ -739,7 +739,7 @@ namespace SELRELIA.Library.Api
             }
         }
 
-        public async Task<List<CustomArticle>> GetCustomArticlesByIdCustomArticleGroup(int idCustomArticleGroup)
+        public async Task<List<CustomArticle>> GetCustomArticlesByIdCustomArticleGroup(string idCustomArticleGroup)
         {
             using (HttpResponseMessage response = await _apiCallManager.ApiClient.GetAsync("/api/Article/GetCustomArticlesByIdCustomArticleGroup/" + idCustomArticleGroup))
             {
