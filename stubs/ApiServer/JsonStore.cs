@@ -1,36 +1,60 @@
-// Stand-in for SELRELIA's REST backend: the in-memory store of JSON objects, one list per area.
+// Stand-in for SELRELIA's REST backend: the in-memory store, one collection of JSON objects per model.
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 
 namespace ApiServer
 {
     /// <summary>
-    /// Holds the JSON objects posted to each area (/api/persons/... → "persons"). An object's key is
-    /// its Id property named after the area (IdPerson in persons), else its first Id… property.
+    /// Holds the objects of each model (a PelleZo type, by name) as JSON, as the program sent them.
+    /// An object's key is its model's key (Model.Key); saving an object whose key is stored
+    /// replaces it.
     /// </summary>
     public class JsonStore
     {
-        private readonly Dictionary<string, List<JsonObject>> _areas = new(StringComparer.OrdinalIgnoreCase);
+        internal static readonly JsonSerializerOptions Json = new()
+        {
+            PropertyNameCaseInsensitive = true,
+            NumberHandling = JsonNumberHandling.AllowReadingFromString,
+            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
+        };
+
+        private readonly Dictionary<string, List<JsonObject>> _collections = new(StringComparer.OrdinalIgnoreCase);
         private readonly object _lock = new();
 
-        /// <summary>
-        /// Stores a copy of the item, replacing the one with the same key. An empty key gets a new
-        /// value first: a Guid for a text key, the next number for a numeric one.
-        /// </summary>
-        public JsonObject Save(string area, JsonObject item)
+        /// <summary>The stored objects of the model T, as T (the login user: List&lt;PelleZo.User&gt;()).</summary>
+        public List<T> List<T>()
+        {
+            return Find(typeof(T).Name, _ => true).Select(item => item.Deserialize<T>(Json)).ToList();
+        }
+
+        /// <summary>The names of the models that have stored objects.</summary>
+        public List<string> ModelNames()
         {
             lock (_lock)
             {
-                var items = Area(area);
-                var keyName = KeyName(area, item);
-                if (keyName != null && IsEmpty(item[keyName]))
+                return _collections.Where(pair => pair.Value.Count > 0).Select(pair => pair.Key).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Stores a copy of the item under its model, replacing the one with the same key. An empty
+        /// key of the model's own gets a new value first: a Guid for a text key, else the next number.
+        /// </summary>
+        public JsonObject Save(string modelName, JsonObject item)
+        {
+            var model = Model.Of(modelName);
+            lock (_lock)
+            {
+                var items = Collection(model.Name);
+                if (model.Generated is string keyName && Model.IsEmpty(item[keyName]))
                 {
-                    item[keyName] = item[keyName] is JsonValue number && number.GetValueKind() == JsonValueKind.Number
-                        ? NextNumber(items, keyName)
-                        : Guid.NewGuid().ToString();
+                    item[keyName] = model.Type.GetProperty(keyName)?.PropertyType == typeof(string)
+                        ? Guid.NewGuid().ToString()
+                        : items.Select(stored => long.TryParse(Model.Text(stored[keyName]), out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
                 }
-                var key = KeyOf(area, item);
-                var index = key == null ? -1 : items.FindIndex(stored => KeyOf(area, stored) == key);
+                var index = items.FindIndex(stored => model.SameKey(stored, item));
                 var copy = item.DeepClone().AsObject();
                 if (index >= 0)
                 {
@@ -45,85 +69,51 @@ namespace ApiServer
         }
 
         /// <summary>
-        /// The stored object whose key equals one of the segments, else all the area's objects.
+        /// Copies of the model's objects that match, and of the models that are kinds of it and
+        /// keyed alike (custom and official articles are articles).
         /// </summary>
-        public JsonNode Get(string area, IEnumerable<string> segments)
+        public List<JsonObject> Find(string modelName, Func<JsonObject, bool> match)
         {
+            var model = Model.Of(modelName);
             lock (_lock)
             {
-                var items = Area(area);
-                foreach (var segment in segments)
+                return _collections.Where(pair => model.Includes(Model.Of(pair.Key)))
+                    .SelectMany(pair => pair.Value.Select(item => pair.Key == model.Name ? item.DeepClone().AsObject() : model.Shape(item)))
+                    .Where(match)
+                    .ToList();
+            }
+        }
+
+        /// <summary>Removes the model's objects that match; returns how many there were.</summary>
+        public int Remove(string modelName, Func<JsonObject, bool> match)
+        {
+            var model = Model.Of(modelName);
+            lock (_lock)
+            {
+                return _collections.Where(pair => model.Includes(Model.Of(pair.Key))).Sum(pair => pair.Value.RemoveAll(item => match(item)));
+            }
+        }
+
+        /// <summary>Stores every object of the start data file: {"Model": [objects], ...}.</summary>
+        public void Load(string file)
+        {
+            foreach (var (modelName, items) in JsonNode.Parse(File.ReadAllText(file)).AsObject())
+            {
+                foreach (var item in items.AsArray())
                 {
-                    var found = items.FirstOrDefault(stored => KeyOf(area, stored) == segment);
-                    if (found != null)
-                    {
-                        return found.DeepClone();
-                    }
+                    Save(modelName, item.AsObject());
                 }
-                return new JsonArray(items.Select(stored => stored.DeepClone()).ToArray());
             }
         }
 
-        /// <summary>
-        /// Removes the object with the body's key, or else with a key equal to one of the segments.
-        /// Returns false when nothing was stored under it.
-        /// </summary>
-        public bool Delete(string area, JsonObject body, IEnumerable<string> segments)
+        private List<JsonObject> Collection(string modelName)
         {
-            lock (_lock)
-            {
-                var items = Area(area);
-                var keys = body != null && KeyOf(area, body) is string bodyKey
-                    ? new[] { bodyKey }
-                    : segments.ToArray();
-                return items.RemoveAll(stored => keys.Contains(KeyOf(area, stored))) > 0;
-            }
-        }
-
-        private List<JsonObject> Area(string area)
-        {
-            if (!_areas.TryGetValue(area, out var items))
+            if (!_collections.TryGetValue(modelName, out var items))
             {
                 items = new List<JsonObject>();
-                _areas[area] = items;
+                _collections[modelName] = items;
             }
             return items;
-        }
-
-        private static string KeyName(string area, JsonObject item)
-        {
-            var names = item.Select(property => property.Key).ToList();
-            var singular = area.EndsWith("s", StringComparison.OrdinalIgnoreCase) ? area[..^1] : area;
-            return names.FirstOrDefault(name => string.Equals(name, "Id" + area, StringComparison.OrdinalIgnoreCase))
-                ?? names.FirstOrDefault(name => string.Equals(name, "Id" + singular, StringComparison.OrdinalIgnoreCase))
-                ?? names.FirstOrDefault(name => name.StartsWith("Id", StringComparison.Ordinal));
-        }
-
-        private static string KeyOf(string area, JsonObject item)
-        {
-            var keyName = KeyName(area, item);
-            return keyName == null || IsEmpty(item[keyName]) ? null : Text(item[keyName]);
-        }
-
-        private static bool IsEmpty(JsonNode value)
-        {
-            var text = Text(value);
-            return string.IsNullOrEmpty(text) || text == "0" || text == Guid.Empty.ToString();
-        }
-
-        private static string Text(JsonNode value)
-        {
-            if (value is not JsonValue plain)
-            {
-                return null;
-            }
-            return plain.GetValueKind() == JsonValueKind.String ? plain.GetValue<string>() : plain.ToJsonString();
-        }
-
-        private static long NextNumber(List<JsonObject> items, string keyName)
-        {
-            var numbers = items.Select(stored => long.TryParse(Text(stored[keyName]), out var n) ? n : 0);
-            return numbers.DefaultIfEmpty(0).Max() + 1;
         }
     }
 }

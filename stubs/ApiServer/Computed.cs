@@ -1,0 +1,300 @@
+// Stand-in for SELRELIA's REST backend: the answers it computes from what is stored, where the
+// general rules of Backend.cs would only store or list.
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using CalculationsService;
+using CalculationsService.CalcModel;
+using PelleZo.Mapper;
+using Api = PelleZo.ApiResponse;
+
+namespace ApiServer
+{
+    /// <summary>
+    /// The computed answers, by the name of the Library method a request comes from. Invoices,
+    /// payment instructions and booking details are worked out with the program's own
+    /// calculations (CalculationsService) on the stored invoice, treatment, lines and bookings.
+    /// </summary>
+    public static class Computed
+    {
+        private static readonly (Regex Name, Func<Call, IResult> Answer)[] Answers =
+        {
+            (new("CanDelete|CouldBeDeleted"), CanDelete),
+            (new("^Check"), Check),
+            (new("^GetNext.*No$"), NextNumber),
+            (new("^GetAllByYearForClinicHoliday$"), HolidayDates),
+            (new("^CopyFromDefault$"), call => call.Route.Model == "Clinic_Holiday" ? Copy(call, "Holiday", "Clinic_Holiday",
+                holiday => Model.IsEmpty(holiday["IdRegion"]) || Model.Equal(holiday["IdRegion"], call.Value("idRegion"))) : null),
+            (new("^CopyFromStandardToClinicMessageStandardText$"), call => Copy(call, "MessageStandardText", "ClinicMessageStandardText", _ => true)),
+            (new("^(GetRoles|GetRolesForUser|InsertUserRole|DeleteUserRole)$"), Roles),
+            (new("^InsertUser$"), Register),
+            (new("^TestConnectionToService$"), _ => Backend.Json("The backend stand-in answers")),
+            (new("^CreateXml$"), Xml),
+            (new("^InsertInvoice(FromTreatmentLines|FromTreatmentUnlockedLines|AndInvoiceTexts)$"), InvoiceFromLines),
+            (new("^(AddTreatmentLinesToInvoice|AddUnlockedToInvoice|RemoveTreatmentLinesFromInvoice)$"), LinesOfInvoice),
+            (new("^GetBookingDetails$"), call => Backend.Json(Serialize(BookingDetails(call.Store, call.Value("idInvoice"))))),
+            (new("^(GetPaymentInstruction|PayInvoice|PayInvoiceFromInstruction)$"), Pay),
+        };
+
+        /// <summary>The computed answer of the call's method; null where the general rules answer.</summary>
+        public static IResult Answer(Call call)
+        {
+            try
+            {
+                return Answers.Where(answer => answer.Name.IsMatch(call.Route.Name)).Select(answer => answer.Answer(call)).FirstOrDefault(result => result != null);
+            }
+            catch (KeyNotFoundException missing)
+            {
+                return Results.Text(missing.Message, statusCode: 404);
+            }
+        }
+
+        /// <summary>
+        /// True when no stored object refers to the ids under their names, but the objects they are
+        /// the key of (a note type to its id, a contract to its employee and clinic).
+        /// </summary>
+        private static IResult CanDelete(Call call)
+        {
+            var ids = Given(call);
+            var referred = call.Store.ModelNames().Select(Model.Of)
+                .Where(model => !model.Key.All(ids.ContainsKey))
+                .Any(model => call.Store.Find(model.Name, item => ids.All(id => item.ContainsKey(id.Key) && Model.Equal(item[id.Key], id.Value))).Count > 0);
+            return Backend.Json(!referred);
+        }
+
+        /// <summary>Whether a stored object of the model has the values given (the code: SecurityCode).</summary>
+        private static IResult Check(Call call)
+        {
+            var tests = Given(call).Select(given => (Property: call.Model.Properties.FirstOrDefault(p => p.Name.EndsWith(given.Key, StringComparison.OrdinalIgnoreCase))?.Name, given.Value))
+                .Where(test => test.Property != null)
+                .ToList();
+            return Backend.Json(tests.Count > 0 && call.Store.Find(call.Model.Name, item => tests.All(test => Model.Equal(item[test.Property], test.Value))).Count > 0);
+        }
+
+        /// <summary>The highest number (PersonNo, an article's No) among the objects the parameters name, plus one.</summary>
+        private static IResult NextNumber(Call call)
+        {
+            var property = call.Model.Properties.First(p => p.Name.EndsWith("No")).Name;
+            var numbers = call.Store.Find(call.Model.Name, Backend.Matching(call, list: true)).Select(item => long.TryParse(Model.Text(item[property]), out var n) ? n : 0);
+            return Backend.Json(numbers.DefaultIfEmpty(0).Max() + 1);
+        }
+
+        /// <summary>The dates in the year of the holidays the clinic keeps.</summary>
+        private static IResult HolidayDates(Call call)
+        {
+            var dates = call.Store.Find(call.Model.Name, Backend.Matching(call, list: true))
+                .Where(holiday => Model.Equal(holiday["IsCelebrated"], "true"))
+                .SelectMany(holiday => holiday["Dates"] as JsonArray ?? new JsonArray())
+                .Select(Model.Date)
+                .Where(date => date?.Year.ToString() == call.Value("year"))
+                .Distinct()
+                .Order();
+            return Backend.Json(new JsonArray(dates.Select(date => (JsonNode)date.Value).ToArray()));
+        }
+
+        /// <summary>
+        /// The defaults become the clinic's, in the properties the clinic's model has: the default
+        /// holidays (Holiday) of all regions and of the region given, kept (IsCelebrated); the
+        /// standard message texts. Answers whether there were any.
+        /// </summary>
+        private static IResult Copy(Call call, string from, string to, Func<JsonObject, bool> which)
+        {
+            var copied = call.Store.Find(from, which);
+            var model = Model.Of(to);
+            foreach (var item in copied)
+            {
+                item["IdClinic"] = call.Value("idClinic");
+                item["IsCelebrated"] = true;
+                call.Store.Save(to, new JsonObject(item.Where(pair => model.Property(pair.Key) != null).Select(pair => KeyValuePair.Create(pair.Key, pair.Value?.DeepClone()))));
+            }
+            return call.Route.Reads == "-" ? Results.Ok() : Backend.Json(copied.Count > 0);
+        }
+
+        /// <summary>
+        /// The roles (Role) and who holds them (UserRole: a role name and the account's user name);
+        /// an account is named by its id (AspNetUsers.Id).
+        /// </summary>
+        private static IResult Roles(Call call)
+        {
+            var store = call.Store;
+            if (call.Route.Name == "GetRoles")
+            {
+                return Backend.Json(new JsonArray(store.Find("Role", _ => true).Select(role => role["RoleName"]?.DeepClone()).ToArray()));
+            }
+            var account = store.Find("AspNetUsers", user => Model.Equal(user["Id"], call.Value("idUser") ?? call.Value("idAspNetUser"))).LastOrDefault()
+                ?? throw new KeyNotFoundException($"The stand-in holds no account for {call.Request.Path}");
+            var userName = Model.Text(account["UserName"]);
+            Func<JsonObject, bool> held = role => Model.Equal(role["Username"], userName) && (call.Value("RoleName") == null || Model.Equal(role["RoleName"], call.Value("RoleName")));
+            if (call.Route.Name == "GetRolesForUser")
+            {
+                return Backend.Json(new JsonArray(store.Find("UserRole", held).Select(role => role["RoleName"]?.DeepClone()).ToArray()));
+            }
+            store.Remove("UserRole", held);
+            if (call.Route.Name == "InsertUserRole")
+            {
+                store.Save("UserRole", new JsonObject { ["RoleName"] = call.Value("RoleName"), ["Username"] = userName });
+            }
+            return Results.Ok();
+        }
+
+        /// <summary>A registration makes the company's new login account (AspNetUsers); its password is not kept.</summary>
+        private static IResult Register(Call call)
+        {
+            var registration = call.Body as JsonObject ?? new JsonObject();
+            var account = new JsonObject { ["UserName"] = registration["Username"]?.DeepClone(), ["PhoneNumber"] = registration["Phone"]?.DeepClone() };
+            foreach (var name in new[] { "IdCompany", "Email", "LockoutEnabled", "LockoutEnd", "TwoFactorEnabled" })
+            {
+                account[name] = registration[name]?.DeepClone();
+            }
+            call.Store.Save("AspNetUsers", account);
+            return Results.Ok();
+        }
+
+        /// <summary>The collection agency's export of an invoice: the agency, the invoice and its person as XML.</summary>
+        private static IResult Xml(Call call)
+        {
+            var invoice = Stored(call.Store, "Invoice", call.Value("IdInvoice"));
+            var export = new XElement("CollectionAgencyExport", new XAttribute("Test", call.Value("Test") ?? "false"),
+                Element("CollectionAgency", call.Store.Find("CollectionAgency", agency => Model.Equal(agency["IdCollectionAgency"], call.Value("IdCollectionAgency"))).LastOrDefault()),
+                Element("Invoice", invoice),
+                Element("Person", call.Store.Find("Person", person => Model.Equal(person["IdPerson"], Model.Text(invoice["IdPerson"]))).LastOrDefault()));
+            return Backend.Json(export.ToString());
+        }
+
+        private static XElement Element(string name, JsonObject item)
+        {
+            return item == null ? null : new XElement(name, item.Where(pair => pair.Value is JsonValue).Select(pair => new XElement(pair.Key, Model.Text(pair.Value))));
+        }
+
+        /// <summary>
+        /// A new invoice of a treatment's lines: the stored lines that are neither locked nor
+        /// invoiced, the lines sent, or the selected ones (all with IsAll); totals, discount and
+        /// dates as CalculationsManager.CreateInvoiceFromTreatment works them out, the next
+        /// invoice number. The lines are stored with the invoice's id, and the invoice texts sent.
+        /// </summary>
+        private static IResult InvoiceFromLines(Call call)
+        {
+            var store = call.Store;
+            var model = call.Body as JsonObject;
+            var treatment = model?["Treatment"] as JsonObject ?? Stored(store, "Treatment", call.Value("idTreatment"));
+            var lines = call.Route.Name switch
+            {
+                "InsertInvoiceFromTreatmentLines" => Backend.Objects(call.Body).ToList(),
+                "InsertInvoiceFromTreatmentUnlockedLines" => Unlocked(store, call.Value("idTreatment")),
+                _ => Backend.Objects(model?[Model.Equal(model?["IsAll"], "true") ? "Lines" : "SelectedLines"]).ToList(),
+            };
+            var person = store.Find("Person", person => Model.Equal(person["IdPerson"], Model.Text(treatment["IdPerson"]))).LastOrDefault() ?? new JsonObject();
+            var calculated = new CalculationsManager().CreateInvoiceFromTreatment(
+                As<Api.Treatment>(treatment).MapToDataModel(),
+                As<Api.Person>(person).MapToDataModel(),
+                lines.Select(line => As<Api.TreatmentLine>(line).MapToCalcModel()).Select(line => { line.Date ??= DateTime.Today; return line; }).ToList());
+            calculated.InvoiceNumber = (int)store.Find("Invoice", _ => true).Select(invoice => long.TryParse(Model.Text(invoice["InvoiceNumber"]), out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
+            var invoice = store.Save("Invoice", Serialize(calculated.MapToApiResponse()));
+            foreach (var line in lines)
+            {
+                line["IdInvoice"] = invoice["IdInvoice"]?.DeepClone();
+                store.Save("TreatmentLine", line);
+            }
+            if (model?["InvoiceTexts"] is JsonObject texts)
+            {
+                texts["IdInvoice"] = invoice["IdInvoice"]?.DeepClone();
+                store.Save("InvoiceTexts", texts);
+            }
+            return Backend.Json(invoice);
+        }
+
+        /// <summary>Lines go onto the invoice (the lines sent, or the treatment's unlocked lines) or come off it.</summary>
+        private static IResult LinesOfInvoice(Call call)
+        {
+            var lines = call.Body is JsonObject model ? Backend.Objects(model["TreatmentLines"]).ToList() : Unlocked(call.Store, call.Value("idTreatment"));
+            foreach (var line in lines)
+            {
+                line["IdInvoice"] = call.Route.Name.StartsWith("Remove") ? null : call.Value("idInvoice");
+                call.Store.Save("TreatmentLine", line);
+            }
+            return Results.Ok();
+        }
+
+        private static List<JsonObject> Unlocked(JsonStore store, string idTreatment)
+        {
+            return store.Find("TreatmentLine", line => Model.Equal(line["IdTreatment"], idTreatment) && Model.IsEmpty(line["IdInvoice"]) && !Model.Equal(line["IsLocked"], "true"));
+        }
+
+        /// <summary>
+        /// A payment on an invoice: the instruction PaymentInstructionManager works out for the
+        /// amount and difference limit on the invoice's booking details; paying stores the
+        /// payment and the invoice's remain, paid amount and status from the instruction.
+        /// </summary>
+        private static IResult Pay(Call call)
+        {
+            var request = call.Body as JsonObject ?? new JsonObject();
+            PaymentInstruction instruction;
+            if (call.Route.Name == "PayInvoiceFromInstruction")
+            {
+                // Only its invoice and amounts are used; the booking details it carries have no
+                // constructor to read them back with.
+                request.Remove("IBDAfterPayment");
+                instruction = request.Deserialize<PaymentInstruction>(JsonStore.Json);
+            }
+            else
+            {
+                var details = BookingDetails(call.Store, Model.Text(request["IdInvoice"]));
+                instruction = new PaymentInstructionManager(Number(request["PaymentAmount"]), Number(request["DifferenceLimit"]), details.Invoice, details).GetPaymentInstruction();
+                if (call.Route.Name == "GetPaymentInstruction")
+                {
+                    return Backend.Json(Serialize(instruction));
+                }
+            }
+            var paid = instruction.InvoiceUpdatedByPayment ?? throw new KeyNotFoundException("The stand-in takes a payment instruction with its invoice");
+            var invoice = Stored(call.Store, "Invoice", paid.IdInvoice);
+            invoice["Remain"] = paid.Remain;
+            invoice["PaidAmount"] = paid.PaidAmount;
+            invoice["IdInvoiceStatus"] = paid.IdInvoiceStatus;
+            call.Store.Save("Invoice", invoice);
+            call.Store.Save("Payment", new JsonObject
+            {
+                ["IdInvoice"] = paid.IdInvoice,
+                ["IdPerson"] = invoice["IdPerson"]?.DeepClone(),
+                ["IdClinic"] = invoice["IdClinic"]?.DeepClone(),
+                ["PaymentAmount"] = instruction.PaymentAmount,
+                ["PaymentDate"] = DateTime.Today,
+                ["EntryDate"] = DateTime.Now,
+                ["IdAccountCode"] = request["IdAccountCode"]?.DeepClone(),
+                ["Text"] = request["Remark"]?.DeepClone(),
+            });
+            return Backend.Json(invoice);
+        }
+
+        /// <summary>The invoice with the balances of its bookings on the reminder and payment-plan accounts and on the patient's.</summary>
+        private static InvoiceBookingDetails BookingDetails(JsonStore store, string idInvoice)
+        {
+            var invoice = As<Api.Invoice>(Stored(store, "Invoice", idInvoice)).MapToCalcModel();
+            var bookings = store.Find("Booking", booking => Model.Equal(booking["IdInvoice"], idInvoice)).Select(booking => As<Api.Booking>(booking).MapToCalcModel()).ToList();
+            var calculations = new CalculationsManager();
+            return new InvoiceBookingDetails(invoice,
+                calculations.CalculateBalanceOnPassiveAccount(bookings, Enums.AccountCode.REMINDER),
+                calculations.CalculateBalanceOnPassiveAccount(bookings, Enums.AccountCode.PP_Interst),
+                calculations.CalculateInvoiceBalance(bookings));
+        }
+
+        /// <summary>The ids the parameters give, under their names.</summary>
+        private static Dictionary<string, string> Given(Call call)
+        {
+            return call.Values.Where(pair => !string.IsNullOrEmpty(pair.Value)).ToDictionary(pair => char.ToUpper(pair.Key[0]) + pair.Key[1..], pair => pair.Value, StringComparer.OrdinalIgnoreCase);
+        }
+
+        private static JsonObject Stored(JsonStore store, string modelName, string key)
+        {
+            var model = Model.Of(modelName);
+            return store.Find(modelName, item => Model.Equal(item[model.Key[0]], key)).LastOrDefault()
+                ?? throw new KeyNotFoundException($"The stand-in holds no {modelName} {key}");
+        }
+
+        private static T As<T>(JsonObject item) => item.Deserialize<T>(JsonStore.Json);
+
+        private static JsonObject Serialize(object value) => JsonSerializer.SerializeToNode(value, JsonStore.Json).AsObject();
+
+        private static decimal Number(JsonNode value) => decimal.TryParse(Model.Text(value), System.Globalization.CultureInfo.InvariantCulture, out var number) ? number : 0;
+    }
+}
