@@ -35,7 +35,7 @@ namespace SELRELIA
         /// <value>
         /// The client identifier.
         /// </value>
-        private static readonly string ClientId = "your-client-id";
+        private static readonly string ClientId = System.Configuration.ConfigurationManager.AppSettings["ClientId"] ?? "your-client-id";
         /// <summary>
         /// Gets the redirect URI.
         /// </summary>
@@ -79,7 +79,7 @@ namespace SELRELIA
         /// <summary>
         /// The authority base
         /// </summary>
-        private static string AuthorityBase = $"https://{AzureAdB2CHostname}/tfp/{Tenant}/";
+        private static string AuthorityBase = System.Configuration.ConfigurationManager.AppSettings["AuthorityBase"] ?? $"https://{AzureAdB2CHostname}/tfp/{Tenant}/";
 
         /// <summary>
         /// Gets the authority sign up sign in.
