@@ -24,6 +24,8 @@ namespace ApiServer
             var backend = new Backend(store, new RouteTable(Path.Combine(AppContext.BaseDirectory, "routes.tsv")));
 
             app.Map("/api/{**rest}", backend.Answer);
+            // The sign-in stand-in signs in the start data's login user.
+            B2CSignIn.Map(app, () => store.List<PelleZo.User>().First() is var user ? (user.Id, user.Username, user.IdClinic, user.IdCompany) : default);
             app.MapGet("/files/{id}/{**name}", (string id) => backend.Download(id));
             app.MapFallback((HttpRequest request) =>
                 Results.Text($"The stand-in has no route for {request.Method} {request.Path}", statusCode: 404));
