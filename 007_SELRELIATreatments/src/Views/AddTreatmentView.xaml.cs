@@ -19,5 +19,22 @@ namespace SELRELIA.Treatments.Views
             // Language is set first so the elements built here inherit it as they are created.
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The lines selected in the treatment or cost-estimate grid are the view model's
+        /// SelectedPositions or SelectedCEPositions, which editing, deleting and putting the
+        /// selected lines on the invoice act on.
+        /// </summary>
+        private void TreatmentLinesSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var lines = ((DataGrid)sender).SelectedItems.OfType<PelleZo.ApiResponse.TreatmentLine>().ToList();
+            if (DataContext is ViewModels.AddTreatmentViewModel viewModel)
+            {
+                if (sender == TreatmentLinesCE)
+                    viewModel.SelectedCEPositions = lines;
+                else
+                    viewModel.SelectedPositions = lines;
+            }
+        }
     }
 }
