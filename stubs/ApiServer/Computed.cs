@@ -8,6 +8,7 @@ using CalculationsService;
 using CalculationsService.CalcModel;
 using PelleZo.Mapper;
 using Api = PelleZo.ApiResponse;
+using DeleteOption = PelleZo.ApiRequest.Delete;
 
 namespace ApiServer
 {
@@ -24,9 +25,10 @@ namespace ApiServer
             (new("^Check"), Check),
             (new("^GetNext.*No$"), NextNumber),
             (new("^GetAllByYearForClinicHoliday$"), HolidayDates),
-            (new("^CopyFromDefault$"), call => call.Route.Model == "Clinic_Holiday" ? Copy(call, "Holiday", "Clinic_Holiday",
-                holiday => Model.IsEmpty(holiday["IdRegion"]) || Model.Equal(holiday["IdRegion"], call.Value("idRegion"))) : null),
-            (new("^CopyFromStandardToClinicMessageStandardText$"), call => Copy(call, "MessageStandardText", "ClinicMessageStandardText", _ => true)),
+            (new("^(Copy|AddAllActive)"), Copy),
+            (new("^ApplyWeekToPeriod$"), WeekToPeriod),
+            (new("^(Repeat|EditRepeatingWorkingTime)$"), Repeat),
+            (new("^DeleteRepeatingWorkingTime$"), DeleteRepeating),
             (new("^(GetRoles|GetRolesForUser|InsertUserRole|DeleteUserRole)$"), Roles),
             (new("^InsertUser$"), Register),
             (new("^TestConnectionToService$"), _ => Backend.Json("The backend stand-in answers")),
@@ -94,21 +96,95 @@ namespace ApiServer
         }
 
         /// <summary>
-        /// The defaults become the clinic's, in the properties the clinic's model has: the default
-        /// holidays (Holiday) of all regions and of the region given, kept (IsCelebrated); the
-        /// standard message texts. Answers whether there were any.
+        /// What each copy takes: the defaults (or the source's objects), the model they become, and
+        /// which of them, beside those whose properties the parameters name (the clinic's
+        /// appointment types by idClinic).
         /// </summary>
-        private static IResult Copy(Call call, string from, string to, Func<JsonObject, bool> which)
+        private static readonly (string Method, string From, string To, Func<Call, JsonObject, bool> Which)[] Copies =
         {
-            var copied = call.Store.Find(from, which);
-            var model = Model.Of(to);
-            foreach (var item in copied)
+            ("ClinicHolidayEndpoint.CopyFromDefault", "Holiday", "Clinic_Holiday",
+                (call, holiday) => Model.IsEmpty(holiday["IdRegion"]) || Model.Equal(holiday["IdRegion"], call.Value("idRegion"))),
+            ("MessagesEndPoint.CopyFromStandardToClinicMessageStandardText", "MessageStandardText", "ClinicMessageStandardText", null),
+            ("ClinicNoteTypeEndpoint.CopyDefault", "NoteType", "ClinicNoteType", null),
+            ("ClinicTreatmentTitleEndpoint.CopyDefault", "TreatmentTitle", "ClinicTreatmentTitle", null),
+            ("ClinicInactivStatusEndpoint.CopyDefault", "InactivStatus", "ClinicInactivStatus", null),
+            ("ClinicMHEndpoint.CopyDefaultMHCategory", "MHCategory", "ClinicMHCategory", null),
+            ("ClinicMHEndpoint.CopyDefaultMHToolboxGroup", "MHToolboxGroup", "ClinicMHToolboxGroup", null),
+            // An item goes into the clinic's copy of its group; one whose group the clinic has not copied stays out.
+            ("ClinicMHEndpoint.CopyDefaultMHToolboxItem", "MHToolboxItem", "ClinicMHToolboxItem",
+                (call, item) => (item["IdClinicMHTooboxGroup"] = call.Store.Find("ClinicMHToolboxGroup", group => Model.Equal(group["IdClinic"], call.Value("idClinic"))
+                    && Model.Equal(group["IdMHToolboxGroup"], Model.Text(item["IdMHToolboxGroup"]))).LastOrDefault()?["IdClinicMHToolboxGroup"]?.DeepClone()) != null),
+            ("CompanyCancelingReasonEndpoint.CopyFromDefaultToCCReason", "CancelingReason", "CompanyCancelingReason", null),
+            ("ClinicAcceptorCompanyEndpoint.CopyDefault", "DefaultAcceptorCompany", "ClinicAcceptorCompany", null),
+            // The privileges of the employee's function.
+            ("EmployeePrivilegeEndpoint.CopyFromDefault", "DefaultPrivilege", "EmployeePrivilege", (call, privilege) => Model.Equal(privilege["IdEmployeeFunction"],
+                Model.Text(call.Store.Find("Employee", employee => Model.Equal(employee["IdEmployee"], call.Value("IdEmployee"))).LastOrDefault()?["IdEmployeeFunction"]))),
+            ("PractitionerClinicAppTypeEndPoint.CopyAllFromClinic", "ClinicAppointmentType", "Practitioner_ClinicAppointmentType", null),
+            ("PractitionerClinicAppTypeEndPoint.CopyGroupFromClinic", "ClinicAppointmentType", "Practitioner_ClinicAppointmentType",
+                (call, type) => Model.Equal(type["IdAppointmentTypeGroup"], call.Value("idAppTypeGroup"))),
+            ("ClinicEndpoint.AddAllActiveArticleCatalogsToClinic", "ArticleCatalog", "Clinic_ArticleCatalog", (_, catalog) => Model.Equal(catalog["Active"], "true")),
+        };
+
+        /// <summary>
+        /// The defaults become the clinic's (the company's, the employee's), as the Copies table
+        /// says: a copy has the values of the default that its model has, in the language given
+        /// (idLanguage) where the default has a translation, the default's key, and the ids that
+        /// the parameters give (idClinic: IdClinic); the source object itself where its model holds
+        /// one (a practitioner's appointment type its ClinicAppointmentType); Active, IsActive or
+        /// IsCelebrated where the default does not say. A default already copied there (the same
+        /// ids) is left as it is. Answers whether there were any.
+        /// </summary>
+        private static IResult Copy(Call call)
+        {
+            var (_, fromName, toName, which) = Copies.FirstOrDefault(copy => copy.Method == call.Route.Method);
+            if (fromName == null)
             {
-                item["IdClinic"] = call.Value("idClinic");
-                item["IsCelebrated"] = true;
-                call.Store.Save(to, new JsonObject(item.Where(pair => model.Property(pair.Key) != null).Select(pair => KeyValuePair.Create(pair.Key, pair.Value?.DeepClone()))));
+                return null;
             }
-            return call.Route.Reads == "-" ? Results.Ok() : Backend.Json(copied.Count > 0);
+            var (from, to) = (Model.Of(fromName), Model.Of(toName));
+            var named = call.Values.Where(pair => from.Property(pair.Key) != null).ToList();
+            var defaults = call.Store.Find(from.Name, item => named.All(pair => Model.Equal(item[from.Property(pair.Key)], pair.Value)) && (which == null || which(call, item)));
+            foreach (var item in defaults)
+            {
+                Translate(call, from, item);
+                var copy = new JsonObject(item.Where(pair => to.Property(pair.Key) != null || from.Key.Contains(pair.Key)).Select(pair => KeyValuePair.Create(pair.Key, pair.Value?.DeepClone())));
+                foreach (var (name, value) in call.Values.Where(pair => to.Property(pair.Key) != null && !string.IsNullOrEmpty(pair.Value)))
+                {
+                    copy[to.Property(name)] = value;
+                }
+                foreach (var property in to.Properties.Where(p => from.Type != typeof(object) && p.PropertyType == from.Type))
+                {
+                    copy[property.Name] = item.DeepClone();
+                }
+                foreach (var flag in to.Properties.Where(p => p.PropertyType == typeof(bool) && (p.Name is "Active" or "IsActive" or "IsCelebrated") && !copy.ContainsKey(p.Name)))
+                {
+                    copy[flag.Name] = true;
+                }
+                var ids = copy.Where(pair => pair.Key.StartsWith("Id")).Select(pair => (pair.Key, Text: Model.Text(pair.Value))).ToList();
+                if (call.Store.Find(to.Name, stored => ids.All(id => Model.Equal(stored[id.Key], id.Text))).Count == 0)
+                {
+                    call.Store.Save(to.Name, copy);
+                }
+            }
+            return call.Route.Reads == "-" ? Results.Ok() : Backend.Json(defaults.Count > 0);
+        }
+
+        /// <summary>
+        /// The default's texts in the language given (idLanguage), where a translation of it is
+        /// stored (NoteTypeTranslation by IdNoteType) or held in it (MHToolboxGroup.Translations).
+        /// </summary>
+        private static void Translate(Call call, Model from, JsonObject item)
+        {
+            var key = from.Key.FirstOrDefault();
+            var language = call.Value("idLanguage");
+            var translation = language == null || key == null ? null
+                : call.Store.Find(from.Name + "Translation", stored => Model.Equal(stored[key], Model.Text(item[key])))
+                    .Concat(item.Select(pair => pair.Value).OfType<JsonArray>().SelectMany(Backend.Objects))
+                    .LastOrDefault(translated => Model.Equal(translated["IdLanguage"], language));
+            foreach (var (name, value) in translation?.Where(pair => !pair.Key.StartsWith("Id")).ToList() ?? new())
+            {
+                item[name] = value?.DeepClone();
+            }
         }
 
         /// <summary>
@@ -276,6 +352,109 @@ namespace ApiServer
                 calculations.CalculateBalanceOnPassiveAccount(bookings, Enums.AccountCode.REMINDER),
                 calculations.CalculateBalanceOnPassiveAccount(bookings, Enums.AccountCode.PP_Interst),
                 calculations.CalculateInvoiceBalance(bookings));
+        }
+
+        /// <summary>
+        /// The employee's working times of the week from FirstDayOfWeek go to the same weekday of
+        /// each following week up to ApplyToPeriodTo (from ApplyToPeriodFrom on), in place of the
+        /// employee's working times of those days; the copies belong to no repeat.
+        /// </summary>
+        private static IResult WeekToPeriod(Call call)
+        {
+            var request = call.Body as JsonObject ?? new JsonObject();
+            var employee = Model.Text(request["IdEmployee"]);
+            if (employee == null || Model.Date(request["FirstDayOfWeek"]) is not DateTime first || Model.Date(request["ApplyToPeriodTo"]) is not DateTime last)
+            {
+                return Results.Ok();
+            }
+            Func<JsonObject, DateTime, int, bool> within = (time, day, days) => Model.Equal(time["IdEmployee"], employee)
+                && Model.Date(time["Date"]) is DateTime date && date.Date >= day && date.Date < day.AddDays(days);
+            var week = call.Store.Find("PractitionerWorkingTime", time => within(time, first.Date, 7));
+            var start = new[] { first.Date.AddDays(7), Model.Date(request["ApplyToPeriodFrom"])?.Date ?? first.Date }.Max();
+            for (var day = start; day <= last.Date; day = day.AddDays(1))
+            {
+                call.Store.Remove("PractitionerWorkingTime", time => within(time, day, 1));
+                foreach (var time in week.Where(time => (day - Model.Date(time["Date"]).Value.Date).Days % 7 == 0))
+                {
+                    call.Store.Save("PractitionerWorkingTime", OnDay(time, day, null));
+                }
+            }
+            return Results.Ok();
+        }
+
+        /// <summary>The intervals of a repeat (RepeatingTime 1, 2, 3: days, weeks, months), n of them after a day.</summary>
+        private static readonly Func<DateTime, int, DateTime>[] Repeats = { (day, n) => day.AddDays(n), (day, n) => day.AddDays(7 * n), (day, n) => day.AddMonths(n) };
+
+        /// <summary>
+        /// A repeating working time: its header is stored, and the header's working times are made
+        /// (an edit: anew) from the one sent, on DateFrom and every Step intervals of its
+        /// IdRepeatingTime up to DateTo; on DateFrom alone where it names no repeat.
+        /// </summary>
+        private static IResult Repeat(Call call)
+        {
+            var request = call.Body as JsonObject ?? new JsonObject();
+            if (request["Header"] is not JsonObject header || request["WorkingTime"] is not JsonObject time || Model.Date(header["DateFrom"]) is not DateTime from)
+            {
+                return Results.Ok();
+            }
+            var id = call.Store.Save("WorkingTimeHeader", header)["IdWorkingTimeHeader"];
+            call.Store.Remove("PractitionerWorkingTime", stored => Model.Equal(stored["IdWorkingTimeHeader"], Model.Text(id)));
+            var repeat = int.TryParse(Model.Text(header["IdRepeatingTime"]), out var r) && r >= 1 && r <= Repeats.Length ? Repeats[r - 1] : null;
+            var step = int.TryParse(Model.Text(header["Step"]), out var s) && s > 1 ? s : 1;
+            var to = Model.Date(header["DateTo"]) ?? from;
+            var days = new List<DateTime> { from.Date };
+            while (repeat != null && repeat(from.Date, days.Count * step) <= to.Date)
+            {
+                days.Add(repeat(from.Date, days.Count * step));
+            }
+            foreach (var day in days)
+            {
+                call.Store.Save("PractitionerWorkingTime", OnDay(time, day, id));
+            }
+            return Results.Ok();
+        }
+
+        /// <summary>
+        /// Deletes the working times of the header's series (DeleteOption RepeatingWorkingTime…) or
+        /// of the contract's employee at its clinic (…ForContract…), those from From to To for the
+        /// options of a period; the header goes when none of its working times is left.
+        /// </summary>
+        private static IResult DeleteRepeating(Call call)
+        {
+            var request = call.Body as JsonObject ?? new JsonObject();
+            var option = Enum.TryParse<DeleteOption>(Model.Text(request["DeleteOption"]), out var o) ? o : DeleteOption.RepeatingWorkingTime;
+            var series = option is DeleteOption.RepeatingWorkingTime or DeleteOption.RepeatingWorkingTimeForPeriod;
+            var period = option is DeleteOption.RepeatingWorkingTimeForPeriod or DeleteOption.ForContractForPeriod;
+            var header = Model.Text(request["Header"]?["IdWorkingTimeHeader"]);
+            var contract = request["Contract"] as JsonObject ?? new JsonObject();
+            var (employee, clinic) = (Model.Text(contract["IdEmployee"]), Model.Text(contract["IdClinic"]));
+            var (from, to) = (Model.Date(request["From"])?.Date, Model.Date(request["To"])?.Date);
+            call.Store.Remove("PractitionerWorkingTime", time => (series ? header != null && Model.Equal(time["IdWorkingTimeHeader"], header)
+                    : employee != null && clinic != null && Model.Equal(time["IdEmployee"], employee) && Model.Equal(time["IdClinic"], clinic))
+                && (!period || (Model.Date(time["Date"])?.Date is DateTime date && date >= from && date <= to)));
+            if (header != null && call.Store.Find("PractitionerWorkingTime", time => Model.Equal(time["IdWorkingTimeHeader"], header)).Count == 0)
+            {
+                call.Store.Remove("WorkingTimeHeader", stored => Model.Equal(stored["IdWorkingTimeHeader"], header));
+            }
+            return Results.Ok();
+        }
+
+        /// <summary>
+        /// A new working time like the one given on another day, from its time of day for as long,
+        /// under the repeat header given (or none).
+        /// </summary>
+        private static JsonObject OnDay(JsonObject time, DateTime day, JsonNode header)
+        {
+            var copy = time.DeepClone().AsObject();
+            var timeFrom = Model.Date(time["TimeFrom"]) ?? day;
+            copy["IdPractitionerWorkingTime"] = null;
+            copy["IdWorkingTimeHeader"] = header?.DeepClone();
+            copy["Date"] = day;
+            copy["TimeFrom"] = day + timeFrom.TimeOfDay;
+            copy["TimeTo"] = day + timeFrom.TimeOfDay + ((Model.Date(time["TimeTo"]) ?? timeFrom) - timeFrom);
+            copy["EntryDate"] = DateTime.Now;
+            copy["ModificationDate"] = DateTime.Now;
+            return copy;
         }
 
         /// <summary>The ids the parameters give, under their names.</summary>

@@ -10,9 +10,10 @@ namespace ApiServer
     /// A model of the store: its PelleZo type (by name; PelleZo.ApiResponse first) and its key.
     /// The key is Id + the type's name (IdClinic of Clinic), else Id, else the Id… property whose
     /// name ends the type's (IdArticle of CustomArticle; not where it joins two models, as
-    /// Employee_Clinic does); a model without one is named by its Id… properties together (a
-    /// contract by IdEmployee and IdClinic, settings by IdClinic), and a log, or a model without
-    /// any, gets a number of the stand-in's own (IdMessageLog). A model whose name ends with
+    /// Employee_Clinic does, or holds nothing but ids, as DefaultPrivilege); a model without one
+    /// is named by its Id… properties together (a contract by IdEmployee and IdClinic, settings by
+    /// IdClinic), and a log, or a model without any, gets a number of the stand-in's own
+    /// (IdMessageLog). A model whose name ends with
     /// another's and that is keyed alike is a kind of it (CustomArticle and OfficialArticle of
     /// Article): reads of the other list it too.
     /// </summary>
@@ -32,7 +33,7 @@ namespace ApiServer
             var ids = Properties.Where(p => p.Name.StartsWith("Id")).ToList();
             var own = ids.FirstOrDefault(p => p.Name.Equals("Id" + name.Replace("_", ""), StringComparison.OrdinalIgnoreCase))
                 ?? ids.FirstOrDefault(p => p.Name == "Id")
-                ?? ids.FirstOrDefault(p => p.Name.Length > 2 && name.EndsWith(p.Name[2..]) && NamesItself(name, p.Name[2..]));
+                ?? ids.FirstOrDefault(p => p.Name.Length > 2 && name.EndsWith(p.Name[2..]) && NamesItself(name, p.Name[2..]) && ids.Count < Properties.Length);
             var together = ids.Where(p => Nullable.GetUnderlyingType(p.PropertyType) == null).Select(p => p.Name).ToArray();
             Generated = own?.Name ?? (together.Length == 0 || name.EndsWith("Log") ? "Id" + name.Replace("_", "") : null);
             Key = Generated != null ? new[] { Generated } : together;
