@@ -30,6 +30,7 @@ namespace ApiServer
             (new("^(Repeat|EditRepeatingWorkingTime)$"), Repeat),
             (new("^DeleteRepeatingWorkingTime$"), DeleteRepeating),
             (new("^(GetRoles|GetRolesForUser|InsertUserRole|DeleteUserRole)$"), Roles),
+            (new("^GetByClinic(AndPractitioner)?$"), Privileges),
             (new("^InsertUser$"), Register),
             (new("^TestConnectionToService$"), _ => Backend.Json("The backend stand-in answers")),
             (new("^CreateXml$"), Xml),
@@ -455,6 +456,28 @@ namespace ApiServer
             copy["EntryDate"] = DateTime.Now;
             copy["ModificationDate"] = DateTime.Now;
             return copy;
+        }
+
+        /// <summary>
+        /// An employee's privileges at a clinic with their names attached: the privilege's (which
+        /// the advanced mode matches), the practitioner's and the clinic's.
+        /// </summary>
+        private static IResult Privileges(Call call)
+        {
+            if (call.Model.Name != nameof(Api.EmployeePrivilege))
+            {
+                return null;
+            }
+            var ids = Given(call);
+            var held = call.Store.Find(call.Model.Name, item => ids.All(id => Model.Equal(item[id.Key], id.Value)));
+            foreach (var item in held)
+            {
+                var idClinic = Model.Text(item["IdClinic"]);
+                item["PrivilegeName"] = call.Store.Find(nameof(Api.Privilege), privilege => Model.Equal(privilege["IdPrivilege"], Model.Text(item["IdPrivilege"]))).FirstOrDefault()?["Name"]?.DeepClone();
+                item["PractitionerName"] = call.Store.Find(nameof(Api.Employee_Clinic), contract => Model.Equal(contract["IdEmployee"], Model.Text(item["IdEmployee"])) && Model.Equal(contract["IdClinic"], idClinic)).FirstOrDefault()?["PractitionerName"]?.DeepClone();
+                item["ClinicName"] = call.Store.Find(nameof(Api.Clinic), clinic => Model.Equal(clinic["IdClinic"], idClinic)).FirstOrDefault()?["Name"]?.DeepClone();
+            }
+            return Backend.Json(new JsonArray(held.ToArray()));
         }
 
         /// <summary>The ids the parameters give, under their names.</summary>
