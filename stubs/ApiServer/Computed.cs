@@ -468,8 +468,7 @@ namespace ApiServer
             {
                 return null;
             }
-            var ids = Given(call);
-            var held = call.Store.Find(call.Model.Name, item => ids.All(id => Model.Equal(item[id.Key], id.Value)));
+            var held = call.Store.Find(call.Model.Name, Backend.Matching(call, list: true));
             foreach (var item in held)
             {
                 var idClinic = Model.Text(item["IdClinic"]);
