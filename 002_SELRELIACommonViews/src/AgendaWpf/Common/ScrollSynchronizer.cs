@@ -31,7 +31,7 @@ namespace AgendaWpf.Common
 
         /// <summary>
         /// Maps each registered viewer to its group. A viewer is held here until its group is
-        /// cleared or changed, which keeps it from being collected.
+        /// cleared or changed or it is unloaded, which keeps it from being collected meanwhile.
         /// </summary>
         static Dictionary<ScrollViewer, string> scrollViewers = new Dictionary<ScrollViewer, string>();
         /// <summary>
@@ -50,6 +50,8 @@ namespace AgendaWpf.Common
                 // was registered below.
                 if (!string.IsNullOrEmpty((string)e.OldValue))
                 {
+                    scrollViewer.Loaded -= ScrollViewer_Loaded;
+                    scrollViewer.Unloaded -= ScrollViewer_Unloaded;
                     if (scrollViewers.ContainsKey(scrollViewer))
                     {
                         scrollViewer.ScrollChanged -= ScrollViewer_ScrollChanged;
@@ -85,7 +87,37 @@ namespace AgendaWpf.Common
                     // through the removal above first.
                     scrollViewers.Add(scrollViewer, (string)e.NewValue);
                     scrollViewer.ScrollChanged += ScrollViewer_ScrollChanged;
+                    scrollViewer.Loaded += ScrollViewer_Loaded;
+                    scrollViewer.Unloaded += ScrollViewer_Unloaded;
                 }
+            }
+        }
+
+        private static void ScrollViewer_Unloaded(object sender, RoutedEventArgs e)
+        {
+            ScrollViewer scrollViewer = (ScrollViewer)sender;
+            if (scrollViewers.Remove(scrollViewer))
+            {
+                scrollViewer.ScrollChanged -= ScrollViewer_ScrollChanged;
+            }
+        }
+
+        private static void ScrollViewer_Loaded(object sender, RoutedEventArgs e)
+        {
+            ScrollViewer scrollViewer = (ScrollViewer)sender;
+            string group = GetScrollGroup(scrollViewer);
+            if (!string.IsNullOrEmpty(group) && !scrollViewers.ContainsKey(scrollViewer))
+            {
+                if (horizontalScrollOffsets.ContainsKey(group))
+                {
+                    scrollViewer.ScrollToHorizontalOffset(horizontalScrollOffsets[group]);
+                }
+                if (verticalScrollOffsets.ContainsKey(group))
+                {
+                    scrollViewer.ScrollToVerticalOffset(verticalScrollOffsets[group]);
+                }
+                scrollViewers.Add(scrollViewer, group);
+                scrollViewer.ScrollChanged += ScrollViewer_ScrollChanged;
             }
         }
 
