@@ -8,12 +8,15 @@ namespace SELRELIA.CommonViews.Common
 {
     public class RichTextBoxHelper : DependencyObject
     {
+        private static bool _isUpdatingFromDocument;
+
         public static readonly DependencyProperty DocumentXamlProperty = DependencyProperty.RegisterAttached("DocumentXaml", typeof(string), typeof(RichTextBoxHelper), new FrameworkPropertyMetadata()
         {
             BindsTwoWayByDefault = true,
             PropertyChangedCallback = (obj, e) =>
             {
                 var richTextBox = (RichTextBox)obj;
+                if (_isUpdatingFromDocument) return;
 
                 // Parse the RTF text to a document
                 var xaml = GetDocumentXaml(richTextBox);
@@ -33,7 +36,15 @@ namespace SELRELIA.CommonViews.Common
                     {
                         MemoryStream buffer = new MemoryStream();
                         range.Save(buffer, DataFormats.Rtf);
-                        SetDocumentXaml(richTextBox, Encoding.UTF8.GetString(buffer.ToArray()));
+                        _isUpdatingFromDocument = true;
+                        try
+                        {
+                            SetDocumentXaml(richTextBox, Encoding.UTF8.GetString(buffer.ToArray()));
+                        }
+                        finally
+                        {
+                            _isUpdatingFromDocument = false;
+                        }
                     }
                 };
             }
