@@ -123,7 +123,7 @@ namespace SELRELIA.CommonViews.Message
             if (parameters.ContainsKey("Person"))
             {
                 Salutation result = SharedData.Salutations.Where(s => s.IdSalutation == (parameters["Person"] as Person).IdSalutation).FirstOrDefault();
-                string value = result.GetType().GetRuntimeProperty(propertyName).GetValue(result).ToString();
+                string value = result == null ? string.Empty : result.GetType().GetRuntimeProperty(propertyName).GetValue(result)?.ToString() ?? string.Empty;
                 text = text.Replace(placeHolderString, value);
             }
 
@@ -137,7 +137,7 @@ namespace SELRELIA.CommonViews.Message
         {
             if (parameters.ContainsKey("Person"))
             {
-                string value = parameters["Person"].GetType().GetRuntimeProperty(propertyName).GetValue(parameters["Person"]).ToString();
+                string value = parameters["Person"].GetType().GetRuntimeProperty(propertyName).GetValue(parameters["Person"])?.ToString() ?? string.Empty;
                 text = text.Replace(placeHolderString, value);
             }
             return text;
