@@ -381,9 +381,10 @@ namespace SELRELIA.CommonViews.ViewModels
 
                 TryCloseAsync(true);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // Any failure closes the dialog with false and shows no message.
+                // Any failure shows the error and closes the dialog with false.
+                ExceptionHelper.ShowErrorView(e);
                 TryCloseAsync(false);
             }
         }
