@@ -190,8 +190,10 @@ namespace SELRELIA.CommonViews.ViewModels
             TryCloseAsync(false);
         }
 
+        private bool _saveFailed;
+
         /// <summary>
-        /// The button is disabled for the whole save and is not re-enabled on failure. A src that
+        /// The button is disabled for the whole save and is re-enabled when SaveAsync fails. A src that
         /// is not a Button throws, and the catch below handles it.
         /// </summary>
         public async Task Save(object src)
@@ -204,9 +206,11 @@ namespace SELRELIA.CommonViews.ViewModels
                 SelectedClinicAcceptorCompany.City = City;
                 SelectedClinicAcceptorCompany.IdAcceptorCompanyType = SelectedAcceptorCompanyType.IdAcceptorCompanyType;
                 await SaveAsync();
-                // The dialog closes with true even when SaveAsync has caught and reported an error
-                // itself.
-                TryCloseAsync(true);
+                // The dialog stays open when SaveAsync has caught and reported an error itself.
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as Button).IsEnabled = true;
             }
             catch (Exception ex)
             {
@@ -216,6 +220,7 @@ namespace SELRELIA.CommonViews.ViewModels
 
         public async Task SaveAsync()
         {
+            _saveFailed = false;
             try
             {
                 if (SelectedClinicAcceptorCompany.IdClinicAcceptorCompany == "")
@@ -233,6 +238,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
+                _saveFailed = true;
                 ExceptionHelper.ErrorHandling(ex, "Error on saving Garantor");
             }
         }
