@@ -24,6 +24,8 @@ namespace SELRELIA.CommonViews.ViewModels
     {
         public EndpointFactory _endpointFactory;
 
+        private bool _saveFailed;
+
         private Clinic _clinic;
         public Clinic Clinic
         {
@@ -201,9 +203,12 @@ namespace SELRELIA.CommonViews.ViewModels
                 SelectedClinicAppointmentTypes.Duration = SelectedDuration;
 
                 await SaveAsync();
-                // The dialog closes with true even when SaveAsync has caught and reported an
+                // The dialog closes with true only when SaveAsync has not caught and reported an
                 // error.
-                TryCloseAsync(true);
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as Button).IsEnabled = true;
             }
             catch (Exception ex)
             {
@@ -214,6 +219,7 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             try
             {
+                _saveFailed = false;
                 if (SelectedClinicAppointmentTypes.IdClinicAppointmentType == "")
                 {
                     await _endpointFactory.ClinicAppointmentTypeEndpoint.InsertClinicAppointmentType(SelectedClinicAppointmentTypes);
@@ -229,6 +235,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
+                _saveFailed = true;
                 ExceptionHelper.ErrorHandling(ex, "Add new appointment type");
             }
 
