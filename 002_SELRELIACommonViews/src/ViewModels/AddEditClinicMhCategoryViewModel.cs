@@ -20,6 +20,8 @@ namespace SELRELIA.CommonViews.ViewModels
     {
         public EndpointFactory _endpointFactory;
 
+        private bool _saveSucceeded;
+
         private Clinic _clinic;
         public Clinic Clinic
         {
@@ -131,9 +133,12 @@ namespace SELRELIA.CommonViews.ViewModels
                 string s = Colour.Remove(0, 1);
                 SelectedClinicMHCategories.Colour = int.Parse(s, System.Globalization.NumberStyles.HexNumber).ToString();
                 await SaveAsync();
-                // Runs even when SaveAsync caught and reported a failure, because SaveAsync does
-                // not rethrow.
-                TryCloseAsync(true);
+                // SaveAsync reports its own failures and does not rethrow, so its outcome is
+                // checked before closing.
+                if (_saveSucceeded)
+                    TryCloseAsync(true);
+                else
+                    (src as Button).IsEnabled = true;
             }
             catch (Exception e)
             {
@@ -144,6 +149,7 @@ namespace SELRELIA.CommonViews.ViewModels
 
         public async Task SaveAsync()
         {
+            _saveSucceeded = false;
             try
             {
 
@@ -158,6 +164,7 @@ namespace SELRELIA.CommonViews.ViewModels
                     await _endpointFactory.ClinicMHEndpoint.UpdateClinicMHCategory(_selecteClinicMHCategories);
                     DisplayInfoHelper.ShowShortInfoMessage(Translations.Resources.clinicMHCategoryUpdated, true);
                 }
+                _saveSucceeded = true;
 
             }
             catch (Exception e)
