@@ -43,9 +43,9 @@ namespace SELRELIA.CommonViews.ViewModels
             {
                 mode = Mode.Editing;
                 Text = _selectedGroup.Name;
-                // Stored decimal becomes uppercase hex without padding, e.g. "16711680" gives
+                // Stored decimal becomes uppercase hex padded to six digits, e.g. "16711680" gives
                 // "FF0000", shown as "#FF0000".
-                Colour = Convert.ToInt32(_selectedGroup.Colour).ToString("X");
+                Colour = Convert.ToInt32(_selectedGroup.Colour).ToString("X6");
                 Colour = "#" + Colour;
             }
         }
@@ -82,7 +82,8 @@ namespace SELRELIA.CommonViews.ViewModels
         }
 
         /// <summary>
-        /// Disables the pressed button so the save runs once; it stays disabled if saving throws.
+        /// Disables the pressed button so the save runs once; it is enabled again if AddNewAsync
+        /// fails, and stays disabled if this method throws.
         /// </summary>
         public async Task AddNew(object src)
         {
@@ -91,7 +92,10 @@ namespace SELRELIA.CommonViews.ViewModels
                 (src as System.Windows.Controls.Button).IsEnabled = false;
 
                 await AddNewAsync();
-                TryCloseAsync(true);
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as System.Windows.Controls.Button).IsEnabled = true;
             }
             catch (Exception e)
             {
@@ -99,12 +103,15 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
 
+        private bool _saveFailed;
+
         /// <summary>
-        /// Errors are shown here and not rethrown, so AddNew still closes the dialog after a failed
+        /// Errors are shown here and not rethrown, so AddNew keeps the dialog open after a failed
         /// save.
         /// </summary>
         public async Task AddNewAsync()
         {
+            _saveFailed = false;
             try
             {
                 if (mode == Mode.Adding)
@@ -139,6 +146,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception e)
             {
+                _saveFailed = true;
                 Common.ExceptionHelper.ErrorHandling(e, "Error on saving MH Toolbox Group");
             }
 
