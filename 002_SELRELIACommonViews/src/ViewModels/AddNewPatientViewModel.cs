@@ -28,6 +28,7 @@ namespace SELRELIA.CommonViews.ViewModels
         private bool _isPatient = true;
         private bool _data1Loaded = false;
         private bool _active = true;
+        private bool _lastSaveSucceeded;
         private string _imageSource;
         private string _birthdayString = "";
         private string _prefixPhone2 = "";
@@ -626,9 +627,9 @@ namespace SELRELIA.CommonViews.ViewModels
                 
                 SelectedClinic = Clinics.Where(c => c.IdClinic == Person.IdClinic).FirstOrDefault();
                 SelectedSalutation = SharedData.Salutations.Where(s => s.IdSalutation == Person.IdSalutation).FirstOrDefault();
-                // The language comes from the selected clinic, not from the person's stored
-                // IdLanguage.
-                SelectedLanguage = SharedData.Languages.Where(l => l.IdLanguage == SharedData.SelectedClinic.IdLanugage).FirstOrDefault();
+                // The language comes from the person's stored IdLanguage, and from the selected
+                // clinic only when no stored language matches.
+                SelectedLanguage = SharedData.Languages.Where(l => l.IdLanguage == Person.IdLanguage).FirstOrDefault() ?? SharedData.Languages.Where(l => l.IdLanguage == SharedData.SelectedClinic.IdLanugage).FirstOrDefault();
                 SelectedCountry = SharedData.Countries.Where(c => c.IdCountry == Person.IdCountry).FirstOrDefault();
                 // Setting Country also writes Person.IdCountry and starts a postal code reload.
                 Country = Person.IdCountry;
@@ -977,10 +978,10 @@ namespace SELRELIA.CommonViews.ViewModels
 
         }
         /// <summary>
-        /// The button is disabled first and is not enabled again in this method. A patient without
+        /// The button is disabled first and is enabled again when the save fails. A patient without
         /// a parseable birthday throws, and the error is reported.
         /// </summary>
-        public void SaveNewPatient(object src)
+        public async void SaveNewPatient(object src)
         {
             try
             {
@@ -1027,14 +1028,25 @@ namespace SELRELIA.CommonViews.ViewModels
                     Person.AHVNumber = "";
                 }
               
-                // This is not awaited. The dialog closes right away, and save errors are reported
-                // from SaveNewPatientAsync.
-                SaveNewPatientAsync();
-                TryCloseAsync(true);
+                // The save is awaited. The dialog closes only once the person is saved, and save
+                // errors are reported from SaveNewPatientAsync.
+                await SaveNewPatientAsync();
+                if (_lastSaveSucceeded)
+                {
+                    TryCloseAsync(true);
+                }
+                else
+                {
+                    (src as Button).IsEnabled = true;
+                }
             }
             catch (Exception ex)
             {
                 ExceptionHelper.ErrorHandling(ex, "Error on saving Patient.");
+                if (src is Button button)
+                {
+                    button.IsEnabled = true;
+                }
             }
           
         }
@@ -1061,6 +1073,7 @@ namespace SELRELIA.CommonViews.ViewModels
         }
         public async Task SaveNewPatientAsync()
         {
+            _lastSaveSucceeded = false;
             try
             {
                 if (mode == Mode.New)
@@ -1073,6 +1086,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 {
                     Person = await _endpointFactory.PersonEndpoint.UpdatePerson(Person);
                 }
+                _lastSaveSucceeded = true;
                 if (ImageSource != null)
                 {
                     await UploadPersonImageAsync(ImageSource);
@@ -1105,21 +1119,26 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task OpenSelectPLCVIew()
         {
             IsDarkMode = true;
-            var postalCodes = await _endpointFactory.RegionEndpoint.GetPLCForCountry(SelectedCountry.IdCountry);
-            var view = new SelectPLCView();
-            var vm = new SelectPLCViewModel(postalCodes);
-            ViewModelBinder.Bind(vm, view, null);
-            var result = view.ShowDialog();
-            if(result == true && vm.PLC != null)
+            try
             {
-                Person.PLC = vm.PLC.PLC;
-                Person.City = vm.PLC.City;
-                // Assigning Person to itself raises the change notification, so bindings pick up
-                // the new PLC and City.
-                Person = Person;
+                var postalCodes = await _endpointFactory.RegionEndpoint.GetPLCForCountry(SelectedCountry.IdCountry);
+                var view = new SelectPLCView();
+                var vm = new SelectPLCViewModel(postalCodes);
+                ViewModelBinder.Bind(vm, view, null);
+                var result = view.ShowDialog();
+                if(result == true && vm.PLC != null)
+                {
+                    Person.PLC = vm.PLC.PLC;
+                    Person.City = vm.PLC.City;
+                    // Assigning Person to itself raises the change notification, so bindings pick up
+                    // the new PLC and City.
+                    Person = Person;
+                }
             }
-            IsDarkMode = false;
-
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public void TextBoxLoaded(object sender, EventArgs args)
@@ -1263,7 +1282,7 @@ namespace SELRELIA.CommonViews.ViewModels
             set
             {
                 _isMale = value;
-                if (_isFemale == true || _isDiverse == true)
+                if (value && (_isFemale == true || _isDiverse == true))
                 {
                     _isFemale = !_isMale;
                     _isDiverse = !_isMale;
@@ -1280,7 +1299,7 @@ namespace SELRELIA.CommonViews.ViewModels
             set
             {
                 _isFemale = value;
-                if (_isMale == true || _isDiverse == true)
+                if (value && (_isMale == true || _isDiverse == true))
                 {
                     _isMale = !_isFemale;
                     _isDiverse = !_isFemale;
@@ -1297,7 +1316,7 @@ namespace SELRELIA.CommonViews.ViewModels
             set
             {
                 _isDiverse = value;
-                if (_isMale == true || _isFemale == true)
+                if (value && (_isMale == true || _isFemale == true))
                 {
                     _isMale = !_isDiverse;
                     _isFemale = !_isDiverse;
