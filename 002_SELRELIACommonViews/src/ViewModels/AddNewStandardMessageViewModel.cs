@@ -68,16 +68,16 @@ namespace SELRELIA.CommonViews.ViewModels
                 // argument passed in.
                 this.IsTypeEnabled = this.SelectedMessageCategory.IdMessageCategory == 1;
 
+                DataOwner? categoryOwner = null;
                 if (this.SelectedMessageCategory.IdDataOwner.HasValue)
                 {
-                    // The data owner found is appended after the existing entries, so
-                    // DataOwners[0] below is still the first loaded owner, not the category's
-                    // owner.
-                    DataOwners.Add(this.GetPossibleDataOwner(this.SelectedMessageCategory.IdDataOwner.Value));
+                    // The category's owner is selected when it is in the list; otherwise the
+                    // first loaded owner is used.
+                    categoryOwner = this.GetPossibleDataOwner(this.SelectedMessageCategory.IdDataOwner.Value);
                 }
 
                 // Requires at least one data owner; an empty collection throws here.
-                this.SelectedDataOwner = DataOwners[0];
+                this.SelectedDataOwner = categoryOwner ?? DataOwners[0];
             }
             else
             {
@@ -359,8 +359,8 @@ namespace SELRELIA.CommonViews.ViewModels
         public BindableCollection<DataOwner> PossibleDataOwners { get; set; }
 
         /// <summary>
-        /// Copies the shared lists so that later edits to these collections (such as the owner
-        /// added in the constructor) do not change SharedData.
+        /// Copies the shared lists so that later edits to these collections do not change
+        /// SharedData.
         /// </summary>
         private void LoadStaticData()
         {
@@ -449,16 +449,16 @@ namespace SELRELIA.CommonViews.ViewModels
                 request.Text = this.Text;
                 request.Title = this.Title;
 
-                // Anything other than e-mail is saved as SMS (type 1), including letters, and the
-                // subject is dropped.
-                if (!IsEmail)
+                // SMS is saved as type 1 and the subject is dropped; e-mail and letters keep the
+                // subject.
+                if (!IsEmail && !IsLetter)
                 {
                     request.IdMessageType = 1; /*SMS*/
                     request.Subject = string.Empty;
                 }
                 else
                 {
-                    request.IdMessageType = 2; /*EMAIL*/
+                    request.IdMessageType = IsEmail ? 2 : 3; /*EMAIL or LETTER*/
                     request.Subject = this.EmailSubject;
                 }
 
