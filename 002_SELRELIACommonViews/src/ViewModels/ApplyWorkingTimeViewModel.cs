@@ -455,7 +455,8 @@ namespace SELRELIA.CommonViews.ViewModels
                     DateToString = Header.DateTo.ToString("dd.MM.yyyy");
 
                     // A step other than 1 can only come from the custom option, so it selects
-                    // Option4 whatever the id; with step 1 the id picks Option1 to Option3.
+                    // Option4 whatever the id; with step 1 ids 1 to 3 pick Option1 to Option3
+                    // and any other id picks Option4.
                     if (Step == 1)
                     {
                         if (Header.IdRepeatingTime == 1)
@@ -469,6 +470,10 @@ namespace SELRELIA.CommonViews.ViewModels
                         else if (Header.IdRepeatingTime == 3)
                         {
                             Option3 = true;
+                        }
+                        else
+                        {
+                            Option4 = true;
                         }
                     }
                     else
