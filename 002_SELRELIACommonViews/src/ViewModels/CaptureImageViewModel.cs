@@ -128,7 +128,13 @@ namespace SELRELIA.CommonViews.ViewModels
 		{
 			try
 			{
-				PictureBox.Image = (System.Drawing.Bitmap)eventArgs.Frame.Clone();
+				var frame = (System.Drawing.Bitmap)eventArgs.Frame.Clone();
+				PictureBox.BeginInvoke(new Action(() =>
+				{
+					var previous = PictureBox.Image;
+					PictureBox.Image = frame;
+					previous?.Dispose();
+				}));
 			}
 			catch (Exception ex)
 			{
