@@ -434,10 +434,12 @@ namespace SELRELIA.CommonViews.ViewModels
 
 
                 // Only a confirmed dialog reloads the data. LoadItems resets the selection to the
-                // first catalog.
+                // first catalog, so the previously selected catalog is restored afterwards.
                 if (result == true)
                 {
                     await LoadItems(this._endpointFactory, this.Clinic);
+                    await LoadArticleCatalogs();
+                    SelectedClinicArticleCatalog = SelectedCatalog;
                 }
             }
             catch (Exception e)
@@ -461,6 +463,8 @@ namespace SELRELIA.CommonViews.ViewModels
                 if (result == true)
                 {
                     await LoadItems(this._endpointFactory, this.Clinic);
+                    await LoadArticleCatalogs();
+                    SelectedClinicArticleCatalog = SelectedCatalog;
                 }
             }
             catch (Exception e)
@@ -496,6 +500,8 @@ namespace SELRELIA.CommonViews.ViewModels
 
                 await DeleteRecord();
                 await LoadItems(this._endpointFactory, this.Clinic);
+                await LoadArticleCatalogs();
+                SelectedClinicArticleCatalog = SelectedCatalog;
             }
             catch (Exception ex)
             {
