@@ -140,8 +140,8 @@ namespace SELRELIA.CommonViews.ViewModels
             ClinicArticleCatalogs = new BindableCollection<Clinic_ArticleCatalog>(clientTypes.Where(x => x.IsCustom == true));
             // First() throws when the clinic has no active custom catalog; ArticleCatalogsLoaded
             // catches that and shows the error view. Each reload, including after New, Edit and
-            // Delete, resets the selection to the first catalog.
-            SelectedClinicArticleCatalog = ClinicArticleCatalogs.First();
+            // Delete, keeps the catalog selected before, matched by id, or else picks the first one.
+            SelectedClinicArticleCatalog = ClinicArticleCatalogs.FirstOrDefault(x => _selectedClinicArticleCatalog != null && x.IdArticleCatalog == _selectedClinicArticleCatalog.IdArticleCatalog) ?? ClinicArticleCatalogs.First();
             OldSelectedClinicArticleCatalog = SelectedClinicArticleCatalog;
             // The catalog menu gets a height of 50 only when there is more than one catalog to
             // choose from; with a single catalog it stays collapsed at 0.
@@ -348,7 +348,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                ExceptionHelper.ShowErrorView(ex);
             }
             IsDarkMode = false;
         }
@@ -366,15 +366,25 @@ namespace SELRELIA.CommonViews.ViewModels
                 if (result == true)
                 {
                     // The selected instance is changed in place before the update call; the reload
-                    // below replaces it with the server's data.
+                    // below replaces it with the server's data, and a failed update restores the
+                    // old name.
+                    string oldName = SelectedCustomArticleMainGroup.Name;
                     SelectedCustomArticleMainGroup.Name = colorNameVm.ChangingString;
-                    await _endpointFactory.ArticleGroupEndPoint.UpdateCustomArticleMainGroup(SelectedCustomArticleMainGroup);
+                    try
+                    {
+                        await _endpointFactory.ArticleGroupEndPoint.UpdateCustomArticleMainGroup(SelectedCustomArticleMainGroup);
+                    }
+                    catch
+                    {
+                        SelectedCustomArticleMainGroup.Name = oldName;
+                        throw;
+                    }
                     await LoadItems(_endpointFactory, Clinic);
                 }
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                ExceptionHelper.ShowErrorView(ex);
             }
             IsDarkMode = false;
         }
