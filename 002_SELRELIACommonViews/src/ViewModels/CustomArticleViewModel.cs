@@ -599,8 +599,9 @@ namespace SELRELIA.CommonViews.ViewModels
         /// </summary>
         private bool IsCustomArticleNoDouble()
         {
+            string savedNo = No.StartsWith('A') ? No : ("A-" + No);
             return SharedData.ArticlesCustom
-                .Where(a => a.No == No)
+                .Where(a => a.No == savedNo)
                 .Any(); ;
         }
         /// <summary>
