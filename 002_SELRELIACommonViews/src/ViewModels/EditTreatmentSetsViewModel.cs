@@ -283,7 +283,7 @@ namespace SELRELIA.CommonViews.ViewModels
             {
                 // The maximum is read after the deletes have renumbered the list, so new entries
                 // continue right after the shifted numbers.
-                int MaxVal = TreatmentSetSubGroups.Max(x => x.OrderNo);
+                int MaxVal = TreatmentSetSubGroups.Select(x => x.OrderNo).DefaultIfEmpty(0).Max();
                 foreach (TreatmentSetSubGroup tsg in TreatmentSetSubGroups)
                 {
                     // An empty id marks a subgroup that was never stored. Entries without a title
@@ -377,9 +377,6 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task SaveTreatmentSet(object sender, EventArgs args)
         {
             var ID = _selectedTreatmentSetSubGroup.IdTreatmentSetSubgroup;
-            // The maximum is read before the deletes below renumber the sets, so new sets are
-            // numbered from the maximum as it was before the deletions.
-            int MaxVal = TreatmentSets.Max(x => x.OrderNo);
             var getoldTS = await _endpointFactory.TreatmentSetEndpoint.GetAllSetByIdTreatmentSetSubgroup(ID);
             var getoldsets = new BindableCollection<TreatmentSet>(getoldTS);
             #region delete
@@ -404,8 +401,11 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             #endregion
             #region save
-            // Inserts and updates run only while a set is selected.
-            if (_selectedTreatmentSet != null)
+            // The maximum is read after the deletes have renumbered the sets, so new sets
+            // continue right after the shifted numbers.
+            int MaxVal = TreatmentSets.Select(x => x.OrderNo).DefaultIfEmpty(0).Max();
+            // Inserts and updates run only while a subgroup is selected.
+            if (_selectedTreatmentSetSubGroup != null)
             {
                 foreach (TreatmentSet tsg in TreatmentSets)
                 {
