@@ -295,18 +295,18 @@ public class HexColorPickerViewModel : Screen
     public void UpdateTextBoxes()
     {
         Alpha = SelectedColor.A.ToString();
-        // "X" has no padding, so values below 16 give one digit: alpha 10 becomes "A", and FullHex
-        // for ARGB(255,0,10,255) is "#FF0AFF", not eight digits.
-        AlphaHex = SelectedColor.A.ToString("X");
+        // "X2" pads to two digits, so values below 16 keep a leading zero: alpha 10 becomes "0A",
+        // and FullHex for ARGB(255,0,10,255) is "#FF000AFF", always eight digits.
+        AlphaHex = SelectedColor.A.ToString("X2");
         
         Red = SelectedColor.R.ToString();
-        RedHex = SelectedColor.R.ToString("X");
+        RedHex = SelectedColor.R.ToString("X2");
 
         Green = SelectedColor.G.ToString();
-        GreenHex = SelectedColor.G.ToString("X");
+        GreenHex = SelectedColor.G.ToString("X2");
 
         Blue = SelectedColor.B.ToString();
-        BlueHex = SelectedColor.B.ToString("X");
+        BlueHex = SelectedColor.B.ToString("X2");
         
         FullHex = $"#{AlphaHex}{RedHex}{GreenHex}{BlueHex}";
 
