@@ -105,35 +105,51 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task AddLaboratory()
         {
             IsDarkMode = true;
-            var addEditLaboratoryView = new AddEditLaboratoryView();
-            // A null laboratory makes the dialog an add dialog; EditLaboratory passes the selected
-            // one instead.
-            var addEditLaboratoryViewModel = new AddEditLaboratoryViewModel(_endpointFactory, _clinic, null);
-            ViewModelBinder.Bind(addEditLaboratoryViewModel, addEditLaboratoryView, null);
-            // ShowDialog blocks until the dialog closes; only a true result reloads the list, so
-            // cancelling keeps the current rows.
-            if (addEditLaboratoryView.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
+                var addEditLaboratoryView = new AddEditLaboratoryView();
+                // A null laboratory makes the dialog an add dialog; EditLaboratory passes the selected
+                // one instead.
+                var addEditLaboratoryViewModel = new AddEditLaboratoryViewModel(_endpointFactory, _clinic, null);
+                ViewModelBinder.Bind(addEditLaboratoryViewModel, addEditLaboratoryView, null);
+                // ShowDialog blocks until the dialog closes; only a true result reloads the list, so
+                // cancelling keeps the current rows.
+                if (addEditLaboratoryView.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
             }
-            IsDarkMode = false;
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task EditLaboratory()
         {
             IsDarkMode = true;
-            var addEditLaboratoryView = new AddEditLaboratoryView();
-            var addEditLaboratoryViewModel = new AddEditLaboratoryViewModel(_endpointFactory, _clinic, SelectedLaboratory);
-            // The laboratory is loaded into the dialog's view model before binding, so the view
-            // shows its values when it opens.
-            await addEditLaboratoryViewModel.LoadLaboratory(SelectedLaboratory);
-            ViewModelBinder.Bind(addEditLaboratoryViewModel, addEditLaboratoryView, null);
-
-            if (addEditLaboratoryView.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
+                var addEditLaboratoryView = new AddEditLaboratoryView();
+                var addEditLaboratoryViewModel = new AddEditLaboratoryViewModel(_endpointFactory, _clinic, SelectedLaboratory);
+                // The laboratory is loaded into the dialog's view model before binding, so the view
+                // shows its values when it opens.
+                await addEditLaboratoryViewModel.LoadLaboratory(SelectedLaboratory);
+                ViewModelBinder.Bind(addEditLaboratoryViewModel, addEditLaboratoryView, null);
+
+                if (addEditLaboratoryView.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
             }
-            IsDarkMode = false;
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task DeleteLaboratory()
