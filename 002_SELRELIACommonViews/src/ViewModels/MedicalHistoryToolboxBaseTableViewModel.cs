@@ -266,7 +266,7 @@ namespace SELRELIA.CommonViews.ViewModels
             _dragStartPoint1 = e.GetPosition(null);
         }
 
-        private void ListBoxItem_Drop1(object sender, DragEventArgs e)
+        private async void ListBoxItem_Drop1(object sender, DragEventArgs e)
         {
             try
             {
@@ -281,11 +281,12 @@ namespace SELRELIA.CommonViews.ViewModels
                     int sourceIndex = listBox1.Items.IndexOf(source);
                     int targetIndex = listBox1.Items.IndexOf(target);
 
-                    Move1(source, sourceIndex, targetIndex);
+                    await Move1(source, sourceIndex, targetIndex);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ExceptionHelper.ErrorHandling(ex, "ERROR ON SAVING");
             }
         }
         public System.Windows.Controls.ListBox listBox1;
@@ -294,6 +295,11 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             try
             {
+                if (source == null)
+                {
+                    return;
+                }
+
                 if (sourceIndex < targetIndex)
                 {
                     // Inserting after the target before removing keeps sourceIndex valid, because
@@ -335,6 +341,11 @@ namespace SELRELIA.CommonViews.ViewModels
         }
         private async Task Move1(ClinicMHToolboxItem source, int sourceIndex, int targetIndex)
         {
+            if (source == null)
+            {
+                return;
+            }
+
             if (sourceIndex < targetIndex)
             {
                 // This uses the same insert-then-remove scheme as Move, but on the filtered list
@@ -353,9 +364,8 @@ namespace SELRELIA.CommonViews.ViewModels
                 }
             }
 
-            // There is no try/catch here. A failed save is caught only by the empty catch in
-            // ListBoxItem_Drop1 if it throws before the first await; after that, the exception
-            // stays on the unobserved task.
+            // There is no try/catch here. A failed save propagates to ListBoxItem_Drop1, which
+            // awaits this call and reports the error.
             for (int i = 0; i < CurrentMhSubgroups.Count; i++)
             {
                 CurrentMhSubgroups[i].Position = i + 1;
