@@ -1152,7 +1152,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 LinkBefore = "https://booking-portal.example/";
                 LinkAfter = "/appointment";
 
-                Link = LinkBefore + ClinicOA.UrlName + LinkAfter;
+                Link = ClinicOA != null ? LinkBefore + ClinicOA.UrlName + LinkAfter : null;
 
             }
             catch (Exception ex)
