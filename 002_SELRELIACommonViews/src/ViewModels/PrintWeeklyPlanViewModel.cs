@@ -199,8 +199,8 @@ namespace SELRELIA.CommonViews.ViewModels
             // Only active contracts are kept.
             this.Contracts = new BindableCollection<Employee_Clinic>(contracts.ToList().Where(a => a.IsActive));
             NotifyOfPropertyChange(() => Contracts);
-            // First throws when the clinic has no active contracts.
-            this.Contract = this.Contracts.First();
+            // Null when the clinic has no active contracts.
+            this.Contract = this.Contracts.FirstOrDefault();
         }
 
         public async Task ClinicChanged()
