@@ -323,20 +323,29 @@ namespace SELRELIA.CommonViews.ViewModels
                 // A recall type with no stored text id opens no editor, so the click does nothing.
                 if (!String.IsNullOrEmpty(IdMessageStandardText))
                 {
-                    // IsDarkMode stays true while the modal editor is open and is reset only after
-                    // ShowDialog returns. If the fetch throws, it stays true, because nothing here
-                    // catches the exception.
+                    // IsDarkMode stays true while the modal editor is open and is reset after
+                    // ShowDialog returns. If the fetch throws, the error is reported and it is reset too.
                     IsDarkMode = true;
-                    var message = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextById(IdMessageStandardText);
+                    try
+                    {
+                        var message = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextById(IdMessageStandardText);
 
-                    var view = new AddNewStandardMessageView();
-                    // The editor gets the message type of the fetched text; the false flag and the
-                    // title come from this dialog.
-                    var viewModel = new AddNewStandardMessageViewModel(_endpointFactory, message, message.IdMessageType, false, title);
+                        var view = new AddNewStandardMessageView();
+                        // The editor gets the message type of the fetched text; the false flag and the
+                        // title come from this dialog.
+                        var viewModel = new AddNewStandardMessageViewModel(_endpointFactory, message, message.IdMessageType, false, title);
 
-                    ViewModelBinder.Bind(viewModel, view, null);
-                    view.ShowDialog();
-                    IsDarkMode = false;
+                        ViewModelBinder.Bind(viewModel, view, null);
+                        view.ShowDialog();
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionHelper.ErrorHandling(ex, "Load standard message fault");
+                    }
+                    finally
+                    {
+                        IsDarkMode = false;
+                    }
                 }
             }
         }
