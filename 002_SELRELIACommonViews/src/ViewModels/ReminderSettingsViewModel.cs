@@ -587,14 +587,24 @@ namespace SELRELIA.CommonViews.ViewModels
                 if (!string.IsNullOrEmpty(id))
                 {
                     // IsDarkMode stays true while the modal ShowDialog blocks, then is reset. If
-                    // the fetch throws, it is never reset to false.
+                    // the fetch throws, the error is reported and it is reset to false.
                     IsDarkMode = true;
-                    ClinicMessageStandardText tempMessage = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextById(id);
-                    AddNewStandardMessageView view = new AddNewStandardMessageView();
-                    AddNewStandardMessageViewModel context = new AddNewStandardMessageViewModel(_endpointFactory, tempMessage, tempMessage.IdMessageType, false, title);
-                    ViewModelBinder.Bind(context, view, null);
-                    view.ShowDialog();
-                    IsDarkMode = false;
+                    try
+                    {
+                        ClinicMessageStandardText tempMessage = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextById(id);
+                        AddNewStandardMessageView view = new AddNewStandardMessageView();
+                        AddNewStandardMessageViewModel context = new AddNewStandardMessageViewModel(_endpointFactory, tempMessage, tempMessage.IdMessageType, false, title);
+                        ViewModelBinder.Bind(context, view, null);
+                        view.ShowDialog();
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionHelper.ErrorHandling(ex, $"Loading message failed");
+                    }
+                    finally
+                    {
+                        IsDarkMode = false;
+                    }
 
                 }
             }
