@@ -278,6 +278,8 @@ namespace SELRELIA.CommonViews.ViewModels
         /// </summary>
         private void Move(Item source, int sourceIndex, int targetIndex)
         {
+            if (sourceIndex < 0 || targetIndex < 0)
+                return;
             if (sourceIndex < targetIndex)
             {
                 _items.Insert(targetIndex + 1, source);
@@ -304,7 +306,8 @@ namespace SELRELIA.CommonViews.ViewModels
 
          
                Item source = e.Data.GetData(typeof(Item)) as Item;
-
+               if (source == null)
+                   return;
 
                 this.Items2.Add(new Item(source.Name, source.Colour, source.Number));
 
