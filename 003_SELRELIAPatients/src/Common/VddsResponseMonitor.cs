@@ -21,6 +21,8 @@ namespace SELRELIA.Patients.Common
         private DateTime lastWriteTime;
         private readonly DateTime startTime;
         private readonly TimeSpan timeout = TimeSpan.FromMinutes(2);
+        private readonly object sync = new object();
+        private bool stopped;
 
         public Action<string> OnReady;
         public Action<string> OnError;
@@ -33,7 +35,6 @@ namespace SELRELIA.Patients.Common
             if (!File.Exists(filePath))
             {
                 OnError?.Invoke("File does not exist.");
-                return;
             }
 
             lastWriteTime = File.GetLastWriteTime(filePath);
@@ -55,8 +56,12 @@ namespace SELRELIA.Patients.Common
 
         private void CheckFile()
         {
+            lock (sync)
             try
             {
+                if (stopped)
+                    return;
+
                 // The timeout counts from construction and is checked only when a tick or change
                 // event runs.
                 if (DateTime.Now - startTime > timeout)
@@ -70,9 +75,9 @@ namespace SELRELIA.Patients.Common
                 if (currentWriteTime == lastWriteTime)
                     return;
 
-                lastWriteTime = currentWriteTime;
-
                 var lines = File.ReadAllLines(filePath);
+
+                lastWriteTime = currentWriteTime;
 
                 bool isReady = lines.Any(line => line.Trim().Equals("READY=1", StringComparison.OrdinalIgnoreCase));
                 // Unlike READY, this match is case-sensitive and untrimmed. For example,
@@ -103,10 +108,16 @@ namespace SELRELIA.Patients.Common
 
         public void Stop()
         {
-            timer.Stop();
-            timer.Dispose();
-            watcher.EnableRaisingEvents = false;
-            watcher.Dispose();
+            lock (sync)
+            {
+                if (stopped)
+                    return;
+                stopped = true;
+                timer.Stop();
+                timer.Dispose();
+                watcher.EnableRaisingEvents = false;
+                watcher.Dispose();
+            }
         }
     }
 
