@@ -483,9 +483,12 @@ public class ParametersViewModel : Screen
             }
 
             // SelectedCredit is null when the patient's status id matched no entry in the list
-            // passed in, or that list was null; this line then throws and the catch reports it,
-            // leaving the credit check date unsaved.
-            Person.IdCreditCheckStatus = SelectedCredit.IdCreditCheckStatus;
+            // passed in, or that list was null; the stored status id is then kept.
+            if (SelectedCredit != null)
+            {
+                Person.IdCreditCheckStatus = SelectedCredit.IdCreditCheckStatus;
+            }
+
             Person.LastCreditCheckDate = LastCreditCheckDate;
             if (SelectedDentist != null)
             {
@@ -555,10 +558,10 @@ public class ParametersViewModel : Screen
         catch (Exception ex)
         {
             ExceptionHelper.ErrorHandling(ex, "Error on saving Patient.");
+            return;
         }
-        // Runs after the catch as well, so the dialog closes with result true even when copying
-        // onto Person threw part way through; fields assigned before the exception keep their new
-        // values.
+        // Reached only when copying onto Person completed, so the dialog closes with result true
+        // only after a full save.
         _ = TryCloseAsync(true);
     }
 }
