@@ -770,6 +770,13 @@ namespace SELRELIA.Patients.ViewModels
             SharedData.ReloadPerson -= SharedData_ReloadPerson;
         }
 
+        protected override void OnViewAttached(object view, object context)
+        {
+            base.OnViewAttached(view, context);
+            if (view is Window window)
+                window.Closed += (s, e) => DisconnectSignalREvents();
+        }
+
         /// <summary>
         /// Used to drop live events meant for other patients. Person must not be null.
         /// </summary>
@@ -1153,7 +1160,7 @@ namespace SELRELIA.Patients.ViewModels
         /// <summary>
         /// _isExecuting is held true while recall values are written. This keeps the reminder
         /// handlers, which check it, from acting on selection changes caused here. If an exception
-        /// occurs, the flag stays set.
+        /// occurs, the flag is cleared as well.
         /// </summary>
         private async Task TakeRecallData()
         {
@@ -1197,6 +1204,7 @@ namespace SELRELIA.Patients.ViewModels
             }
             catch (Exception ex)
             {
+                _isExecuting = false;
                 ExceptionHelper.ErrorHandling(ex, "Load recall data");
             }
         }
@@ -1582,10 +1590,10 @@ namespace SELRELIA.Patients.ViewModels
             {
                 // A line belongs to the selected treatment either by its treatment id or by a date
                 // inside the treatment's range. The end date is inclusive through the whole day:
-                // for DateTo 2024-05-10 the bound is before 2024-05-11 00:00. Both DateFrom and
-                // DateTo must have values here.
+                // for DateTo 2024-05-10 the bound is before 2024-05-11 00:00. DateFrom must have a
+                // value here; without DateTo the range has no end.
                 MHLines = new BindableCollection<MedicalHistory>((mhList.FillDateString()).Where(h => h.IdTreatment == SelectedTreatment.IdTreatment ||
-                    (h.Date >= SelectedTreatment.DateFrom.Value.Date && h.Date < SelectedTreatment.DateTo.Value.Date.AddDays(1))));
+                    (h.Date >= SelectedTreatment.DateFrom.Value.Date && (!SelectedTreatment.DateTo.HasValue || h.Date < SelectedTreatment.DateTo.Value.Date.AddDays(1)))));
             }
         }
 
@@ -1636,7 +1644,7 @@ namespace SELRELIA.Patients.ViewModels
                 MHToolBoxVisibility = System.Windows.Visibility.Visible;
                 AddMedicalHistoryVM.SetEdit(SelectedMHRecord);
             }
-            else if (SelectedMHRecord.MHCategory.ShortName.Equals("AD"))
+            else if (SelectedMHRecord.MHCategory?.ShortName.Equals("AD") == true)
             {
                 MHToolBoxVisibility = Visibility.Collapsed;
             }
@@ -2059,6 +2067,7 @@ namespace SELRELIA.Patients.ViewModels
 
             // The file is written before the executable is checked. It therefore exists even when
             // no program is started.
+            Directory.CreateDirectory(Path.GetDirectoryName(exportFile));
             File.WriteAllText(exportFile, sb.ToString());
 
             // Check EXE existence
@@ -2533,9 +2542,8 @@ namespace SELRELIA.Patients.ViewModels
         public async Task EditInvoice(Invoice invoice, Treatment treatment)
         {
             List<TreatmentLine> lines = await _endpointFactory.TreatmentEndpoint.GetInvoiceTreatmentLinesExtended(invoice);
-            // The catalog comes from SelectedTreatment, not from the treatment parameter, so a
-            // treatment must be selected.
-            var articleCatalog = SharedData.ArticleCatalogs.Where(c => c.IdArticleCatalog == SelectedTreatment.IdArticleCatalog).FirstOrDefault();
+            // The catalog comes from the treatment the invoice belongs to.
+            var articleCatalog = SharedData.ArticleCatalogs.Where(c => c.IdArticleCatalog == treatment?.IdArticleCatalog).FirstOrDefault();
             InvoiceView iw = new InvoiceView();
             iw.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.Name);
 
