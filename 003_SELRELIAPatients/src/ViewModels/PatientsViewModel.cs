@@ -252,17 +252,29 @@ namespace SELRELIA.Patients.ViewModels
         }
 
         /// <summary>
-        /// The first page comes from ResetSearch, so the counter is incremented before the request,
+        /// The first page comes from ResetSearch, so the counter advances once the next page arrives,
         /// and the next page is fetched with the current Word. Results are appended to People.
         /// </summary>
         public async void LoadMore()
         {
             // IsLoading blocks further scroll-triggered requests until this page arrives.
             IsLoading = true;
-            PagedResponse<Person> response = await _endpointFactory.PersonEndpoint.GetPagedPeople(SharedData.SelectedClinic.IdCompany, PageSize, Word, ++_currentPage);       
-            HasMoreItems = response.HasNextPage;
-            People.AddRange(response.Items);
-            IsLoading = false;
+            try
+            {
+                int nextPage = _currentPage + 1;
+                PagedResponse<Person> response = await _endpointFactory.PersonEndpoint.GetPagedPeople(SharedData.SelectedClinic.IdCompany, PageSize, Word, nextPage);
+                _currentPage = nextPage;
+                HasMoreItems = response.HasNextPage;
+                People.AddRange(response.Items);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ErrorHandling(ex, "Load more patients failed");
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         private void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
