@@ -525,6 +525,8 @@ namespace SELRELIA.Patients.ViewModels
                             // stands in for the whole group when building the document and
                             // choosing the recipient.
                             var sampleInvoice = group.First();
+                            if (group.Any(inv => ReminderSettings.FirstOrDefault(x => x.No == inv.ReminderNo + 1) == null))
+                                continue;
 
                             var request = new DocumentRequest
                             {
@@ -578,7 +580,7 @@ namespace SELRELIA.Patients.ViewModels
                                         {
                                             foreach (var invoice in group)
                                             {
-                                                await ReminderSent(invoice, "Letter", invoice.Person, null);
+                                                await ReminderSent(invoice, "Letter", null, cac);
                                             }
                                         }
                                     }
@@ -701,7 +703,7 @@ namespace SELRELIA.Patients.ViewModels
                     break;
 
                 case "Email":
-                    rem.Email = person.Email;
+                    rem.Email = person != null ? person.Email : cac?.Email;
                     break;
 
                 default:
@@ -762,6 +764,8 @@ namespace SELRELIA.Patients.ViewModels
                         foreach (var group in grupos)
                         {
                             var sampleInvoice = group.First();
+                            if (group.Any(inv => ReminderSettings.FirstOrDefault(x => x.No == inv.ReminderNo + 1) == null))
+                                continue;
 
                             // Only recipient types 1 and 2 have a phone number to text. Company
                             // recipients are reported and skipped.
@@ -846,7 +850,7 @@ namespace SELRELIA.Patients.ViewModels
                 {
                     foreach (var invoice in group)
                     {
-                        await ReminderSent(invoice, "SMS", invoice.Person, null);
+                        await ReminderSent(invoice, "SMS", person, null);
                     }
                     DisplayInfoHelper.ShowShortInfoMessage($"{Resources.reminderCreatedFor} {person.FirstName} {person.LastName}", true, InfoType.Success);
                 }
@@ -948,6 +952,8 @@ namespace SELRELIA.Patients.ViewModels
                             };
 
                             EmailAttachment pdfAttachments = await DownloadReminder(request);
+                            if (pdfAttachments == null)
+                                continue;
                             List<EmailAttachment> attachments = [pdfAttachments];
 
                             EmailMessage email = new EmailMessage
@@ -982,7 +988,7 @@ namespace SELRELIA.Patients.ViewModels
                                             {
                                                 foreach (var invoice in group.ToList())
                                                 {
-                                                    await ReminderSent(invoice, "Email", invoice.Person, null);
+                                                    await ReminderSent(invoice, "Email", person, null);
                                                 }
                                             }
                                         }
@@ -997,7 +1003,7 @@ namespace SELRELIA.Patients.ViewModels
                                             {
                                                 foreach (var invoice in group.ToList())
                                                 {
-                                                    await ReminderSent(invoice, "Email", invoice.Person, null);
+                                                    await ReminderSent(invoice, "Email", null, cac);
                                                 }
                                             }
                                         }
