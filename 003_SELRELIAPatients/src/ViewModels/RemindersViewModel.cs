@@ -307,6 +307,8 @@ namespace SELRELIA.Patients.ViewModels
                         foreach (InvoiceCTE invoiceCTE in SelectInvoices)
                         {
                             Invoice invoice = InvoicesOrig.FirstOrDefault(x => x.IdInvoice == invoiceCTE.IdInvoice);
+                            if (ReminderSettings.FirstOrDefault(x => x.No == invoice.ReminderNo + 1) == null)
+                                continue;
                             List<object> data = new List<object> {invoice.Person};
                             // Placeholders are always filled from the invoice's patient, even when
                             // the message goes to the guarantor.
@@ -500,11 +502,11 @@ namespace SELRELIA.Patients.ViewModels
             SelectInvoices = new BindableCollection<InvoiceCTE>(Invoices.Where(x => x.IsSelected));
 
             // Letters are not sent from here; each selected invoice is only recorded as reminded
-            // and booked. This method has no try/catch, so an exception ends the loop part way
-            // through.
+            // and booked. An exception ends the loop part way through and is reported.
             if (ReminderHelper.ReminderSendingLetterConfirmation(SelectInvoices.Count))
             {
-
+                try
+                {
                 foreach (InvoiceCTE invoiceCTE in SelectInvoices)
                 {
                     Invoice invoice = InvoicesOrig.FirstOrDefault(x => x.IdInvoice == invoiceCTE.IdInvoice);
@@ -524,6 +526,11 @@ namespace SELRELIA.Patients.ViewModels
                             }
                             break;
                     }
+                }
+                }
+                catch (Exception ex)
+                {
+                    ExceptionHelper.ErrorHandling(ex, Resources.errorOnSendingReminders);
                 }
             }
             IsDarkMode = false;
@@ -557,6 +564,7 @@ namespace SELRELIA.Patients.ViewModels
             if (boo != null)
             {
                 InvoicesOrig.Remove(invoice);
+                InvoicesCTEOrig.Remove(InvoicesCTEOrig.FirstOrDefault(x => x.IdInvoice == invoice.IdInvoice));
                 // Filter rebuilds Invoices from InvoicesCTEOrig with the current level and name
                 // filters.
                 Filter();
