@@ -15,6 +15,7 @@ namespace CalculationsService
         public InvoiceBookingDetails IBD { get; }
 
         private PaymentInstruction ins;
+        private bool insApplied;
         /// <summary>
         /// The invoice and booking details are held by reference and are changed in place when an
         /// instruction is built.
@@ -28,11 +29,15 @@ namespace CalculationsService
         }
 
         /// <summary>
-        /// PaidAmount is added to, so calling this twice for one instruction counts the payment
-        /// twice.
+        /// PaidAmount is added to once per instruction; further calls for the same instruction
+        /// change nothing.
         /// </summary>
         public void UpdateInvoiceFromPaymentInstruction()
         {
+            if (insApplied)
+                return;
+            insApplied = true;
+
             Invoice.Remain = ins.InvoiceRemain;
             Invoice.PaidAmount += ins.BookInvoicePaymentAmount;
             Invoice.IdInvoiceStatus = (int)ins.InvoiceStatus;
@@ -70,6 +75,7 @@ namespace CalculationsService
             // A fresh instruction is created on every call, so values from an earlier call never
             // carry over.
             ins = new PaymentInstruction();
+            insApplied = false;
 
             ins.InvoiceUpdatedByPayment = Invoice;
             ins.IBDAfterPayment = IBD;
