@@ -603,6 +603,8 @@ namespace SELRELIA.ClinicAdministration.ViewModels
         /// </summary>
         public async void SelectedPractitionerChanged()
         {
+            try
+            {
             // Only Contracts loaded for the dialog's IdClinic are searched, so a contract in
             // another clinic is treated as new.
             var contract = Contracts.FirstOrDefault(x => x.IdEmployee == SelectedPractitioner.IdEmployee && x.IdClinic == IdClinic);
@@ -632,9 +634,9 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                         PractitionerClinicAppointmentTypes.Add(practClinApptyp);
                     }
                 }
-                // Rows are added to the existing PractitionerPointValues, not to a fresh list.
-                // Choosing several practitioners without a contract one after another adds a full
-                // set of rows for each choice.
+                // Rows are added to a fresh PractitionerPointValues list, so each choice holds
+                // only the rows of the current practitioner.
+                PractitionerPointValues = new BindableCollection<PractitionerPointValue>();
                 foreach (var artCat in Clinic_ArticleCatalogs)
                 {
                     // Each row starts at point value zero, and Save inserts these rows when
@@ -668,14 +670,21 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                PractitionerPointValues = new BindableCollection<PractitionerPointValue>(PractitionerPointValues.
                         Where(x => Clinic_ArticleCatalogs.FirstOrDefault(y => y.IdArticleCatalog == x.IdArticleCatalog) != null));
             }            
+            }
+            catch (Exception ex)
+            {
+                CommonViews.Common.ExceptionHelper.ShowErrorView(ex);
+            }
         }
 
         /// <summary>
         /// Only acts when the practitioner is fixed. A null contract for the chosen clinic clears
-        /// the appointment types but leaves SelectedContract null, and Save would then fail on it.
+        /// the appointment types and starts a new contract for that clinic.
         /// </summary>
         public async void ClinicChanged()
         {
+            try
+            {
             if (SelectedClinic != null && !string.IsNullOrEmpty(IdEmployee))
             {
                 //Ovde treba da se azuriraju ClinicAppTypes po pracititioner
@@ -686,11 +695,21 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                         PractitionerClinicAppTypeEndPoint.GetAllForPractitionerPerClinic(SelectedContract.IdEmployee, SelectedContract.IdClinic);
                     PractitionerClinicAppointmentTypes = new BindableCollection<Practitioner_ClinicAppointmentType>(resultPractitionerClinicAppTypes);
                     ContractColour = "#" + RGBManager.IntToHexString(SelectedContract.Colour);
+                    IsInsert = false;
                 }
                 else
                 {
                     PractitionerClinicAppointmentTypes = new BindableCollection<Practitioner_ClinicAppointmentType>();
+                    CreateNewContract(SelectedClinic.IdClinic, IdEmployee);
+                    if (SelectedClinic.IdClinic != IdClinic)
+                        PractitionerPointValues = new BindableCollection<PractitionerPointValue>();
+                    IsInsert = true;
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                CommonViews.Common.ExceptionHelper.ShowErrorView(ex);
             }
         }
 
@@ -806,15 +825,14 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                         await _endpointFactory.PractitionerPointValueEndpoint.UpdatePractitionerPointValue(v);
                     }
                 }
+
+                // Runs only after a successful save, so the dialog closes with a true result.
+                _ = TryCloseAsync(true);
             }
             catch (Exception ex)
             {
                 CommonViews.Common.ExceptionHelper.ShowErrorView(ex);
             }
-
-            // Runs even after a failed save, so the dialog closes with a true result once the
-            // error has been shown.
-            _ = TryCloseAsync(true);
         }
         public void Close()
         {
@@ -901,6 +919,8 @@ namespace SELRELIA.ClinicAdministration.ViewModels
         /// </summary>
         public async void SelectedPractitionerPointValueChanged()
         {
+            try
+            {
             if (!IsInsert)
             {
                 SelectedPractitionerPointValue = PractitionerPointValues.FirstOrDefault(x => x.IdArticleCatalog == SelectedClinic_ArticleCatalog.IdArticleCatalog);
@@ -918,6 +938,11 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                     PractitionerPointValues = new BindableCollection<PractitionerPointValue>(resultPractitionerPointValues);
                     SelectedPractitionerPointValue = PractitionerPointValues.FirstOrDefault(x => x.IdArticleCatalog == SelectedClinic_ArticleCatalog.IdArticleCatalog);
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                CommonViews.Common.ExceptionHelper.ShowErrorView(ex);
             }
         }
 
