@@ -245,9 +245,10 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             if (clinicAppointmentType != null)
             {
                 SelectedClinicAppointmentType = clinicAppointmentType;
-                // Colour is read with .Value, so an appointment type passed in with no colour
-                // throws here. The colour is shown as "#" plus the hex string from RGBManager.
-                ContractColour = "#" + RGBManager.IntToHexString(SelectedClinicAppointmentType.Colour.Value);
+                // Colour is only set when the appointment type has one. The colour is shown as "#"
+                // plus the hex string from RGBManager.
+                if (SelectedClinicAppointmentType.Colour.HasValue)
+                    ContractColour = "#" + RGBManager.IntToHexString(SelectedClinicAppointmentType.Colour.Value);
                 SelectedPractitionerClinicAppointmentType.IdClinic = clinicAppointmentType.IdClinic;
                 // The link record is keyed by clinic, employee and appointment type. These three
                 // ids name the row that UpdatePractitionerClinicAppType changes.
