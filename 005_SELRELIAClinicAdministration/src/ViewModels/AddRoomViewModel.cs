@@ -94,8 +94,9 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             catch (Exception e)
             {
                 e.ShowErrorView();
+                return;
             }
-            // The dialog closes with true whether or not the save succeeded.
+            // The dialog closes with true only when the save succeeded.
             TryCloseAsync(true);
         }
 
