@@ -653,12 +653,12 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                     PractitionerClinicAppointmentTypes = new BindableCollection<ClinicAppointmentType>();
                 }
 
-                // Country is always reset to Switzerland here, whatever IdCountry the loaded
-                // employee carries, and Save then writes this value back into Employee.IdCountry.
-                Country = SharedData.Countries.GetSwitzerland().IdCountry;
+                // Country takes the loaded employee's IdCountry, falling back to Switzerland when
+                // none is stored, and Save then writes this value back into Employee.IdCountry.
+                Country = string.IsNullOrEmpty(employee.IdCountry) ? SharedData.Countries.GetSwitzerland().IdCountry : employee.IdCountry;
                 // Setting Country above already started the same request without awaiting it; this
-                // awaited call makes sure PostalCodes holds Switzerland's list before loading is
-                // marked done.
+                // awaited call makes sure PostalCodes holds the selected country's list before
+                // loading is marked done.
                 PostalCodes = await _endpointFactory.RegionEndpoint.GetPLCForCountry(Country);
                 TabIndex = 0;
             }
@@ -976,17 +976,16 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                     // or no id.
                     await UploadImage(insertedPractitioner);
 
-                    if (SignatureSource != null && SignatureChanged)
-                    {
-                        // UploadSignatureAsync reads Employee, which still holds the pre-insert
-                        // object without an id at this point, so it does nothing; the signature is
-                        // only stored once the record has an id.
-                        await UploadSignatureAsync(SignatureSource);
-                    }
-
                     // Replacing Employee with the server copy gives later saves an id, so they
                     // take the update path.
                     Employee = insertedPractitioner;
+
+                    if (SignatureSource != null && SignatureChanged)
+                    {
+                        // UploadSignatureAsync reads Employee, which now holds the inserted
+                        // record with its id.
+                        await UploadSignatureAsync(SignatureSource);
+                    }
                     Task.WaitAll();
                     IsAllowed = "True";
                     TabIndex = 1;
@@ -1171,14 +1170,17 @@ namespace SELRELIA.ClinicAdministration.ViewModels
 
                 if (result == true)
                 {
-                    // A camera capture sets only the path; ImageByteArray is not refreshed here,
-                    // so an upload sends whatever bytes were held before.
+                    // A camera capture sets the path and reads the captured bytes for upload.
                     if (context.FileName != string.Empty)
                     {
                         ImageNotExistingVisibility = Visibility.Collapsed;
                         ImageExistingVisibility = Visibility.Visible;
                         ImageSource = context.FileName;
                         ImageChanged = true;
+                        if (!string.IsNullOrEmpty(context.FileName))
+                        {
+                            ImageByteArray = File.ReadAllBytes(context.FileName);
+                        }
                     }
                 }
 
