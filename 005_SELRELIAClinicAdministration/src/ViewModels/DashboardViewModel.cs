@@ -112,7 +112,19 @@ public class DashboardViewModel : Screen
         _currentUser = currentUser;
         _endpointFactory = endpointFactory;
         _isDarkMode = false;
-        LoadDataAsync();
+        LoadDataWithErrorViewAsync();
+    }
+
+    private async void LoadDataWithErrorViewAsync()
+    {
+        try
+        {
+            await LoadDataAsync();
+        }
+        catch (Exception e)
+        {
+            ExceptionHelper.ShowErrorView(e);
+        }
     }
 
     /// <summary>
@@ -159,6 +171,8 @@ public class DashboardViewModel : Screen
             employeeView.ShowDialog();
             var result = await _endpointFactory.PractitionerEndpoint.GetAllPractitionersFromCompany(_currentUser.IdCompany);
             Practitioners = new BindableCollection<Employee>(result);
+            PractitionersSearch = Practitioners;
+            SearchBy = "";
             IsDarkMode = false;
         }
         catch (Exception e)
