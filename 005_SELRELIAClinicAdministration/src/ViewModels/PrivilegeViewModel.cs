@@ -154,7 +154,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             foreach (EmployeePrivilege ep in employeePrivileges)
             {
                 //check privileges from the form and delete the ones that are disabled
-                if (!Privileges.FirstOrDefault(x => x.IdPrivilege == ep.IdPrivilege).Active)
+                if (Privileges.FirstOrDefault(x => x.IdPrivilege == ep.IdPrivilege)?.Active == false)
                 {
                     await _endpointFactory.EmployeePrivilegeEndpoint.DeleteEmployeePrivilege(ep);
                 }
