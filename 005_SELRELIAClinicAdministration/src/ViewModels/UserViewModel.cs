@@ -323,7 +323,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                 }
 
                 IsEditing = false;
-                SelectedUser = null;
+                SelectedUser = new AspNetUsers();
                 // The list is rebuilt as a new collection rather than changed in place, so the
                 // binding sees one property change.
                 var aspNetUsers = await _endpointFactory.SecurityEndpoint.GetUsersForCompany(_currentUser.IdCompany);
@@ -363,7 +363,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                 }
 
                 IsEditing = false;
-                SelectedUser = null;
+                SelectedUser = new AspNetUsers();
             }
             catch (Exception ex)
             {
@@ -455,7 +455,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                                                 // registration. They can only be assigned later by
                                                 // selecting the new user.
                                                 await _endpointFactory.SecurityEndpoint.InsertUser(Ureg);
-                                                SelectedUser = null;
+                                                SelectedUser = new AspNetUsers();
                                                 if (Password1 != null)
                                                 {
                                                     Password1.Clear();
@@ -548,7 +548,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                 }
 
                 IsEditing = false;
-                SelectedUser = null;
+                SelectedUser = new AspNetUsers();
                 if(Password1!=null)                
                 {
                     Password1.Clear();
@@ -694,8 +694,14 @@ namespace SELRELIA.ClinicAdministration.ViewModels
         public void ClearDate(object sender, MouseEventArgs args)
         {
             TempDate = null;
-            SelectedUser.LockoutEnd = null;
-            CalendarLockoutEnd.SelectedDate = null;
+            if (SelectedUser != null)
+            {
+                SelectedUser.LockoutEnd = null;
+            }
+            if (CalendarLockoutEnd != null)
+            {
+                CalendarLockoutEnd.SelectedDate = null;
+            }
         }
         public void SelectedDatesChanged(object sender, SelectionChangedEventArgs args)
         {
@@ -820,15 +826,12 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                         }
                     }
                 }
+                TryCloseAsync(true);
             }
             catch (Exception ex)
             {
                 ExceptionHelper.ShowErrorView(ex);
             }
-
-            // This runs after the catch as well, so the screen closes with true even when saving
-            // failed.
-            TryCloseAsync(true);
         }
         #endregion
 
@@ -850,7 +853,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             foreach (var ch in IsDefaultList)
             {
                 var Conn_Us = ch.DataContext as User_Clinic;
-                if (Conn_Us.IdClinic != currentCBC.IdClinic)
+                if (Conn_Us != null && Conn_Us.IdClinic != currentCBC.IdClinic)
                 {
                     ch.IsChecked = false;
                 }
