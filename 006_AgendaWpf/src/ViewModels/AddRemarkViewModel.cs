@@ -105,6 +105,17 @@ namespace AgendaWpf.ViewModels
             liveUpdateService.AgendaRemarkChanged += LiveUpdateService_AgendaRemarkChanged;
         }
 
+        protected override void OnViewAttached(object view, object context)
+        {
+            base.OnViewAttached(view, context);
+            // The dialog is shown with ShowDialog, not activated, so its window closing is what
+            // ends it.
+            if (view is Window window)
+            {
+                window.Closed += (sender, e) => _liveUpdateService.AgendaRemarkChanged -= LiveUpdateService_AgendaRemarkChanged;
+            }
+        }
+
         private async void LiveUpdateService_AgendaRemarkChanged(string group, AgendaRemark remark)
         {
             // Only changes to the remark being edited matter; a new remark has no id to match, so
@@ -584,6 +595,10 @@ namespace AgendaWpf.ViewModels
         #region Methods
         public Image GetPractitionerImage()
         {
+            if (_selectedPractitioner == null)
+            {
+                return null;
+            }
             string ApplicationDataFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             // The image is written to the per-user application data folder under the employee id,
             // then loaded back from there.
@@ -602,8 +617,7 @@ namespace AgendaWpf.ViewModels
             }
             catch
             {
-                // Null means no picture is shown; a null practitioner ends up here too, since the
-                // first failure is swallowed.
+                // Null means no picture is shown.
                 return null;
             }
         }
