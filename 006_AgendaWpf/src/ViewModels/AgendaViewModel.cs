@@ -2158,12 +2158,13 @@ namespace AgendaWpf.ViewModels
                 else
                 {
                     // In practitioner view each clinic's holidays are drawn into its own column
-                    // slot. The slot is the clinic's position in the dictionary enumeration.
+                    // slot. The slot is the clinic's position in SharedData.UserClinics.
                     var index = 0;
                     foreach (var clinicHoliday in this.ClinicHolidays)
                     {
                         var idClinic = clinicHoliday.Key;
                         var clinicHolidays = clinicHoliday.Value;
+                        index = SharedData.UserClinics.Select(c => c.IdClinic).ToList().IndexOf(idClinic);
 
                         CreateHolidayViewInGrid(monday, sunday, SharedData.UserClinics.Count, index, clinicHolidays);
                         index++;
@@ -2267,7 +2268,9 @@ namespace AgendaWpf.ViewModels
         /// </summary>
         public void CalculateNewControlPosition(int column, int row, int rowSpan, DateTime targetDate)
         {
-            this.CurrentAppVM.AgendaRemark.IdRoom   = this.Rooms[column % this.NumberOfRooms].IdRoom;
+            this.CurrentAppVM.AgendaRemark.IdRoom   = this.CurrentMode == Mode.PractitionerView
+                ? this.FindDefaultRoomPractitionerView(targetDate, this.ConvertToTimeStart(row, targetDate), SharedData.UserClinics[column % this.NumberOfRooms]).IdRoom
+                : this.Rooms[column % this.NumberOfRooms].IdRoom;
             this.CurrentAppVM.AgendaRemark.Date     = targetDate;
             this.CurrentAppVM.AgendaRemark.TimeFrom = this.ConvertToTimeStart(row, targetDate);
             this.CurrentAppVM.AgendaRemark.TimeTo   = this.ConvertToTimeEnd(row, rowSpan, targetDate);
@@ -2275,7 +2278,9 @@ namespace AgendaWpf.ViewModels
 
         public void CalculateNewControlPositionApp(int column, int row, int rowSpan, DateTime targetDate)
         {
-            this.CurrentAppVM.Appointment.IdRoom    = this.Rooms[column % this.NumberOfRooms].IdRoom;
+            this.CurrentAppVM.Appointment.IdRoom    = this.CurrentMode == Mode.PractitionerView
+                ? this.FindDefaultRoomPractitionerView(targetDate, this.ConvertToTimeStart(row, targetDate), SharedData.UserClinics[column % this.NumberOfRooms]).IdRoom
+                : this.Rooms[column % this.NumberOfRooms].IdRoom;
             this.CurrentAppVM.Appointment.Date      = targetDate;
             this.CurrentAppVM.Appointment.TimeFrom  = this.ConvertToTimeStart(row, targetDate);
             this.CurrentAppVM.Appointment.TimeTo    = this.ConvertToTimeEnd(row, rowSpan, targetDate);
@@ -2317,8 +2322,8 @@ namespace AgendaWpf.ViewModels
         public void GridRightClicked(object sender, MouseButtonEventArgs e)
         {
             // The right-click position is stored for a later paste. It is taken relative to
-            // CalendarWorkingGrid.
-            this.currentPoint = e.GetPosition(this.CalendarWorkingGrid);
+            // WorkingGrid.
+            this.currentPoint = e.GetPosition(this.WorkingGrid);
         }
 
         /// <summary>
