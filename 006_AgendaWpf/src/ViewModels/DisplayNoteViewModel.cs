@@ -335,14 +335,13 @@ namespace AgendaWpf.ViewModels
                 if (!IsAllShown)
                 {
                     ButtonText = Resources.hideCompletedNotes;
-                    // This ordering ignores DueDate and does not sort by DateToDo, so the list can
-                    // differ from what LoadNotes shows until the next reload.
-                    Notes = new BindableCollection<Note>(AllNotes.OrderBy(n => n.FinishedDate != null));
+                    // This applies the same DueDate bound and DateToDo ordering as LoadNotes.
+                    Notes = new BindableCollection<Note>(AllNotes.Where(n => DueDate == null || n.DateToDo <= DueDate).OrderBy(n => n.FinishedDate != null).ThenBy(n => DueDate != null && n.DateToDo != DueDate).ThenByDescending(n => n.DateToDo));
                 }
                 else
                 {
                     ButtonText = Resources.showCompletedNotes;
-                    Notes = new BindableCollection<Note>(AllNotes.Where(n => n.FinishedDate == null).OrderBy(n => n.FinishedDate != null));
+                    Notes = new BindableCollection<Note>(AllNotes.Where(n => n.FinishedDate == null && (DueDate == null || n.DateToDo <= DueDate)).OrderBy(n => n.FinishedDate != null).ThenBy(n => DueDate != null && n.DateToDo != DueDate).ThenByDescending(n => n.DateToDo));
                 }
 
                 // Flipped last, so the branches above test the state from before the click.
