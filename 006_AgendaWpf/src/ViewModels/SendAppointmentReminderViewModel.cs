@@ -39,6 +39,7 @@ namespace AgendaWpf.ViewModels
         private Appointment _selectedAppointment;
         private Caliburn.Micro.BindableCollection<Employee> _practitioners;
         private string _appText;
+        private int _appointmentsLoadId;
         #endregion
         #region getters n setters
         public DateTime SelectedDate
@@ -106,8 +107,8 @@ namespace AgendaWpf.ViewModels
                 }
                 else
                 {
-                    // Starts the load without awaiting, so several loads can overlap and the one
-                    // that finishes last sets the list.
+                    // Starts the load without awaiting; several loads can overlap, but only the
+                    // most recently started one sets the list.
                     LoadAppointments();
                 }
                 NotifyOfPropertyChange(() => IsBorderRed);
@@ -313,7 +314,12 @@ namespace AgendaWpf.ViewModels
         /// </summary>
         public async Task LoadAppointments()
         {
+            int loadId = ++_appointmentsLoadId;
             var temp = await SharedData.EndpointFactory.AppointmentEndpoint.GetAll(new AppointmentsRequest() { From = SelectedDate, To = SelectedDateTo, IdClinic = SharedData.SelectedClinic.IdClinic });
+            if (loadId != _appointmentsLoadId)
+            {
+                return;
+            }
             // Keeps only appointments before the day after SelectedDateTo: with To 10.05, anything
             // up to 10.05 23:59 stays, so the end day is included in full.
             temp = temp.Where(a => a.Date < SelectedDateTo.AddDays(1)).ToList();
