@@ -56,14 +56,36 @@ namespace AgendaWpf.ViewModels
 
             liveUpdateService.WaitingListChanged += LiveUpdateService_WaitingListChanged;
         }
+
+        protected override void OnViewAttached(object view, object context)
+        {
+            base.OnViewAttached(view, context);
+            // The dialog is shown with ShowDialog, not activated, so its window closing is what
+            // ends it.
+            if (view is Window window)
+            {
+                window.Closed += (sender, e) =>
+                {
+                    AgendaVM.liveUpdateService.WaitingListChanged -= LiveUpdateService_WaitingListChanged;
+                    SharedData.ReloadPerson -= SharedData_ReloadPerson;
+                };
+            }
+        }
         /// <summary>
         /// Any live change reloads the whole list; the group and the changed entry are ignored.
         /// This is async void because it is an event handler, so an exception thrown by the reload
-        /// is not caught here.
+        /// is caught and shown here.
         /// </summary>
         private async void LiveUpdateService_WaitingListChanged(string group, WaitingList wl)
         {
-            await LoadWaitingListData();
+            try
+            {
+                await LoadWaitingListData();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
         }
 
         public WaitingList SelectedRecord
