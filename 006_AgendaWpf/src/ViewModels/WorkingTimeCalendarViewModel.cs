@@ -96,7 +96,7 @@ namespace AgendaWpf.ViewModels
                         Room = AgendaVM.Rooms.IndexOf(AgendaVM.Rooms.Where(p => p.IdRoom == PractitionerWorkingTime.IdRoom).FirstOrDefault());
                         WorkingTimeOwner = AgendaVM.AllPractitioners[AgendaVM.AllPractitioners.IndexOf(AgendaVM.AllPractitioners.Where(p => p.IdEmployee == PractitionerWorkingTime.IdEmployee).FirstOrDefault())].ShortName;
                 }
-                else if (mode == AgendaViewModel.Mode.ClinicView & IsAppointmentViewActive)
+                else if (IsAppointmentViewActive)
                 {
                         Room = SharedData.UserClinics.IndexOf(SharedData.UserClinics.Where(p => p.IdClinic == PractitionerWorkingTime.IdClinic).FirstOrDefault());
                         WorkingTimeOwner = AgendaVM.Rooms[AgendaVM.Rooms.IndexOf(AgendaVM.Rooms.Where(p => p.IdRoom == PractitionerWorkingTime.IdRoom).FirstOrDefault())].Name;
@@ -429,8 +429,9 @@ namespace AgendaWpf.ViewModels
                                     RowSpan -= Convert.ToInt32(System.Math.Abs(diff) / AgendaVM.HeightOfRow) + 1;
                                     if (RowSpan < 1)
                                     {
-                                        Grid.SetRowSpan(GetView() as UIElement, 1);
-                                        HeightOfAppointment += AgendaVM.HeightOfRow;
+                                        RowSpan = 1;
+                                        Grid.SetRowSpan(GetView() as UIElement, RowSpan);
+                                        HeightOfAppointment = AgendaVM.HeightOfRow;
                                     }
                                     else
                                     {
@@ -544,6 +545,7 @@ namespace AgendaWpf.ViewModels
                                 RowSpan++;
                             }
                         }
+                        RowSpan = Convert.ToInt32(HeightOfAppointment / AgendaVM.HeightOfRow);
                         Grid.SetRowSpan(GetView() as UIElement, RowSpan);
                     }
                     else if (CurrentCursor == System.Windows.Input.Cursors.SizeNS && MouseHitType==HitType.Top)
@@ -682,12 +684,12 @@ namespace AgendaWpf.ViewModels
             DateTime timeTo = PractitionerWorkingTime.TimeTo;
             try
             {
-                // When Row + RowSpan is 96 the hour comes out as 24, which DateTime rejects. The
-                // error view is then shown and the unchanged TimeTo is returned.
+                // When Row + RowSpan is 96 the hour comes out as 24, which gives midnight of the
+                // following day.
                 int minute = 15 * (Row + RowSpan);
                 int h = Convert.ToInt32(minute / 60);
                 int m = minute % 60;
-                timeTo = new DateTime(PractitionerWorkingTime.TimeTo.Year, PractitionerWorkingTime.TimeTo.Month, PractitionerWorkingTime.TimeTo.Day, h, m, 0);
+                timeTo = new DateTime(PractitionerWorkingTime.TimeTo.Year, PractitionerWorkingTime.TimeTo.Month, PractitionerWorkingTime.TimeTo.Day, 0, 0, 0).AddHours(h).AddMinutes(m);
             }
             catch (Exception ex)
             {
