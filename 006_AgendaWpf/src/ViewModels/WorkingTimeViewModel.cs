@@ -106,7 +106,7 @@ namespace AgendaWpf.ViewModels
                     // reading ShortName then throws; the catch below reports it.
                     WorkingTimeOwner = SELRELIA.Library.Classes.SharedData.CompanyPractitioners.Where(p => p.IdEmployee == PractitionerWorkingTime.IdEmployee).FirstOrDefault().ShortName;
                 }
-                else if (mode == AgendaViewModel.Mode.ClinicView & IsAppointmentViewActive)
+                else if (IsAppointmentViewActive)
                 {
                     Room = SELRELIA.Library.Classes.SharedData.UserClinics.IndexOf(SELRELIA.Library.Classes.SharedData.UserClinics.Where(p => p.IdClinic == PractitionerWorkingTime.IdClinic).FirstOrDefault());
                     WorkingTimeOwner = AgendaVM.Rooms[AgendaVM.Rooms.IndexOf(AgendaVM.Rooms.Where(p => p.IdRoom == PractitionerWorkingTime.IdRoom).FirstOrDefault())].Name;
@@ -424,12 +424,12 @@ namespace AgendaWpf.ViewModels
                                     else
                                     {
                                         RowSpan = RowSpan - System.Convert.ToInt32(Math.Abs(deltaY) / AgendaVM.HeightOfRow) - 1;
-                                        // RowSpan itself may go below 1 here; only the grid cell
-                                        // is clamped to one row.
+                                        // A span below one row is clamped to a single row.
                                         if (RowSpan < 1)
                                         {
-                                            Grid.SetRowSpan(GetView() as UIElement, 1);
-                                            HeightOfAppointment = HeightOfAppointment + AgendaVM.HeightOfRow;
+                                            RowSpan = 1;
+                                            Grid.SetRowSpan(GetView() as UIElement, RowSpan);
+                                            HeightOfAppointment = AgendaVM.HeightOfRow;
                                         }
                                         else
                                         {
@@ -552,6 +552,7 @@ namespace AgendaWpf.ViewModels
                                 RowSpan++;
                             }
                         }
+                        RowSpan = System.Convert.ToInt32(HeightOfAppointment / AgendaVM.HeightOfRow);
                         Grid.SetRowSpan(GetView() as UIElement, RowSpan);
                     }
                     else if (CurrentCursor == Cursors.SizeNS && MouseHitType == HitType.Top)
@@ -704,14 +705,14 @@ namespace AgendaWpf.ViewModels
             DateTime to = PractitionerWorkingTime.TimeTo;
             try
             {
-                // If Row + RowSpan reaches 96, the hour is 24, DateTime throws, and the old TimeTo
-                // is returned after the error is shown.
+                // If Row + RowSpan reaches 96, the hour is 24, which gives midnight of the
+                // following day.
                 int totalMinutes = 15 * ((Row) + RowSpan);
 
                 int hours = System.Convert.ToInt32(totalMinutes / 60);
                 int minutes = totalMinutes % 60;
 
-                to = new DateTime(PractitionerWorkingTime.TimeTo.Year, PractitionerWorkingTime.TimeTo.Month, PractitionerWorkingTime.TimeTo.Day, hours, minutes, 0);
+                to = new DateTime(PractitionerWorkingTime.TimeTo.Year, PractitionerWorkingTime.TimeTo.Month, PractitionerWorkingTime.TimeTo.Day, 0, 0, 0).AddHours(hours).AddMinutes(minutes);
             }
             catch (Exception f)
             {
