@@ -564,8 +564,12 @@ namespace SELRELIA.Treatments.ViewModels
                 {
                     AlignRightIsChecked = true;
                 }
-                SelectedFontType = tr.GetPropertyValue(FlowDocument.FontFamilyProperty).ToString();
-                SelectedFontHeight = tr.GetPropertyValue(FlowDocument.FontSizeProperty).ToString();
+                object fontFamily = tr.GetPropertyValue(FlowDocument.FontFamilyProperty);
+                if (fontFamily != DependencyProperty.UnsetValue)
+                    SelectedFontType = fontFamily.ToString();
+                object fontSize = tr.GetPropertyValue(FlowDocument.FontSizeProperty);
+                if (fontSize != DependencyProperty.UnsetValue)
+                    SelectedFontHeight = fontSize.ToString();
             }
             catch (Exception x)
             {
@@ -678,7 +682,6 @@ namespace SELRELIA.Treatments.ViewModels
                         {
                             Foreground = hcpvm.SelectedColor2
                         };
-                        RichText.CaretPosition.Paragraph.Inlines.Add(newRun);
                         RichText.CaretPosition = newRun.ContentEnd;
                         RichText.Focus();
                     }
@@ -716,7 +719,6 @@ namespace SELRELIA.Treatments.ViewModels
             {
                 Foreground = CurrentColor
             };
-            RichText.CaretPosition.Paragraph.Inlines.Add(newRun);
             RichText.CaretPosition = newRun.ContentEnd;
             RichText.Focus();
         }
