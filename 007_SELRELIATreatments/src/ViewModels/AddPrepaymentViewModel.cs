@@ -104,7 +104,7 @@ namespace SELRELIA.Treatments.ViewModels
                 {
                     DateBorder = new SolidColorBrush(Colors.Red);
                 }
-                else if (value.Trim() == "") //empty 
+                else if (value == null || value.Trim() == "") //empty 
                 {
                     DateBorder = new SolidColorBrush(Colors.LightBlue);
                 }
@@ -335,8 +335,8 @@ namespace SELRELIA.Treatments.ViewModels
         public async void SelectedDatesChanged()
         {
             IsCalendarOpen = false;
-            // Clearing the calendar selection gives a null DateString; the setter then calls
-            // IsNullOrEmpty and Trim on it.
+            // Clearing the calendar selection gives a null DateString; the setter then treats it
+            // as empty.
             DateString = CalendarDateOn.SelectedDate?.ToString("dd.MM.yyyy");
         }
 
