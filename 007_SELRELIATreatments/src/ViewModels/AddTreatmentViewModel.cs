@@ -1089,19 +1089,18 @@ namespace SELRELIA.Treatments.ViewModels
                 // catalog.
                 if (Treatment.IdTariffType == 1)
                 {
-                    return practitionerPointValues.Where(cac => cac.IdArticleCatalog == SelectedCatalog.IdArticleCatalog).FirstOrDefault().PointValue;
+                    return practitionerPointValues?.Where(cac => cac.IdArticleCatalog == SelectedCatalog?.IdArticleCatalog).FirstOrDefault()?.PointValue ?? Treatment.PointValue;
                 }
                 else
                 {
-                    return Clinic_ArticleCatalogs.Where(cac => cac.IdArticleCatalog == SelectedCatalog.IdArticleCatalog).FirstOrDefault().PointValue;
+                    return Clinic_ArticleCatalogs?.Where(cac => cac.IdArticleCatalog == SelectedCatalog?.IdArticleCatalog).FirstOrDefault()?.PointValue ?? Treatment.PointValue;
                 }
             }
             catch
             {
                 // A missing contract or catalog entry, or point values that were not loaded yet,
-                // end up here. The result is a point value of 0, which then reprices the unlocked
-                // lines.
-                return 0;
+                // keep the treatment's current point value, so the unlocked lines keep their price.
+                return Treatment?.PointValue ?? 0;
             }
         }
 
@@ -1464,7 +1463,7 @@ namespace SELRELIA.Treatments.ViewModels
             if (SelectedMHRecord != null)
             {
                 // Records in the "AD" category cannot be edited from this screen.
-                if (!SelectedMHRecord.MHCategory.ShortName.Equals("AD"))
+                if (SelectedMHRecord.MHCategory != null && !SelectedMHRecord.MHCategory.ShortName.Equals("AD"))
                 {
                     MHToolBoxVM.SetEdit(SelectedMHRecord);
                 }
