@@ -539,6 +539,7 @@ namespace SELRELIA.Treatments.ViewModels
         public void OpenInvoiceViewButtonClick()
         {
             OpenedInvoiceView(this, Invoice);
+            DisconnectSignalREvents();
             TryCloseAsync();
         }
 
@@ -559,6 +560,7 @@ namespace SELRELIA.Treatments.ViewModels
                     var enterPaymentView = new EnterPaymentView();
                     enterPaymentView.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.Name);
                     var enrterPaymentVM = new EnterPaymentViewModel(_endpointFactory, Invoice);
+                    EnterPaymentVM = enrterPaymentVM;
                     Caliburn.Micro.ViewModelBinder.Bind(enrterPaymentVM, enterPaymentView, null);
                     if (enterPaymentView.ShowDialog().GetValueOrDefault())
                     {
@@ -681,12 +683,11 @@ namespace SELRELIA.Treatments.ViewModels
         }
 
         /// <summary>
-        /// Assumes CreatePartlyPaymentsVM is set; before any contract dialog was opened this
-        /// throws.
+        /// Returns false while no contract dialog was opened.
         /// </summary>
         private bool IsCurrentPartlyPaymentOpened(string idPartlyPayment)
         {
-            if (CreatePartlyPaymentsVM.PartlyPaymentContract == null)
+            if (CreatePartlyPaymentsVM?.PartlyPaymentContract == null)
                 return false;
             return CreatePartlyPaymentsVM.PartlyPaymentContract.IdPartlyPayment == idPartlyPayment;
         }
@@ -733,7 +734,7 @@ namespace SELRELIA.Treatments.ViewModels
                 {
                     if (!SharedData.treatmentChangedSelfSource)
                         CommonViews.Common.DisplayInfoHelper.ShowShortInfoMessage(Resources.partlyPaymentModifiedByOutsideSource, true, CommonViews.Common.InfoType.Warning);
-                    if (SelectedPartlyPaymentContract.IdPartlyPayment == pp.IdPartlyPayment)
+                    if (SelectedPartlyPaymentContract?.IdPartlyPayment == pp.IdPartlyPayment)
                     {
                         PartlyPaymentContracts[i] = pp;
                         SelectedPartlyPaymentContract = pp;
