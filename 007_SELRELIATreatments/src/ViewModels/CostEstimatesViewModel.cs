@@ -375,8 +375,8 @@ namespace SELRELIA.Treatments.ViewModels
 
         public static BindableCollection<Invoice> SearchInvoices(List<Invoice> Invoices, string text)
         {
-            // This sorted list is returned only when the text is null. An empty text still enters
-            // the loop and returns the unsorted match of its single empty word.
+            // This sorted list is returned as is only when the text is null. An empty text still
+            // enters the loop and returns the match of its single empty word.
             var result = new BindableCollection<Invoice>(Invoices.OrderByDescending(t => t.InvoiceDate).
                 ThenByDescending(t => t.IdInvoice));
 
@@ -394,11 +394,9 @@ namespace SELRELIA.Treatments.ViewModels
             {
                 var searchString = words[i].ToString();
 
-                // Each word rebuilds the result from the full invoice list, not from the previous
-                // word's result, so only the last word of the search text decides the outcome.
-                // Sorting is also lost here: the returned list keeps the order of allInvoices, not
-                // newest first.
-                result = new BindableCollection<Invoice>(Invoices
+                // Each word narrows the previous word's result, so every word of the search text
+                // has to match. The sorted order, newest first, is kept.
+                result = new BindableCollection<Invoice>(result
              .Where(t =>
              t.Person.PersonNo.ToString().Contains(searchString.ToUpper()) ||
               t.IdInvoice.ToString().Contains(searchString.ToUpper()) ||
