@@ -248,7 +248,7 @@ namespace SELRELIA.Treatments.ViewModels
                 };
 
 
-                allInvoices = await _endpointFactory.InvoiceEndpoint.GetInvoicesByRequest(request);
+                allInvoices = (await _endpointFactory.InvoiceEndpoint.GetInvoicesByRequest(request)).Where(i => !i.IsCostEstimate).ToList();
 
                 // Cost estimates are dropped on the client here, because this request does not set
                 // IsCostEstimate, unlike LoadData. Newest invoices come first, and the higher
