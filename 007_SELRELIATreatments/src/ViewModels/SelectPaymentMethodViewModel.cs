@@ -39,11 +39,11 @@ namespace SELRELIA.Treatments.ViewModels
         {
             _endpointFactory = ef;
 
-            // Only active accounts flagged as buttons are offered; First throws when none match,
-            // so construction fails on an empty list.
+            // Only active accounts flagged as buttons are offered; when none match,
+            // the selection starts as null.
             ClinicBookingAccounts = SharedData.ClinicBookingAccounts.Where(c => c.AccountCode.IsButton && c.IsActive).ToList();
              
-            SelectedMethod = ClinicBookingAccounts.First();
+            SelectedMethod = ClinicBookingAccounts.FirstOrDefault();
         }
 
         public async Task LoadAccountCodes()
