@@ -1886,9 +1886,16 @@ namespace SELRELIA.Treatments.ViewModels
         {
             // The handler calls this without awaiting it, so TsList and the preview text may
             // update after the tab switch has finished.
-            var tslist = await _endpointFactory.TreatmentSetEndpoint.GetAllSetByIdTreatmentSetSubgroup(subGroup.IdTreatmentSetSubgroup);
-            TsList = new BindableCollection<TreatmentSet>(tslist);
-            TreatmentSetText = TreatmentSetToText(TsList);
+            try
+            {
+                var tslist = await _endpointFactory.TreatmentSetEndpoint.GetAllSetByIdTreatmentSetSubgroup(subGroup.IdTreatmentSetSubgroup);
+                TsList = new BindableCollection<TreatmentSet>(tslist);
+                TreatmentSetText = TreatmentSetToText(TsList);
+            }
+            catch (Exception e)
+            {
+                e.ShowErrorView();
+            }
         }
 
         public string TreatmentSetToText(BindableCollection<TreatmentSet> list)
@@ -2147,6 +2154,7 @@ namespace SELRELIA.Treatments.ViewModels
                     // quantity 3 × 12 points × 0.9 gives 32.4 before rounding.
                     var total = FinanceCalcManager.RoundTreatmentLineAmount((decimal)TreatmentLine.Quantity * points * _pointValue);
                     TreatmentLine.Points = points;
+                    TreatmentLine.IdTariffMode = tarifMode;
                     TreatmentLine.Total = total;
                     // The Price setter writes Points back into the line and recomputes Total from
                     // it, so the total set just above gets recalculated once more.
@@ -2207,8 +2215,8 @@ namespace SELRELIA.Treatments.ViewModels
 
         public void AddTreatmentLine()
         {
-            // A null line, or a quantity of 0 or less, adds nothing. Only the focus is moved back.
-            if (TreatmentLine?.Quantity > 0)
+            // A null line, a quantity of 0 or less, or an unparsable date adds nothing. Only the focus is moved back.
+            if (TreatmentLine?.Quantity > 0 && DateManager.ParseDate(DateString) != null)
             {
                 var list = new List<TreatmentLine>();
                 TreatmentLine.IdEmployee = SelectedPractitioner.IdEmployee;
