@@ -372,10 +372,10 @@ namespace SELRELIA.Treatments.ViewModels
             string[] keywords = text.Split(' ');
             foreach (string searchString in keywords)
             {
-                // Each keyword is tested against the full list, and ret is replaced on every pass.
-                // Text fields are compared in upper case. Total is compared as is, in the current
-                // culture's number format.
-                ret = new BindableCollection<Treatment>(treatments.Where(
+                // Each keyword is tested against the result of the previous pass, so every keyword
+                // must match. Text fields are compared in upper case. Total is compared as is, in
+                // the current culture's number format.
+                ret = new BindableCollection<Treatment>(ret.Where(
                     t =>
                     t.Person.PersonNo.ToString().Contains(searchString.ToUpper())
                     || (t.Person.FirstName ?? string.Empty).ToUpper().Contains(searchString.ToUpper())
