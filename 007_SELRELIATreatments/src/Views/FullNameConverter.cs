@@ -18,7 +18,7 @@ namespace SELRELIA.Treatments.Views
 
             if (value.Any(x => x == DependencyProperty.UnsetValue))
                 return "";
-            return (value[0]).ToString() + " " +  ((value[1]).ToString());
+            return System.Convert.ToString(value[0]) + " " +  (System.Convert.ToString(value[1]));
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
