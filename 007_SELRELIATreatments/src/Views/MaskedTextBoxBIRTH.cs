@@ -50,8 +50,12 @@ namespace SELRELIA.Treatments.Views
                 // and stops here, which prevents endless recursion.
                 if (textBox.Text != formattedText)
                 {                   
-
+                    var digitsBeforeCaret = textBox.Text.Take(textBox.CaretIndex).Count(char.IsDigit);
                     textBox.Text = formattedText;
+                    var caret = 0;
+                    for (var seen = 0; caret < formattedText.Length && seen < digitsBeforeCaret; caret++)
+                        if (char.IsDigit(formattedText[caret])) seen++;
+                    textBox.CaretIndex = caret;
                 }
             }
         }
