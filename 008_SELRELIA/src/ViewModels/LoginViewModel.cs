@@ -218,7 +218,7 @@ namespace SELRELIA.ViewModels
 
                 }
 
-                if (accounts.Count() == 1)
+                else if (accounts.Count() == 1)
                 {
                     // Silent acquisition can throw MsalUiRequiredException when the cached sign-in
                     // can no longer be renewed. The catch below then falls back to the interactive
@@ -598,7 +598,7 @@ namespace SELRELIA.ViewModels
                      RunTaskWithTiming(() => SharedData.LoadTreatmentSetGroups(EF), "LoadTreatmentSetGroups"),
                     RunTaskWithTiming(() => SharedData.LoadTreatmentSetSubGroups(EF), "LoadTreatmentSetSubGroups"),
                     RunTaskWithTiming(() => SharedData.LoadMessageCategories(EF), "LoadMessageCategories"),
-                    RunTaskWithTiming(() => SharedData.LoadArticles(EF,(int)clinic.IdLanugage,user.IdClinic), "LoadArticles"),
+                    RunTaskWithTiming(() => SharedData.LoadArticles(EF,clinic.IdLanugage ?? 2,user.IdClinic), "LoadArticles"),
 
 
                     RunTaskWithTiming(() => SharedData.LoadPrices(EF), "LoadPrices"),
@@ -629,8 +629,7 @@ namespace SELRELIA.ViewModels
 
                 StartSpinner();
                 // WhenAll waits for every task. If any of them fails, the first exception is
-                // rethrown here, and the spinner and loader are then left visible because the
-                // catch does not reset them.
+                // rethrown here, and the catch shows the error and ends the process.
                 var results = await Task.WhenAll(tasksWithTiming);
                 StopSpinner();
                 // Standard messages load only after all the parallel loads have succeeded, not
@@ -651,6 +650,7 @@ namespace SELRELIA.ViewModels
             catch (Exception e)
             {
                 ExceptionHelper.ShowErrorView(e);
+                Close();
             }
         }
         
