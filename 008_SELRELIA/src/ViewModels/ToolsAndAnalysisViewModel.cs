@@ -56,8 +56,19 @@ namespace SELRELIA.ViewModels
             _currentUser = currentUser;
             _isDarkMode = false;
             // The returned task is not awaited, so Clinics stays null until the clinic request
-            // completes, and any failure in it is not observed here.
-            LoadDataAsync();
+            // completes, and any failure in it is shown through the error view.
+            LoadClinicsAndReport();
+        }
+        private async void LoadClinicsAndReport()
+        {
+            try
+            {
+                await LoadDataAsync();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
         }
         public async Task LoadDataAsync()
         {
