@@ -90,9 +90,20 @@ namespace SELRELIA.ViewModels
             _endpointFactory = ef;
             _currentUser = currentUser;
             _isDarkMode = false;
-            // The task is not awaited, so the constructor returns before Clinics is filled, and an
-            // exception thrown while loading is not observed here.
-            LoadDataAsync();
+            // The task is not awaited, so the constructor returns before Clinics is filled; an
+            // exception thrown while loading is shown through the error view.
+            LoadClinicsAndReport();
+        }
+        private async void LoadClinicsAndReport()
+        {
+            try
+            {
+                await LoadDataAsync();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
         }
         /// <summary>
         /// Loads the clinics of the user's company and starts following the shared
@@ -114,9 +125,8 @@ namespace SELRELIA.ViewModels
             AllowedBaseTabels = false;
             if (SharedData.AdvanceMode != null)
             {
-                // Writing the field skips change notification, so the view keeps showing false
-                // until the next shared change event.
-                _allowedBaseTabels = SharedData.AllowedBaseTabels;
+                // Going through the property notifies the view of the shared value.
+                AllowedBaseTabels = SharedData.AllowedBaseTabels;
             }
         }
         /// <summary>
