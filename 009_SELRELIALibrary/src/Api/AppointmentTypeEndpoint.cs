@@ -54,12 +54,12 @@ namespace SELRELIA.Library.Api
         }
 
         /// <summary>
-        /// This request goes to the clinic route, not to the appointmentTypes route that the rest
+        /// This request goes to the appointmentTypes route that the rest
         /// of this class uses.
         /// </summary>
         public async Task<AppointmentType> GetAppointmentTypeById(int idAppointmentType)
         {
-            using (HttpResponseMessage response = await _apiCallManager.ApiClient.GetAsync("/api/clinic/" + idAppointmentType.ToString()))
+            using (HttpResponseMessage response = await _apiCallManager.ApiClient.GetAsync("/api/appointmentTypes/" + idAppointmentType.ToString()))
             {
                 if (response.IsSuccessStatusCode)
                 {
