@@ -195,7 +195,7 @@ namespace SELRELIA.Library.Api
 			HttpRequestMessage personData = new HttpRequestMessage
 			{
 				Method = System.Net.Http.HttpMethod.Delete,
-				RequestUri = new Uri(_apiCallManager.ApiClient.BaseAddress + "api/ClinicBookingAccount/Delete"),
+				RequestUri = new Uri(_apiCallManager.ApiClient.BaseAddress + "api/ClinicBookingAccount/DeleteBankAccount"),
 				Content = new StringContent(JsonConvert.SerializeObject(BankAccount), Encoding.UTF8, "application/json")
 			};
 
