@@ -345,7 +345,7 @@ namespace SELRELIA.Library.Api
             HttpRequestMessage req = new HttpRequestMessage
             {
                 Method = HttpMethod.Delete,
-                RequestUri = new Uri(_apiCallManager.ApiClient.BaseAddress?.ToString() + "api/Clinic/DeleteClinicArticleCatalog"),
+                RequestUri = new Uri(_apiCallManager.ApiClient.BaseAddress?.ToString() + "api/clinics/DeleteClinicArticleCatalog"),
                 Content = new StringContent(JsonConvert.SerializeObject(Clinic_ArticleCatalog), Encoding.UTF8, "application/json")
             };
             using (HttpResponseMessage response = await _apiCallManager.ApiClient.SendAsync(req))
