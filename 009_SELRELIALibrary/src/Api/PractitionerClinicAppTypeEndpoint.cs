@@ -48,8 +48,8 @@ namespace SELRELIA.Library.Api
             }
         }
         /// <summary>
-        /// Copy is triggered with a GET; errors are caught below, so the caller gets a completed
-        /// task whether or not the copy happened.
+        /// Copy is triggered with a GET; errors are caught below and passed on to the caller as
+        /// exceptions.
         /// </summary>
         public async Task CopyAllFromClinic(string IdEmployee, string idClinic)
         {
@@ -71,7 +71,7 @@ namespace SELRELIA.Library.Api
             catch (Exception e)
             {
                 var message = e.Message;
-                return ;
+                throw;
             }
         }
 
@@ -112,7 +112,7 @@ namespace SELRELIA.Library.Api
         }
 
         /// <summary>
-        /// Same silent-failure behaviour as CopyAllFromClinic; the group id is sent as its decimal
+        /// Same error behaviour as CopyAllFromClinic; the group id is sent as its decimal
         /// text in the route.
         /// </summary>
         public async Task CopyGroupFromClinic(string IdEmployee, string idClinic, int idAppTypeGroup)
@@ -136,7 +136,7 @@ namespace SELRELIA.Library.Api
             catch (Exception e)
             {
                 var message = e.Message;
-                return;
+                throw;
             }
         }
 
