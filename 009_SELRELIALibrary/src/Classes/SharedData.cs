@@ -54,7 +54,14 @@ namespace SELRELIA.Library.Classes
         /// </summary>
         private static async void LiveUpdateService_PersonChanged(string ConnID, EndpointFactory endpointFactory, Person person)
         {
-            await LoadPeople(endpointFactory);
+            try
+            {
+                await LoadPeople(endpointFactory);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             // Raised only after People is replaced, so handlers read the new list and not the
             // stale one.
             ReloadPerson?.Invoke(People, person);
