@@ -43,9 +43,9 @@ namespace SELRELIA.Library.Classes
             }
             catch (MsalUiRequiredException)
             {
-                // The UI-required case becomes a plain Exception, so EnsureTokenAsync does not
-                // reach its interactive branch here and the exception propagates.
-                throw new Exception("Token acquisition failed silently, handle accordingly");
+                // The UI-required case yields no token, so EnsureTokenAsync falls through to
+                // its interactive branch.
+                return null;
             }
 
             return result?.AccessToken;
