@@ -8,9 +8,9 @@ namespace SELRELIA.Library.Utils
     {
         public static DateTime GetLastWeekday(this DateTime start, DayOfWeek day)
         {
-            // A Monday start returns the same day for any requested day, so this only behaves
-            // correctly when day is Monday.
-            if (start.DayOfWeek == DayOfWeek.Monday) return start.AddDays(0);
+            // A start already on the requested day returns that same day; otherwise the
+            // previous occurrence of the requested day.
+            if (start.DayOfWeek == day) return start.AddDays(0);
             else
             {
                 // For example, start on Wednesday (3) with day Monday (1) gives (1-3+7)%7 = 5, and
@@ -22,9 +22,9 @@ namespace SELRELIA.Library.Utils
 
         public static DateTime GetNextWeekday(this DateTime start, DayOfWeek day)
         {
-            // A Sunday start returns the same day whatever day was asked for; on other days a
-            // start already on the requested day gives 0 days to add.
-            if (start.DayOfWeek == DayOfWeek.Sunday) return start.AddDays(0);
+            // A start already on the requested day returns that same day; otherwise the
+            // days to add lead to the next occurrence of the requested day.
+            if (start.DayOfWeek == day) return start.AddDays(0);
             else
             {
                 int daysToAdd = ((int)day - (int)start.DayOfWeek + 7) % 7;
