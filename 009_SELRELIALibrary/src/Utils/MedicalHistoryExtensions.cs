@@ -14,10 +14,9 @@ namespace SELRELIA.Library.Utils
             if (items == null || items.Count == 0)
                 return items;
 
-            // Newest first; MHCategory must not be null, because both the sort and the "AD" check
-            // dereference it.
+            // Newest first; a record without MHCategory sorts as a null short name.
             items = items.OrderByDescending(x => x.Date)
-                        .ThenByDescending(x => x.MHCategory.ShortName)
+                        .ThenByDescending(x => x.MHCategory?.ShortName)
                         .ToList();
 
             DateTime? lastDate = null;
@@ -37,10 +36,10 @@ namespace SELRELIA.Library.Utils
                     item.DateString = string.Empty;
                 }
 
-                if (item.MHCategory.ShortName == "AD")
+                // "AD" text is rewritten into RTF here once; the screens call this again on the
+                // same items, and text that is RTF already stays as it is.
+                if (item.MHCategory?.ShortName == "AD" && item.Text?.StartsWith(@"{\rtf") != true)
                 {
-                    // "AD" text is rewritten into RTF here, so calling this again on the same
-                    // items wraps it again.
                     string rtf = @"{\rtf1\ansi\ansicpg1252\uc1\htmautsp\deff2{\fonttbl{\f0\fcharset0 Times New Roman;}{\f2\fcharset0 Segoe UI;}}" +
                     @"{\colortbl\red0\green0\blue0;\red255\green255\blue255;}" +
                     @"\loch\hich\dbch\pard\plain\ltrpar\itap0{\lang1033\fs18\f2\cf0 \cf0\ql{\f2 {\lang6170\ltrch " + ConvertToRtfUnicode(item.Text) + 
@@ -68,7 +67,16 @@ namespace SELRELIA.Library.Utils
                     // Unicode-Escape für nicht-ASCII-Zeichen, gefolgt von einem '?' als Platzhalter
                     sb.Append($"\\u{(int)c}?");
                 }
-                else
+                else if (c == '\\' || c == '{' || c == '}')
+                {
+                    // RTF-Steuerzeichen maskieren
+                    sb.Append('\\').Append(c);
+                }
+                else if (c == '\n')
+                {
+                    sb.Append("\\line ");
+                }
+                else if (c != '\r')
                 {
                     // ASCII-Zeichen direkt ausgeben
                     sb.Append(c);
