@@ -132,7 +132,15 @@ namespace SELRELIA.ImageViewer.Models
                 // The downloaded Document replaces the local reference only; the entry in
                 // ImagesList is not swapped, so a later click on it checks its own FileBytes
                 // again.
-                clickedDocument = await _endpointFactory.DocumentEndpoint.DownloadDocumentFile(clickedDocument);
+                try
+                {
+                    clickedDocument = await _endpointFactory.DocumentEndpoint.DownloadDocumentFile(clickedDocument);
+                }
+                catch (Exception ex)
+                {
+                    ExceptionHelper.ShowErrorView(ex);
+                    return;
+                }
             }
             
             // Set image bytes
