@@ -16,7 +16,7 @@ public class FullNameConverter : IMultiValueConverter
             return "";
 
         // Joins first and last name with a single space.
-        return string.Concat(value[0].ToString()," ",value[1].ToString());
+        return string.Concat(value[0]?.ToString()," ",value[1]?.ToString());
 
     }
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
