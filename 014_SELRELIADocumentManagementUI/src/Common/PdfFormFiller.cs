@@ -41,10 +41,10 @@ public class PdfFormFiller
 
     public void SetButtonState(string fieldName, bool selected)
     {
-        if (_form.Fields[fieldName] is PdfLoadedButtonField field)
+        if (_form.Fields[fieldName] is PdfLoadedCheckBoxField field)
         {
-            // "On" or "Off" depends on the PDF
-            field.SetValue(fieldName, selected ? "On" : "Off");
+            // The on-state name is taken from the PDF
+            field.Checked = selected;
         }
     }
 
