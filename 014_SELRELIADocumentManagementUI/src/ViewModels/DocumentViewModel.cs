@@ -567,9 +567,13 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                 }
                 else
                 {
-                    // A main category without categories clears the category selection, but it
-                    // does not clear Documents or the buttons.
+                    // A main category without categories clears the category selection, the
+                    // documents and the buttons.
                     SelectedCategory = null;
+                    ButtonsVisibility = Visibility.Hidden;
+                    HideScanningMenu();
+                    Documents?.Clear();
+                    SelectedDocButtonsVisibility = Visibility.Collapsed;
                 } 
             }
         }
@@ -587,9 +591,8 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
             await LoadDocuments(category);
             SetCategory(category);
             CleanPreviewWindow();
-            // This reads Documents, not category.Documents. LoadDocuments fills the category's own
-            // list, so Documents only holds what some other code put there.
-            DocumentSelected(Documents.FirstOrDefault());
+            // This reads the category's own list, which LoadDocuments has just filled.
+            DocumentSelected(category.Documents?.FirstOrDefault());
         }
 
         public void HideScanningMenu()
@@ -681,14 +684,17 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
             SelectedDocument = document;
 
             // Under the "Alle" placeholder the real category is taken from the document's category
-            // id. SetCategory gets null if no category under the main category matches.
+            // id. The placeholder stays selected if no category under the main category matches.
             if (SelectedCategory.IdDocumentCategory == 0)
             {
                 if (SelectedMainCategory.CategoryList.Any())
                 {
                     DocumentCategory parentCategory = SelectedMainCategory.CategoryList.FirstOrDefault(c => c.IdDocumentCategory == SelectedDocument.IdDocumentCategory);
 
-                    SetCategory(parentCategory);
+                    if (parentCategory != null)
+                    {
+                        SetCategory(parentCategory);
+                    }
                 }
             }
 
@@ -772,12 +778,11 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
 
         public async Task PreviewFileFromPath(string filePath, string extension)
         {
-            if (WebView == null || WebView.CoreWebView2 == null)
+            if (WebView != null && WebView.CoreWebView2 == null)
             {
-                // The view's load event normally sets WebView. With a null WebView this call
-                // passes null as the source, which then fails inside WebView2Loaded and is
-                // reported there.
-                await WebView2Loaded(WebView, null);
+                // The view's load event normally sets WebView. Only a control already assigned
+                // from it is initialised here.
+                await WebView.EnsureCoreWebView2Async();
             }
 
             // Matching is case-sensitive. Only the listed spellings are previewed, for example
@@ -785,7 +790,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
             switch (extension)
             {
                 case "html":
-                    WebView.CoreWebView2?.NavigateToString(c.GetHtml(filePath));
+                    WebView?.CoreWebView2?.NavigateToString(c.GetHtml(filePath));
                     break;
 
                 case "jpeg":
