@@ -234,7 +234,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
         {
             IsCalendarOpen = false;
             // CalendarDateOn is null until CalendarLoaded has run.
-            DateString = CalendarDateOn.SelectedDate?.ToString("dd.MM.yyyy");
+            DateString = CalendarDateOn.SelectedDate?.ToString("dd.MM.yyyy") ?? "";
         }
 
         public void ResetCalendar()
@@ -244,12 +244,26 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
         }
 
         /// <summary>
-        /// Value throws when ParseDate returns no date, so Save assumes DateString holds a date
-        /// ParseDate accepts.
+        /// When ParseDate returns no date or rejects the text, Save marks the border red and keeps the
+        /// dialog open.
         /// </summary>
         public void Save()
         {
-            DocumentDate = DateManager.ParseDate(DateString).Value;
+            DateTime? parsedDate;
+            try
+            {
+                parsedDate = DateManager.ParseDate(DateString);
+            }
+            catch (FormatException)
+            {
+                parsedDate = null;
+            }
+            if (parsedDate == null)
+            {
+                DateBorder = new SolidColorBrush(Colors.Red);
+                return;
+            }
+            DocumentDate = parsedDate.Value;
             // true as the dialog result tells the caller the entered details were confirmed; Close
             // passes false.
             TryCloseAsync(true);
