@@ -492,6 +492,10 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                     // A main category without subcategories clears the selection and loads no
                     // documents.
                     SelectedCategory = null;
+                    ButtonsVisibility = Visibility.Hidden;
+                    HideScanningMenu();
+                    Documents?.Clear();
+                    SelectedDocButtonsVisibility = Visibility.Collapsed;
                 }
             }
         }
@@ -630,8 +634,11 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
             if (SelectedCategory.IdDocumentCategory == 0 && SelectedMainCategory.CategoryList.Any())
             {
                 DocumentCategory selectedCategory = SelectedMainCategory.CategoryList.FirstOrDefault(c => c.IdDocumentCategory == SelectedDocument.IdDocumentCategory);
-                // If no subcategory matches, SetCategory receives null.
-                SetCategory(selectedCategory);
+                // If no subcategory matches, the current category is kept.
+                if (selectedCategory != null)
+                {
+                    SetCategory(selectedCategory);
+                }
             }
 
             // Edit buttons appear only where the category allows uploads. They are never collapsed
@@ -686,11 +693,11 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
 
         public async Task PreviewFileFromPath(string filePath, string extension)
         {
-            // The WebView may not be initialised yet when a preview is requested. WebView2Loaded
-            // only initialises it once a control has been assigned from the Loaded event.
-            if (WebView?.CoreWebView2 == null)
+            // The WebView may not be initialised yet when a preview is requested. Only a control
+            // already assigned from the Loaded event is initialised here.
+            if (WebView != null && WebView.CoreWebView2 == null)
             {
-                await WebView2Loaded(this, null);
+                await WebView.EnsureCoreWebView2Async();
             }
 
             switch (extension)
