@@ -52,9 +52,26 @@ public class MaskedTextBoxDATE : Behavior<TextBox>
             // pass produces the same string.
             if (textBox.Text != formatted)
             {
+                int digitsBeforeCaret = textBox.Text.Take(textBox.CaretIndex).Count(char.IsDigit);
                 textBox.Text = formatted;
+                textBox.CaretIndex = CaretAfterDigits(formatted, digitsBeforeCaret);
             }
         }
+    }
+
+    private static int CaretAfterDigits(string text, int digits)
+    {
+        if (digits == 0)
+            return 0;
+
+        int count = 0;
+        for (int i = 0; i < text.Length; i++)
+        {
+            if (char.IsDigit(text[i]) && ++count == digits)
+                return i + 1;
+        }
+
+        return text.Length;
     }
 
     public string ApplyMask(string text)
