@@ -96,7 +96,7 @@ public static class RGBManager
     /// <see cref="string"/> in hex string format representing the color
     /// </returns>
     public static string ColorToHexString(this Color color) => 
-        color.ToArgb().ToString("X");
+        color.ToArgb().ToString("X6");
 
     /// <summary>
     /// Converts an hex string to its equivalent Color
