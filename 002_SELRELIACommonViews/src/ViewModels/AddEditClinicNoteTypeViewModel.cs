@@ -118,8 +118,11 @@ namespace SELRELIA.CommonViews.ViewModels
                 string s = Colour.Remove(0, 1);
                 SelectedClinicNoteTypes.Colour = int.Parse(s, System.Globalization.NumberStyles.HexNumber);
                 await SaveAsync();
-                // Closes even after a failed save, since SaveAsync swallows its own exceptions.
-                TryCloseAsync(true);
+                // Closes only after a successful save, since SaveAsync swallows its own exceptions.
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as Button).IsEnabled = true;
             }
             catch (Exception e)
             {
@@ -128,8 +131,11 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
 
+        private bool _saveFailed;
+
         public async Task SaveAsync()
         {
+            _saveFailed = false;
             try
             {
 
@@ -148,6 +154,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception e)
             {
+                _saveFailed = true;
                 string message = "Error on saving Clinic Note Type";
                 ExceptionHelper.ErrorHandling(e, message);
             }

@@ -185,8 +185,11 @@ namespace SELRELIA.CommonViews.ViewModels
                 SelectedClinicRemarkType.IsActive = IsActive;
                 SelectedClinicRemarkType.BlockAppointments = BlockAppointments;
                 await SaveAsync(); 
-                // Still closes when SaveAsync has already caught and reported an error.
-                TryCloseAsync(true);
+                // Stays open when SaveAsync has already caught and reported an error.
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as Button).IsEnabled = true;
             }
             catch (Exception e)
             {
@@ -194,8 +197,11 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
 
+        private bool _saveFailed;
+
         public async Task SaveAsync()
         {
+            _saveFailed = false;
             try
             {
                 // An id of 0 marks a new record to insert; any other value is updated.
@@ -212,6 +218,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception e)
             {
+                _saveFailed = true;
                 ExceptionHelper.ErrorHandling(e, "Add new Remark Type");
             }
         }

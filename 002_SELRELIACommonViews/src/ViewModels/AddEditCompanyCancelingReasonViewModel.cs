@@ -86,9 +86,12 @@ namespace SELRELIA.CommonViews.ViewModels
                 (src as Button).IsEnabled = false;
                 
                 await SaveAsync();
-                // Runs regardless of whether the save succeeded, because SaveAsync catches its own
+                // Closes only when the save succeeded, because SaveAsync catches its own
                 // errors.
-                TryCloseAsync(true);
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as Button).IsEnabled = true;
             }
             catch (Exception e)
             {
@@ -97,8 +100,11 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
 
+        private bool _saveFailed;
+
         public async Task SaveAsync()
         {
+            _saveFailed = false;
             try
             {
 
@@ -119,6 +125,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception e)
             {
+                _saveFailed = true;
                 string message = "Error on saving Cancelling Reason";
                 ExceptionHelper.ErrorHandling(e, message);
             }

@@ -109,8 +109,11 @@ namespace SELRELIA.CommonViews.ViewModels
                 (src as Button).IsEnabled = false;
 
                 await SaveAsync();
-                // Closes with true even after a failed save, since SaveAsync does not rethrow.
-                TryCloseAsync(true);
+                // Closes with true only after a successful save, since SaveAsync does not rethrow.
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as Button).IsEnabled = true;
             }
             catch (Exception e)
             {
@@ -119,8 +122,11 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
 
+        private bool _saveFailed;
+
         public async Task SaveAsync()
         {
+            _saveFailed = false;
             try
             {
 
@@ -141,6 +147,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception e)
             {
+                _saveFailed = true;
                 string message = "Error on saving Group";
                 ExceptionHelper.ErrorHandling(e, message);
             }

@@ -137,8 +137,8 @@ namespace SELRELIA.CommonViews.ViewModels
             TryCloseAsync(false);
         }
         /// <summary>
-        /// Disables the pressed button so a double click cannot save twice; the button stays
-        /// disabled if saving fails, since only a successful save closes the dialog.
+        /// Disables the pressed button so a double click cannot save twice; the button is enabled
+        /// again when SaveAsync fails, since only a successful save closes the dialog.
         /// </summary>
         public async Task Save(object src)
         {
@@ -151,7 +151,10 @@ namespace SELRELIA.CommonViews.ViewModels
                 SelectedLaboratory.City = City;
 
                 await SaveAsync();
-                TryCloseAsync(true);
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as System.Windows.Controls.Button).IsEnabled = true;
             }
             catch (Exception e)
             {
@@ -159,12 +162,15 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
 
+        private bool _saveFailed;
+
         /// <summary>
         /// Chooses insert or update by the empty-id rule; errors are shown here and not rethrown,
-        /// so Save still closes the dialog after a failed save.
+        /// so Save keeps the dialog open after a failed save.
         /// </summary>
         public async Task SaveAsync()
         {
+            _saveFailed = false;
             try
             {
                 if (SelectedLaboratory.IdLaboratory == "")
@@ -180,6 +186,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception e)
             {
+                _saveFailed = true;
                 Common.ExceptionHelper.ErrorHandling(e, "Error on saving Laboratory");
             }
         }

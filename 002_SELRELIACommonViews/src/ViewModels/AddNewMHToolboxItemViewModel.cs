@@ -38,9 +38,9 @@ namespace SELRELIA.CommonViews.ViewModels
             {
                 mode = Mode.Adding;
 
-                // Decimal colour becomes unpadded uppercase hex with "#", e.g. "65280" gives
-                // "#FF00".
-                Colour = Convert.ToInt32(g.Colour).ToString("X");
+                // Decimal colour becomes uppercase hex padded to six digits with "#", e.g. "65280"
+                // gives "#00FF00".
+                Colour = Convert.ToInt32(g.Colour).ToString("X6");
                 Colour = "#" + Colour;
             }
             else
@@ -51,7 +51,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 // ButtonActionText.
                 ButtonName = _selectedSubgroup.ButtonText;
                 ButtonText = _selectedSubgroup.ButtonActionText;
-                Colour = Convert.ToInt32(_selectedSubgroup.ButtonColour).ToString("X");
+                Colour = Convert.ToInt32(_selectedSubgroup.ButtonColour).ToString("X6");
                 Colour = "#" + Colour;
             }
 
@@ -113,7 +113,8 @@ namespace SELRELIA.CommonViews.ViewModels
         }
 
         /// <summary>
-        /// Disables the pressed button so the save runs once; it stays disabled if saving throws.
+        /// Disables the pressed button so the save runs once; it is enabled again if AddNewAsync
+        /// fails, and stays disabled if this method throws.
         /// </summary>
         public async Task AddNew(object src)
         {
@@ -122,7 +123,10 @@ namespace SELRELIA.CommonViews.ViewModels
                 (src as System.Windows.Controls.Button).IsEnabled = false;
 
                 await AddNewAsync();
-                TryCloseAsync(true);
+                if (!_saveFailed)
+                    TryCloseAsync(true);
+                else
+                    (src as System.Windows.Controls.Button).IsEnabled = true;
             }
             catch (Exception e)
             {
@@ -130,12 +134,15 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
 
+        private bool _saveFailed;
+
         /// <summary>
-        /// Errors are shown here and not rethrown, so AddNew still closes the dialog after a failed
+        /// Errors are shown here and not rethrown, so AddNew keeps the dialog open after a failed
         /// save.
         /// </summary>
         public async Task AddNewAsync()
         {
+            _saveFailed = false;
             try
             {
                 if (mode == Mode.Adding)
@@ -171,6 +178,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception e)
             {
+                _saveFailed = true;
                 Common.ExceptionHelper.ErrorHandling(e, "Error on saving MH Toolbox Item");
             }
 

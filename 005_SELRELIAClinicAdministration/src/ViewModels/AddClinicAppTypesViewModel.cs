@@ -103,9 +103,10 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             if (clinicAppointmentType != null)
             {
                 SelectedClinicAppointmentType = clinicAppointmentType;
-                // An existing type must have a Colour value, otherwise Value throws; the stored
-                // integer becomes "#" plus its hex string.
-                ContractColour = '#' + ColourManager.RGBManager.IntToHexString(SelectedClinicAppointmentType.Colour.Value);;
+                // A stored Colour integer becomes "#" plus its hex string; a type with no colour
+                // leaves ContractColour unset.
+                if (SelectedClinicAppointmentType.Colour.HasValue)
+                    ContractColour = '#' + ColourManager.RGBManager.IntToHexString(SelectedClinicAppointmentType.Colour.Value);;
             }
             else
             {
@@ -171,8 +172,8 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             (sender as System.Windows.Controls.TextBox).Focus();
         }
         /// <summary>
-        /// The dialog closes with true even when saving failed, after the error view has been
-        /// shown.
+        /// The dialog closes with true only when saving succeeded; on failure the error view is
+        /// shown and the dialog stays open.
         /// </summary>
         public async Task Save(object sender, EventArgs args)
         {
@@ -193,12 +194,12 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                 {
                     await _endpointFactory.ClinicAppointmentTypeEndpoint.UpdateClinicAppointmentType(SelectedClinicAppointmentType);
                 }
+                TryCloseAsync(true);
             }
             catch (Exception ex)
             {
                 ExceptionHelper.ShowErrorView(ex);
             }
-            TryCloseAsync(true);
         }
         /// <summary>
         /// Copies all default appointment types to the clinic passed to the constructor, then
