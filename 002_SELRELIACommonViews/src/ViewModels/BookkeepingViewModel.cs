@@ -104,7 +104,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 if (SelectedAccount != null)
                 {
                     // IsDarkMode stays true while the modal dialog is open. If reloading throws it
-                    // is left true, since the reset below is skipped.
+                    // is reset in the catch, since the reset below is skipped.
                     IsDarkMode = true;
                     var view = new AddEditBookkeepingAccountView();
                     var viewModel = new AddEditBookkeepingAccountViewModel(_endpointFactory, SelectedAccount);
@@ -123,6 +123,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception ex)
             {
+                IsDarkMode = false;
                 ExceptionHelper.ErrorHandling(ex, "Edit Account failed");
             }
         }

@@ -131,39 +131,53 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task AddClinicAcceptorCompany()
         {
             IsDarkMode = true;
-            AddEditClinicAcceptorCompanyView v = new AddEditClinicAcceptorCompanyView();
-            AddEditClinicAcceptorCompanyViewModel vm = new AddEditClinicAcceptorCompanyViewModel(_endpointFactory, Clinic, null);
-            ViewModelBinder.Bind(vm, v, null);
-            // New entries start as active; this has to run after the view model is created with a
-            // null entry.
-            vm.SelectedClinicAcceptorCompany.Active = true;
-
-            // The list is reloaded only when the dialog reports success, so cancelling leaves it
-            // untouched.
-            if (v.ShowDialog().Value)
+            try
             {
-                await LoadDataAsync();
-            }
+                AddEditClinicAcceptorCompanyView v = new AddEditClinicAcceptorCompanyView();
+                AddEditClinicAcceptorCompanyViewModel vm = new AddEditClinicAcceptorCompanyViewModel(_endpointFactory, Clinic, null);
+                ViewModelBinder.Bind(vm, v, null);
+                // New entries start as active; this has to run after the view model is created with a
+                // null entry.
+                vm.SelectedClinicAcceptorCompany.Active = true;
 
-            IsDarkMode = false;
+                // The list is reloaded only when the dialog reports success, so cancelling leaves it
+                // untouched.
+                if (v.ShowDialog().Value)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task EditClinicAcceptorCompany()
         {
             IsDarkMode = true;
-            AddEditClinicAcceptorCompanyView v = new AddEditClinicAcceptorCompanyView();
-            AddEditClinicAcceptorCompanyViewModel vm = new AddEditClinicAcceptorCompanyViewModel(_endpointFactory, Clinic, SelectedClinicAcceptorCompany);
-            // The full entry is loaded before binding so the dialog opens with its fields already
-            // filled.
-            await vm.LoadClinicAcceptorCompany(SelectedClinicAcceptorCompany);
-            ViewModelBinder.Bind(vm, v, null);
-
-            if (v.ShowDialog().Value)
+            try
             {
-                await LoadDataAsync();
-            }
+                AddEditClinicAcceptorCompanyView v = new AddEditClinicAcceptorCompanyView();
+                AddEditClinicAcceptorCompanyViewModel vm = new AddEditClinicAcceptorCompanyViewModel(_endpointFactory, Clinic, SelectedClinicAcceptorCompany);
+                // The full entry is loaded before binding so the dialog opens with its fields already
+                // filled.
+                await vm.LoadClinicAcceptorCompany(SelectedClinicAcceptorCompany);
+                ViewModelBinder.Bind(vm, v, null);
 
-            IsDarkMode = false;
+                if (v.ShowDialog().Value)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
 

@@ -124,16 +124,25 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task AddAnamneseQuestion()
         {
             IsDarkMode = true;
-            AddEditAnamneseQuestionView v = new AddEditAnamneseQuestionView();
-            AddEditAnamneseQuestionViewModel vm = new AddEditAnamneseQuestionViewModel(_endpointFactory, _clinic, null);
-            ViewModelBinder.Bind(vm, v, null);
-
-            if (v.ShowDialog().Value)
+            try
             {
-                await LoadDataAsync();
-            }
+                AddEditAnamneseQuestionView v = new AddEditAnamneseQuestionView();
+                AddEditAnamneseQuestionViewModel vm = new AddEditAnamneseQuestionViewModel(_endpointFactory, _clinic, null);
+                ViewModelBinder.Bind(vm, v, null);
 
-            IsDarkMode = false;
+                if (v.ShowDialog().Value)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         /// <summary>
@@ -142,16 +151,21 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task EditAnamneseQuestion()
         {
             IsDarkMode = true;
-            AddEditAnamneseQuestionView v = new AddEditAnamneseQuestionView();
-            AddEditAnamneseQuestionViewModel vm = new AddEditAnamneseQuestionViewModel(_endpointFactory, _clinic, SelectedClinicAnamneseQuestion);
-            ViewModelBinder.Bind(vm, v, null);
-
-            if (v.ShowDialog().Value)
+            try
             {
-                await LoadDataAsync();
-            }
+                AddEditAnamneseQuestionView v = new AddEditAnamneseQuestionView();
+                AddEditAnamneseQuestionViewModel vm = new AddEditAnamneseQuestionViewModel(_endpointFactory, _clinic, SelectedClinicAnamneseQuestion);
+                ViewModelBinder.Bind(vm, v, null);
 
-            IsDarkMode = false;
+                if (v.ShowDialog().Value)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
 

@@ -121,34 +121,48 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task AddClinicAppointmentType()
         {
             IsDarkMode = true;
-            AddEditClinicAppTypeView v = new AddEditClinicAppTypeView();
-            AddEditClinicAppTypeViewModel vm = new AddEditClinicAppTypeViewModel(_endpointFactory, _clinic, null);
-            ViewModelBinder.Bind(vm, v, null);
-
-            if (v.ShowDialog().Value)
+            try
             {
-                await LoadDataAsync();
-            }
+                AddEditClinicAppTypeView v = new AddEditClinicAppTypeView();
+                AddEditClinicAppTypeViewModel vm = new AddEditClinicAppTypeViewModel(_endpointFactory, _clinic, null);
+                ViewModelBinder.Bind(vm, v, null);
 
-            IsDarkMode = false;
+                if (v.ShowDialog().Value)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task EditClinicAppointmentType()
         {
             IsDarkMode = true;
-            AddEditClinicAppTypeView v = new AddEditClinicAppTypeView();
-            AddEditClinicAppTypeViewModel vm = new AddEditClinicAppTypeViewModel(_endpointFactory, _clinic, SelectedClinicAppointmentType);
-            // The entry is loaded before binding so the dialog opens with its fields already
-            // filled.
-            await vm.LoadClinicAppointmentType(SelectedClinicAppointmentType);
-            ViewModelBinder.Bind(vm, v, null);
-
-            if (v.ShowDialog().Value)
+            try
             {
-                await LoadDataAsync();
-            }
+                AddEditClinicAppTypeView v = new AddEditClinicAppTypeView();
+                AddEditClinicAppTypeViewModel vm = new AddEditClinicAppTypeViewModel(_endpointFactory, _clinic, SelectedClinicAppointmentType);
+                // The entry is loaded before binding so the dialog opens with its fields already
+                // filled.
+                await vm.LoadClinicAppointmentType(SelectedClinicAppointmentType);
+                ViewModelBinder.Bind(vm, v, null);
 
-            IsDarkMode = false;
+                if (v.ShowDialog().Value)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
 

@@ -106,38 +106,52 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             // IsDarkMode stays true while the modal dialog is open and is reset after it closes.
             IsDarkMode = true;
-            var addEditClinicMHCategoryView = new AddEditClinicMhCategoryView();
-            // A null entry puts the dialog in add mode.
-            var addEditClinicMHCategoryViewModel = new AddEditClinicMhCategoryViewModel(_endpointFactory, _clinic, null);
-            ViewModelBinder.Bind(addEditClinicMHCategoryViewModel, addEditClinicMHCategoryView, null);
-
-            // after closing addedit view reload list of data
-            if (addEditClinicMHCategoryView.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
-            }
+                var addEditClinicMHCategoryView = new AddEditClinicMhCategoryView();
+                // A null entry puts the dialog in add mode.
+                var addEditClinicMHCategoryViewModel = new AddEditClinicMhCategoryViewModel(_endpointFactory, _clinic, null);
+                ViewModelBinder.Bind(addEditClinicMHCategoryViewModel, addEditClinicMHCategoryView, null);
 
-            IsDarkMode = false;
+                // after closing addedit view reload list of data
+                if (addEditClinicMHCategoryView.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            catch (System.Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task EditClinicMHCategory()
         {
             IsDarkMode = true;
-            var addEditClinicMHCategoryView = new AddEditClinicMhCategoryView();
-            var addEditClinicMHCategoryViewModel = new AddEditClinicMhCategoryViewModel(_endpointFactory, _clinic, SelectedClinicMHCategories);
-            // The dialog's data is loaded before binding so the view opens with the selected entry
-            // already filled in.
-            await addEditClinicMHCategoryViewModel.LoadClinicMHCategories(SelectedClinicMHCategories);
-            ViewModelBinder.Bind(addEditClinicMHCategoryViewModel, addEditClinicMHCategoryView, null);
-
-            //open as dialog
-            // in case of accept reload view
-            if (addEditClinicMHCategoryView.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
-            }
+                var addEditClinicMHCategoryView = new AddEditClinicMhCategoryView();
+                var addEditClinicMHCategoryViewModel = new AddEditClinicMhCategoryViewModel(_endpointFactory, _clinic, SelectedClinicMHCategories);
+                // The dialog's data is loaded before binding so the view opens with the selected entry
+                // already filled in.
+                await addEditClinicMHCategoryViewModel.LoadClinicMHCategories(SelectedClinicMHCategories);
+                ViewModelBinder.Bind(addEditClinicMHCategoryViewModel, addEditClinicMHCategoryView, null);
 
-            IsDarkMode = false;
+                //open as dialog
+                // in case of accept reload view
+                if (addEditClinicMHCategoryView.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task DeleteClinicMHCategory()

@@ -101,37 +101,51 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             // IsDarkMode stays true for as long as the modal dialog is open.
             IsDarkMode = true;
-            var addEditClinicNoteTypeView = new AddEditClinicNoteTypeView();
-            // A null note type opens the dialog in add mode.
-            var addEditClinicNoteTypeViewModel = new AddEditClinicNoteTypeViewModel(_endpointFactory,_clinic, null);
-            ViewModelBinder.Bind(addEditClinicNoteTypeViewModel, addEditClinicNoteTypeView, null);
-
-            // after closing addedit view reload list of data
-            if (addEditClinicNoteTypeView.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
-            }
+                var addEditClinicNoteTypeView = new AddEditClinicNoteTypeView();
+                // A null note type opens the dialog in add mode.
+                var addEditClinicNoteTypeViewModel = new AddEditClinicNoteTypeViewModel(_endpointFactory,_clinic, null);
+                ViewModelBinder.Bind(addEditClinicNoteTypeViewModel, addEditClinicNoteTypeView, null);
 
-            IsDarkMode = false;
+                // after closing addedit view reload list of data
+                if (addEditClinicNoteTypeView.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            catch (System.Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task EditClinicNoteType()
         {
             IsDarkMode = true;
-            var addEditClinicNoteTypeView = new AddEditClinicNoteTypeView();
-            var addEditClinicNoteTypeViewModel = new AddEditClinicNoteTypeViewModel(_endpointFactory, _clinic, SelectedClinicNoteTypes);
-            // The selected entry is loaded into the dialog before binding so the edit form opens
-            // already filled in.
-            await addEditClinicNoteTypeViewModel.LoadClinicNoteType(SelectedClinicNoteTypes);
-            ViewModelBinder.Bind(addEditClinicNoteTypeViewModel, addEditClinicNoteTypeView, null);
-
-            // The list is reloaded only when the dialog is accepted.
-            if (addEditClinicNoteTypeView.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
-            }
+                var addEditClinicNoteTypeView = new AddEditClinicNoteTypeView();
+                var addEditClinicNoteTypeViewModel = new AddEditClinicNoteTypeViewModel(_endpointFactory, _clinic, SelectedClinicNoteTypes);
+                // The selected entry is loaded into the dialog before binding so the edit form opens
+                // already filled in.
+                await addEditClinicNoteTypeViewModel.LoadClinicNoteType(SelectedClinicNoteTypes);
+                ViewModelBinder.Bind(addEditClinicNoteTypeViewModel, addEditClinicNoteTypeView, null);
 
-            IsDarkMode = false;
+                // The list is reloaded only when the dialog is accepted.
+                if (addEditClinicNoteTypeView.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task DeleteClinicNoteType()

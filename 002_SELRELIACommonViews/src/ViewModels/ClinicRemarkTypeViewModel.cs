@@ -100,35 +100,49 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task AddAgendaRemarkType()
         {
             IsDarkMode = true;
-            var addEditClinicRemarkTypeView = new AddEditClinicRemarkTypeView();
-            // A null remark type opens the dialog in add mode.
-            var addEditClinicRemarkTypeViewModel = new AddEditClinicRemarkTypeViewModel(_endpointFactory,_clinic, null);
-            ViewModelBinder.Bind(addEditClinicRemarkTypeViewModel, addEditClinicRemarkTypeView, null);
-
-            // after closing addedit view reload list of data
-            if (addEditClinicRemarkTypeView.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
-            }
+                var addEditClinicRemarkTypeView = new AddEditClinicRemarkTypeView();
+                // A null remark type opens the dialog in add mode.
+                var addEditClinicRemarkTypeViewModel = new AddEditClinicRemarkTypeViewModel(_endpointFactory,_clinic, null);
+                ViewModelBinder.Bind(addEditClinicRemarkTypeViewModel, addEditClinicRemarkTypeView, null);
 
-            IsDarkMode = false;
+                // after closing addedit view reload list of data
+                if (addEditClinicRemarkTypeView.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            catch (System.Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task EditAgendaRemarkType()
         {
             IsDarkMode = true;
-            var addEditClinicRemarkTypeView = new AddEditClinicRemarkTypeView();
-            var addEditClinicRemarkTypeViewModel = new AddEditClinicRemarkTypeViewModel(_endpointFactory, _clinic, SelectedAgendaRemarkType);
-            // Unlike the other two screens, no load step runs before binding; the view model
-            // receives only the selected entry through its constructor.
-            ViewModelBinder.Bind(addEditClinicRemarkTypeViewModel, addEditClinicRemarkTypeView, null);
-
-            if (addEditClinicRemarkTypeView.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
-            }
+                var addEditClinicRemarkTypeView = new AddEditClinicRemarkTypeView();
+                var addEditClinicRemarkTypeViewModel = new AddEditClinicRemarkTypeViewModel(_endpointFactory, _clinic, SelectedAgendaRemarkType);
+                // Unlike the other two screens, no load step runs before binding; the view model
+                // receives only the selected entry through its constructor.
+                ViewModelBinder.Bind(addEditClinicRemarkTypeViewModel, addEditClinicRemarkTypeView, null);
 
-            IsDarkMode = false;
+                if (addEditClinicRemarkTypeView.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task DeleteAgendaRemarkType()

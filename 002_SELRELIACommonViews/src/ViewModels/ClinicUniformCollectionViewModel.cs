@@ -241,7 +241,7 @@ namespace SELRELIA.CommonViews.ViewModels
 
         /// <summary>
         /// IsDarkMode dims the screen while a modal dialog is open. It is reset after the try body,
-        /// so if an exception is thrown the dim stays on.
+        /// and in the catch when an exception is thrown.
         /// </summary>
         public async Task AddClinicInactivStatusAsync()
         {
@@ -272,6 +272,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception exp)
             {
+                IsDarkMode = false;
                 ExceptionHelper.ErrorHandling(exp, "Error on saving Clinic Inactive Status");
             }
         }
@@ -314,6 +315,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception exp)
             {
+                IsDarkMode = false;
                 ExceptionHelper.ErrorHandling(exp, "Error on editing Clinic Inactive Status");
             }
         }
@@ -420,6 +422,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception exp)
             {
+                IsDarkMode = false;
                 ExceptionHelper.ErrorHandling(exp, "Error on saving Clinic Treatment Title");
             }
         }
@@ -459,6 +462,7 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             catch (Exception exp)
             {
+                IsDarkMode = false;
                 ExceptionHelper.ErrorHandling(exp, "Error on editing Clinic Treatment Title");
             }
         }

@@ -129,32 +129,48 @@ namespace SELRELIA.CommonViews.ViewModels
         public async Task AddCompnayCancelingReason()
         {
             IsDarkMode = true;
-            var v = new AddEditCompanyCancelingReasonView();
-            var vm = new AddEditCompanyCancelingReasonViewModel(_endpointFactory, _clinic, null);
-            ViewModelBinder.Bind(vm, v, null);
-
-            if (v.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
+                var v = new AddEditCompanyCancelingReasonView();
+                var vm = new AddEditCompanyCancelingReasonViewModel(_endpointFactory, _clinic, null);
+                ViewModelBinder.Bind(vm, v, null);
+
+                if (v.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
             }
-            IsDarkMode = false;
+            catch (Exception ex)
+            {
+                ExceptionHelper.ShowErrorView(ex);
+            }
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         public async Task EditCompnayCancelingReason()
         {
             IsDarkMode = true;
-            var v = new AddEditCompanyCancelingReasonView();
-            var vm = new AddEditCompanyCancelingReasonViewModel(_endpointFactory, _clinic, SelectedCompanyCancelingReason);
-            // The dialog model is filled before binding so the view shows the existing values when
-            // it opens.
-            await vm.LoadCompanyCancelingReason(SelectedCompanyCancelingReason);
-            ViewModelBinder.Bind(vm, v, null);
-
-            if (v.ShowDialog() == true)
+            try
             {
-                await LoadDataAsync();
+                var v = new AddEditCompanyCancelingReasonView();
+                var vm = new AddEditCompanyCancelingReasonViewModel(_endpointFactory, _clinic, SelectedCompanyCancelingReason);
+                // The dialog model is filled before binding so the view shows the existing values when
+                // it opens.
+                await vm.LoadCompanyCancelingReason(SelectedCompanyCancelingReason);
+                ViewModelBinder.Bind(vm, v, null);
+
+                if (v.ShowDialog() == true)
+                {
+                    await LoadDataAsync();
+                }
             }
-            IsDarkMode = false;
+            finally
+            {
+                IsDarkMode = false;
+            }
         }
 
         /// <summary>

@@ -1100,7 +1100,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                     this.Contracts = new BindableCollection<Employee_Clinic>(contracts);
 
                     // Reads the contract chosen in the dialog. This throws if the employee is not
-                    // in SharedData.CompanyPractitioners, and IsDarkMode then stays true.
+                    // in SharedData.CompanyPractitioners, and the catch then resets IsDarkMode.
                     Employee practitioner = SharedData.CompanyPractitioners.FirstOrDefault(e => e.IdEmployee == vm.SelectedContract.IdEmployee);
                     vm.SelectedContract.FunctionOA = practitioner.EmployeeFunction;
                 }
@@ -1109,6 +1109,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             catch (Exception Ex)
             {
                 ExceptionHelper.ShowErrorView(Ex);
+                this.IsDarkMode = false;
             }
         }
 
@@ -1137,6 +1138,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             catch (Exception Ex)
             {
                 ExceptionHelper.ShowErrorView(Ex);
+                this.IsDarkMode = false;
             }
         }
 
