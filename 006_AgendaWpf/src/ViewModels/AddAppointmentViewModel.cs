@@ -556,6 +556,22 @@ namespace AgendaWpf.ViewModels
             liveUpdateService.AppointmentChanged += LiveUpdateService_AppointmentChanged;
         }
 
+        protected override void OnViewAttached(object view, object context)
+        {
+            base.OnViewAttached(view, context);
+            // The dialog is shown with ShowDialog, not activated, so its window closing is what
+            // ends it.
+            if (view is Window window)
+            {
+                window.Closed += (sender, e) =>
+                {
+                    if (_liveUpdateService != null)
+                        _liveUpdateService.AppointmentChanged -= LiveUpdateService_AppointmentChanged;
+                    SharedData.ReloadPerson -= SharedData_ReloadPerson;
+                };
+            }
+        }
+
         /// <summary>
         /// Only the appointment being edited matters; broadcasts for other appointments are
         /// ignored.
