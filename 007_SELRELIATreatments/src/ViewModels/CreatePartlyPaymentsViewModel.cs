@@ -131,7 +131,7 @@ namespace SELRELIA.Treatments.ViewModels
                     DateBorder = new SolidColorBrush(Colors.Red);
                 }
                 else
-                if(value.Trim() == "")
+                if(value == null || value.Trim() == "")
                 {
                     DateBorder = new SolidColorBrush(Colors.LightBlue);
                 }
@@ -782,8 +782,8 @@ namespace SELRELIA.Treatments.ViewModels
         {
             IsCalendarOpen = false;
 
-            // Clearing the calendar selection sets DateString to null. The setter then calls Trim
-            // on null and throws.
+            // Clearing the calendar selection sets DateString to null, which the setter treats as
+            // empty.
             DateString = CalendarDateOn.SelectedDate.HasValue ? CalendarDateOn.SelectedDate.GetValueOrDefault().ToString("dd.MM.yyyy") : null;
 
 

@@ -125,7 +125,7 @@ namespace SELRELIA.Treatments.ViewModels
                 {
                     DateBorder = new SolidColorBrush(Colors.Red);
                 }
-                else if (value.Trim() == "")
+                else if (value == null || value.Trim() == "")
                 {
                     DateBorder = new SolidColorBrush(Colors.LightBlue);
                 }
@@ -1433,8 +1433,8 @@ namespace SELRELIA.Treatments.ViewModels
         }
 
         /// <summary>
-        /// A cleared calendar selection yields a null DateString, which DateString's setter does
-        /// not guard against.
+        /// A cleared calendar selection yields a null DateString, which DateString's setter treats
+        /// as empty.
         /// </summary>
         public async void SelectedDatesChanged()
         {
