@@ -67,5 +67,26 @@ namespace SELRELIA.Tests
             await endpoint.DeleteCustomArticle(listed.MapToCustomArticle());
             Assert.DoesNotContain(await endpoint.GetArticles(2, "clinic-1"), article => article.IdArticle == saved.IdArticle);
         }
+        [Fact]
+        public async Task BankAccountIsDeletedAndTheClinicsBookingAccountStays()
+        {
+            var endpoint = _factory.ClinicBookingAccountEndpoint;
+            var booking = await endpoint.InsertClinicBookingAccount(new ClinicBookingAccount { IdClinic = "clinic-bank", IdAccountCode = 10, Description = "Bank" });
+            var bank = await endpoint.InsertBankAccount(new BankAccount { IdClinic = "clinic-bank", IdAccountCode = 10, Name = "PostFinance", IdCountry = "CH" });
+
+            await endpoint.DeleteBankAccount(bank);
+            Assert.Empty(await endpoint.GetBankAccountsByIdClinic("clinic-bank"));
+            Assert.NotNull(await endpoint.GetClinicBookingAccountById("clinic-bank", booking.IdAccountCode));
+        }
+
+        [Fact]
+        public async Task ClinicArticleCatalogIsDeleted()
+        {
+            var endpoint = _factory.ClinicEndpoint;
+            var saved = await endpoint.InsertClinicArticleCatalog(new Clinic_ArticleCatalog { IdClinic = "clinic-catalog", IdArticleCatalog = 7, PointValue = 1, Active = true });
+
+            await endpoint.DeleteClinicArticleCatalog(saved);
+            Assert.Empty(await endpoint.GetClinicArticleCatalogByClinicId("clinic-catalog"));
+        }
     }
 }

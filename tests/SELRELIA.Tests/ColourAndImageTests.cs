@@ -13,6 +13,8 @@ public class ColourAndImageTests
         // The clinic stores colours as BGR ints; the dialogs show "#" + IntToHexString.
         int stored = Color.FromArgb(255, 0x11, 0x22, 0x33).RGBColorToBGRInt();
         Assert.Equal("FF112233", stored.IntToHexString());
+        // A stored colour without alpha, such as the note types' green, keeps all six digits.
+        Assert.Equal("00FF00", 0x00FF00.IntToHexString());
 
         (bool ok, Color parsed) = "FF112233".HexStringToColor();
         Assert.True(ok);

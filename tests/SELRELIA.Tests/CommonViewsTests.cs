@@ -70,6 +70,9 @@ public class CommonViewsTests
             new List<object> { person, appointment });
 
         Assert.Equal("Dear Mrs Muster, see you at 14:30. $Unknown# stays.", text);
+        // A person with no salutation and no last name gets empty places, not an aborted message.
+        Assert.Equal(", see you at 14:30.", PlaceHolderHelper.ReplacePlaceHolders("$Anrede#$LastName#, see you at $Time#.",
+            new List<object> { new Person(), appointment }));
     }
 
     // Saving a record someone else changed answers 428; the treatment and invoice screens reload on it.
