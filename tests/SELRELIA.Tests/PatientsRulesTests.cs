@@ -56,4 +56,21 @@ public class PatientsRulesTests
         Assert.Equal(new[] { new DateTime(2024, 5, 10).ToShortDateString(), "", new DateTime(2024, 5, 9).ToShortDateString() }, lines.Select(l => l.DateString));
         Assert.Equal("AB", lines[1].Behandler);
     }
+
+    // An "AD" line is shown as RTF: its braces, backslashes and line breaks are escaped, once, however
+    // often the screen fills the same lines; a line without category does not stop the list.
+    [Fact]
+    public void MedicalHistoryAdTextBecomesRtfOnce()
+    {
+        SharedData.AllEmployees ??= new List<Employee>();
+        var lines = new List<MedicalHistory>
+        {
+            new() { IdMedicalHistory = "ad", Date = new DateTime(2024, 5, 10), MHCategory = new ClinicMHCategory { ShortName = "AD" }, Text = "Pain {left}\r\nswelling" },
+            new() { IdMedicalHistory = "none", Date = new DateTime(2024, 5, 9) },
+        };
+
+        string rtf = lines.FillDateString()[0].Text;
+        Assert.Contains(@"Pain \{left\}\line swelling}", rtf);
+        Assert.Equal(rtf, lines.FillDateString()[0].Text);
+    }
 }
