@@ -1,6 +1,5 @@
 using System;
 using PhoneNumbers;
-using PhoneUtils = PhoneNumbers.PhoneNumber;
 
 namespace SELRELIA.CommonViews.Classes
 {
@@ -14,7 +13,7 @@ namespace SELRELIA.CommonViews.Classes
         {
             // Parse throws NumberParseException for unparseable input, and nothing in this method
             // catches it, so callers must.
-            PhoneUtils number = PhoneNumberUtil.GetInstance().Parse(unFormatedPhone, "CH");
+            PhoneNumber number = PhoneNumberUtil.GetInstance().Parse(unFormatedPhone, "CH");
             unFormatedPhone = PhoneNumberUtil.GetInstance().FormatOutOfCountryKeepingAlphaChars(number, "CH");
             unFormatedPhone = PhoneNumberUtil.GetInstance().FormatNationalNumberWithCarrierCode(number, "0041");
             unFormatedPhone = PhoneNumberUtil.GetInstance().FormatInOriginalFormat(number, "NATIONAL");
@@ -44,7 +43,7 @@ namespace SELRELIA.CommonViews.Classes
             try
             {
                 PhoneNumberUtil phoneUtil = PhoneNumberUtil.GetInstance();
-                PhoneUtils number = phoneUtil.Parse(unFormatedPhone, "CH");
+                PhoneNumber number = phoneUtil.Parse(unFormatedPhone, "CH");
 
                 if (phoneUtil.IsValidNumber(number))
                 {
@@ -128,7 +127,7 @@ namespace SELRELIA.CommonViews.Classes
             PhoneNumberUtil phoneUtil = PhoneNumberUtil.GetInstance();
             try
             {
-                PhoneUtils number = phoneUtil.Parse(unFormatedPhone, "CH");
+                PhoneNumber number = phoneUtil.Parse(unFormatedPhone, "CH");
                 return (phoneUtil.IsValidNumber(number));
             }
             catch (NumberParseException)
@@ -144,7 +143,7 @@ namespace SELRELIA.CommonViews.Classes
             {
                 // countryCode is a region code such as "CH". It is used only when the number has
                 // no leading +.
-                PhoneUtils number = phoneUtil.Parse(unFormatedPhone, countryCode);
+                PhoneNumber number = phoneUtil.Parse(unFormatedPhone, countryCode);
                 return (phoneUtil.IsValidNumber(number));
             }
             catch (NumberParseException)
@@ -162,7 +161,7 @@ namespace SELRELIA.CommonViews.Classes
                 if (unFormatedPhone.Length > 0)
                 {
                     PhoneNumberUtil phoneUtil = PhoneNumberUtil.GetInstance();
-                    PhoneUtils number = phoneUtil.Parse(unFormatedPhone, "CH");
+                    PhoneNumber number = phoneUtil.Parse(unFormatedPhone, "CH");
 
                     if (phoneUtil.IsValidNumber(number))
                     {
