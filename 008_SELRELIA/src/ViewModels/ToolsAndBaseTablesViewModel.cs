@@ -404,12 +404,10 @@ namespace SELRELIA.ViewModels
             try
             {
                 IsDarkMode = true;
-                // Here the variable names are swapped: vm holds the view and v the view model;
-                // Bind still gets the view model first.
-                var vm = new ClinicUniformCollectionView();
-                var v = new ClinicUniformCollectionViewModel(_endpointFactory, _clinics[0], false, true);
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var v = new ClinicUniformCollectionView();
+                var vm = new ClinicUniformCollectionViewModel(_endpointFactory, _clinics[0], false, true);
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
             }
             catch (Exception ex)
@@ -425,10 +423,10 @@ namespace SELRELIA.ViewModels
             try
             {
                 IsDarkMode = true;
-                var vm = new ClinicAnamneseQuestionsView();
-                var v = new ClinicAnamneseQuestionsViewModel(_endpointFactory, _clinics[0]);
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var v = new ClinicAnamneseQuestionsView();
+                var vm = new ClinicAnamneseQuestionsViewModel(_endpointFactory, _clinics[0]);
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
             }
             catch (Exception ex)
@@ -443,10 +441,10 @@ namespace SELRELIA.ViewModels
             try
             {
                 IsDarkMode = true;
-                var vm = new LaboratoryView();
-                var v = new LaboratoryViewModel(_endpointFactory, _clinics[0]);
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var v = new LaboratoryView();
+                var vm = new LaboratoryViewModel(_endpointFactory, _clinics[0]);
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
             }
             catch (Exception ex)
@@ -461,10 +459,10 @@ namespace SELRELIA.ViewModels
             try
             {
                 IsDarkMode = true;
-                var vm = new ClinicAcceptorCompanyView();
-                var v = new ClinicAcceptorComapnyViewModel(_endpointFactory, _clinics[0]);
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var v = new ClinicAcceptorCompanyView();
+                var vm = new ClinicAcceptorComapnyViewModel(_endpointFactory, _clinics[0]);
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
             }
             catch (Exception ex)
@@ -479,10 +477,10 @@ namespace SELRELIA.ViewModels
             try
             {
                 IsDarkMode = true;
-                var vm = new ClinicRemarkTypeView();
-                var v = new ClinicRemarkTypeViewModel(_endpointFactory, _clinics[0]);
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var v = new ClinicRemarkTypeView();
+                var vm = new ClinicRemarkTypeViewModel(_endpointFactory, _clinics[0]);
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
             }
             catch (Exception ex)
@@ -501,10 +499,10 @@ namespace SELRELIA.ViewModels
                 // be loading when the dialog opens. This call uses SharedData.SelectedClinic while
                 // the dialog gets _clinics[0], and it throws if SelectedClinic is null.
                 SharedData.LoadActivePractitioners(_endpointFactory, SharedData.SelectedClinic.IdClinic);
-                var v = new OASettingsViewModel(_currentUser, _endpointFactory, _clinics[0]);
-                var vm = new OASettingsView();
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var vm = new OASettingsViewModel(_currentUser, _endpointFactory, _clinics[0]);
+                var v = new OASettingsView();
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
             }
             catch (Exception ex)
@@ -519,10 +517,10 @@ namespace SELRELIA.ViewModels
             try
             {
                 IsDarkMode = true;
-                var v = new DigilatSettingViewModel(_endpointFactory, _clinics[0]);
-                var vm = new DigitalSettingsView();
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var vm = new DigilatSettingViewModel(_endpointFactory, _clinics[0]);
+                var v = new DigitalSettingsView();
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
             }
             catch (Exception ex)
@@ -536,10 +534,10 @@ namespace SELRELIA.ViewModels
             try
             {
                 IsDarkMode = true;
-                var vm = new TemporaryForTestingView();
-                var v = new TemporaryForTestingViewModel(_endpointFactory, _clinics[0]);
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var v = new TemporaryForTestingView();
+                var vm = new TemporaryForTestingViewModel(_endpointFactory, _clinics[0]);
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
 
             }
@@ -562,10 +560,10 @@ namespace SELRELIA.ViewModels
                 // Messages are loaded into shared data before the view model is built, so the
                 // dialog sees them at start.
                 await SharedData.LoadStandardMessages(_endpointFactory);
-                var vm = new StandardMessagesView ();
-                var v = new StandardMessagesViewModel(_endpointFactory);
-                ViewModelBinder.Bind(v, vm, null);
-                vm.ShowDialog();
+                var v = new StandardMessagesView ();
+                var vm = new StandardMessagesViewModel(_endpointFactory);
+                ViewModelBinder.Bind(vm, v, null);
+                v.ShowDialog();
                 IsDarkMode = false;
 
             }
