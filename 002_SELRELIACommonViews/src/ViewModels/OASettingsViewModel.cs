@@ -15,7 +15,6 @@ using PelleZo.ApiResponse;
 using Caliburn.Micro;
 using System.Windows.Interactivity;
 using System.ComponentModel;
-using LinkHeader = SELRELIA.CommonViews.Common.RelayCommand;
 using System.Windows.Input;
 using System.Diagnostics;
 using System.Windows;
