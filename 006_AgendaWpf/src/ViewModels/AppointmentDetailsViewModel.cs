@@ -74,7 +74,7 @@ namespace AgendaWpf.ViewModels
         {
             try
             {
-                this.PatientImage = await GetPatientImage1Async();
+                this.PatientImage = await GetPatientImageAsync();
             }
             catch (Exception ex)
             {
@@ -260,7 +260,7 @@ namespace AgendaWpf.ViewModels
             return durationText;
         }
 
-        public async Task<System.Windows.Controls.Image> GetPatientImage1Async()
+        public async Task<System.Windows.Controls.Image> GetPatientImageAsync()
         {
             // Returns null rather than throwing when no appointment is set.
             if (this.Appointment == null) { return null; }
