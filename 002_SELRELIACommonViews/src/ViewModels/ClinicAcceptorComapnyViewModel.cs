@@ -95,8 +95,8 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             try
             {
-                List<ClinicAcceptorCompany> clinicAcceptorCannies = await _endpointFactory.ClinicAcceptorCompanyEndpoint.GetAllByIdClinic(_clinic.IdClinic);
-                ClinicAcceptorCompanies = new BindableCollection<ClinicAcceptorCompany>(clinicAcceptorCannies);
+                List<ClinicAcceptorCompany> clinicAcceptorCompanies = await _endpointFactory.ClinicAcceptorCompanyEndpoint.GetAllByIdClinic(_clinic.IdClinic);
+                ClinicAcceptorCompanies = new BindableCollection<ClinicAcceptorCompany>(clinicAcceptorCompanies);
             }
             catch (Exception ex)
             {
@@ -115,10 +115,10 @@ namespace SELRELIA.CommonViews.ViewModels
             var row = GetHitElement.GetTargetElement(e) as DataGridRow;
             if (row != null)
             {
-                var clinicAcceptorCompanies = row.DataContext as ClinicAcceptorCompany;
-                if (clinicAcceptorCompanies != null)
+                var clinicAcceptorCompany = row.DataContext as ClinicAcceptorCompany;
+                if (clinicAcceptorCompany != null)
                 {
-                    SelectedClinicAcceptorCompany = clinicAcceptorCompanies;
+                    SelectedClinicAcceptorCompany = clinicAcceptorCompany;
                     await EditClinicAcceptorCompany();
                 }
             }
