@@ -157,7 +157,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 {
                     // A given material number means adding a material to an existing article.
                     // Otherwise a fresh number is proposed from the first group.
-                    AddTypMaterialToBelmerenArtice(articleGroups, referenceeToExistingArticle);
+                    AddMaterialToExistingArticle(articleGroups, referenceeToExistingArticle);
                 }
                 else
                 {
@@ -249,7 +249,7 @@ namespace SELRELIA.CommonViews.ViewModels
             await CalculateArticleNoAsync(firstGroup);
         }
 
-        private void AddTypMaterialToBelmerenArtice(BindableCollection<ArticleGroup> articleGroups, string referenceeToExistingArticle)
+        private void AddMaterialToExistingArticle(BindableCollection<ArticleGroup> articleGroups, string referenceeToExistingArticle)
         {
             CustomArticle.IdOfficialArticle = referenceeToExistingArticle;
             CustomArticle.No = No;
