@@ -161,7 +161,7 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             var practitioners = new BindableCollection<Employee>();
             // The empty IdEmployee marks "All"; FillLogRequest sends it as the practitioner id,
-            // and FilterLog1 treats an empty id as no practitioner filter.
+            // and FilterLogLocally treats an empty id as no practitioner filter.
             practitioners.Add(new Employee() { ShortName = "All", IdEmployee = "" });
             foreach (var practitioner in SharedData.CompanyPractitioners)
             {
@@ -173,7 +173,7 @@ namespace SELRELIA.CommonViews.ViewModels
         public void FillMessageCategories(BindableCollection<MessageCategory> messageCategories)
         {
             var bindableCollection = new BindableCollection<MessageCategory>();
-            // Id 0 marks "All"; it is sent unchanged as the category id, and FilterLog1 treats 0
+            // Id 0 marks "All"; it is sent unchanged as the category id, and FilterLogLocally treats 0
             // as no category filter.
             bindableCollection.Add(new MessageCategory() { Name = "All", IdMessageCategory = 0 });
             foreach (var messageCategory in messageCategories)
@@ -260,42 +260,42 @@ namespace SELRELIA.CommonViews.ViewModels
         /// Local filtering over MessagesLog; each of the eight branches matches one combination of
         /// patient set or not, practitioner id empty or not, and category 0 or not.
         /// </summary>
-        public void FilterLog1()
+        public void FilterLogLocally()
         {
             FilteredMessagesLog.Clear();
             // Reads SelectedPractitioner and SelectedMessageCategory without null checks, relying
             // on the "All" entries chosen at construction.
             if (SelectedPatient == null && string.IsNullOrEmpty(SelectedPractitioner.IdEmployee) && SelectedMessageCategory.IdMessageCategory == 0)
             {
-                Filter1();
+                FilterByDate();
             }
             else if (SelectedPatient != null && !string.IsNullOrEmpty(SelectedPractitioner.IdEmployee) && SelectedMessageCategory.IdMessageCategory != 0)
             {
-                Filter2();
+                FilterByPractitionerPatientAndCategory();
             }
             else if (SelectedPatient != null && string.IsNullOrEmpty(SelectedPractitioner.IdEmployee) && SelectedMessageCategory.IdMessageCategory == 0)
             {
-                Filter3();
+                FilterByPatient();
             }
             else if (SelectedPatient == null && !string.IsNullOrEmpty(SelectedPractitioner.IdEmployee) && SelectedMessageCategory.IdMessageCategory == 0)
             {
-                Filter4();
+                FilterByPractitioner();
             }
             else if (SelectedPatient == null && string.IsNullOrEmpty(SelectedPractitioner.IdEmployee) && SelectedMessageCategory.IdMessageCategory != 0)
             {
-                Filter5();
+                FilterByCategory();
             }
             else if (SelectedPatient != null && !string.IsNullOrEmpty(SelectedPractitioner.IdEmployee) && SelectedMessageCategory.IdMessageCategory == 0)
             {
-                Filter6();
+                FilterByPractitionerAndPatient();
             }
             else if (SelectedPatient != null && string.IsNullOrEmpty(SelectedPractitioner.IdEmployee) && SelectedMessageCategory.IdMessageCategory != 0)
             {
-                Filter7();
+                FilterByPatientAndCategory();
             }
             else if (SelectedPatient == null && !string.IsNullOrEmpty(SelectedPractitioner.IdEmployee) && SelectedMessageCategory.IdMessageCategory != 0)
             {
-                Filter8();
+                FilterByPractitionerAndCategory();
             }
 
 
@@ -303,10 +303,10 @@ namespace SELRELIA.CommonViews.ViewModels
 
      
         /// <summary>
-        /// Every FilterN keeps items whose date, ignoring time, lies between SelectedDateFrom and
-        /// SelectedDateTo inclusive at both ends; Filter1 applies only that range.
+        /// Every FilterBy method keeps items whose date, ignoring time, lies between SelectedDateFrom and
+        /// SelectedDateTo inclusive at both ends; FilterByDate applies only that range.
         /// </summary>
-        public void Filter1()
+        public void FilterByDate()
         {
             foreach (var item in MessagesLog)
             {
@@ -324,7 +324,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// <summary>
         /// Adds the practitioner, patient and category matches to the date range.
         /// </summary>
-        public void Filter2()
+        public void FilterByPractitionerPatientAndCategory()
         {
             foreach (var item in MessagesLog)
             {
@@ -345,7 +345,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// <summary>
         /// Adds only the patient match to the date range.
         /// </summary>
-        public void Filter3()
+        public void FilterByPatient()
         {
             foreach (var item in MessagesLog)
             {
@@ -364,7 +364,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// <summary>
         /// Adds only the practitioner match to the date range.
         /// </summary>
-        public void Filter4()
+        public void FilterByPractitioner()
         {
             foreach (var item in MessagesLog)
             {
@@ -383,7 +383,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// <summary>
         /// Adds only the category match to the date range.
         /// </summary>
-        public void Filter5()
+        public void FilterByCategory()
         {
             foreach (var item in MessagesLog)
             {
@@ -402,7 +402,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// <summary>
         /// Adds the practitioner and patient matches to the date range.
         /// </summary>
-        public void Filter6()
+        public void FilterByPractitionerAndPatient()
         {
             foreach (var item in MessagesLog)
             {
@@ -422,7 +422,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// <summary>
         /// Adds the patient and category matches to the date range.
         /// </summary>
-        public void Filter7()
+        public void FilterByPatientAndCategory()
         {
             foreach (var item in MessagesLog)
             {
@@ -442,7 +442,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// <summary>
         /// Adds the practitioner and category matches to the date range.
         /// </summary>
-        public void Filter8()
+        public void FilterByPractitionerAndCategory()
         {
             foreach (var item in MessagesLog)
             {
