@@ -1170,12 +1170,12 @@ namespace SELRELIA.CommonViews.ViewModels
                 // The setting holds the id of the default recall code. It is read as an int and
                 // used below to preselect the matching RecallCode. If no code has that id, the
                 // selection is null.
-                int temp = RecallDefaultMessageType.GetDynamic(typeof(int));
+                int defaultRecallCodeId = RecallDefaultMessageType.GetDynamic(typeof(int));
                 RecallMinDays = SettingsManagment.GetByName("RecallMinDays");
 
                 var recallTypesResult = await _endpointFactory.RecallEndpoint.GetRecallCodeTranslated(SharedData.IdLanguage);
                 RecallCodes = new BindableCollection<RecallCode>(recallTypesResult);
-                SelectRecallTypeControlCode = RecallCodes.FirstOrDefault(x => x.IdRecallCode == temp);
+                SelectRecallTypeControlCode = RecallCodes.FirstOrDefault(x => x.IdRecallCode == defaultRecallCodeId);
 
                 var getClinicRecallTypesResult = await _endpointFactory.RecallEndpoint.GetClinicRecallTypesByClinic(Clinic.IdClinic);
                 ClinicRecallTypes = new BindableCollection<ClinicRecallType>(getClinicRecallTypesResult);
