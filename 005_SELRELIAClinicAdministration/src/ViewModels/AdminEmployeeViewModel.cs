@@ -817,8 +817,8 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                 // handled alike.
                 view.ShowDialog();
 
-                var temp = await _endpointFactory.PractitionerClinicEndpoint.GetContractForPractitioner(Employee.IdEmployee);
-                Contracts = new BindableCollection<Employee_Clinic>(temp);
+                var contracts = await _endpointFactory.PractitionerClinicEndpoint.GetContractForPractitioner(Employee.IdEmployee);
+                Contracts = new BindableCollection<Employee_Clinic>(contracts);
 
                 IsDarkMode = false;
             }
@@ -850,8 +850,8 @@ namespace SELRELIA.ClinicAdministration.ViewModels
 
                 view.ShowDialog();
 
-                var temp = await _endpointFactory.PractitionerClinicEndpoint.GetContractForPractitioner(Employee.IdEmployee);
-                _contracts = new BindableCollection<Employee_Clinic>(temp);
+                var contracts = await _endpointFactory.PractitionerClinicEndpoint.GetContractForPractitioner(Employee.IdEmployee);
+                _contracts = new BindableCollection<Employee_Clinic>(contracts);
                 Contracts = _contracts;
 
                 IsDarkMode = false;
@@ -885,8 +885,8 @@ namespace SELRELIA.ClinicAdministration.ViewModels
 
                 view.ShowDialog();
 
-                var temp = await _endpointFactory.PractitionerClinicEndpoint.GetContractForPractitioner(Employee.IdEmployee);
-                _contracts = new BindableCollection<Employee_Clinic>(temp);
+                var contracts = await _endpointFactory.PractitionerClinicEndpoint.GetContractForPractitioner(Employee.IdEmployee);
+                _contracts = new BindableCollection<Employee_Clinic>(contracts);
                 Contracts = _contracts;
 
                 IsDarkMode = false;
@@ -923,8 +923,8 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                     // The contract's appointment types are deleted one by one before the contract
                     // itself, so none stay pointing at a removed contract; a failure partway
                     // leaves the remaining types and the contract in place.
-                    var temp = await _endpointFactory.PractitionerClinicAppTypeEndPoint.GetAllForPractitionerPerClinic(SelectedContract.IdEmployee, SelectedContract.IdClinic);
-                    foreach (var practcat in temp)
+                    var contractAppTypes = await _endpointFactory.PractitionerClinicAppTypeEndPoint.GetAllForPractitionerPerClinic(SelectedContract.IdEmployee, SelectedContract.IdClinic);
+                    foreach (var practcat in contractAppTypes)
                     {
                         await _endpointFactory.PractitionerClinicAppTypeEndPoint.DeletePractitionerClinicAppType(practcat);
                     }
@@ -932,8 +932,8 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                     await _endpointFactory.PractitionerClinicEndpoint.DeletePractitionerClinic(SelectedContract);
                     // Reloading from the server rather than removing the item locally keeps the
                     // list in step with what was actually deleted.
-                    var temp2 = await _endpointFactory.PractitionerClinicEndpoint.GetContractForPractitioner(Employee.IdEmployee);
-                    Contracts = new BindableCollection<Employee_Clinic>(temp2);
+                    var contracts = await _endpointFactory.PractitionerClinicEndpoint.GetContractForPractitioner(Employee.IdEmployee);
+                    Contracts = new BindableCollection<Employee_Clinic>(contracts);
                 }
 
                 IsDarkMode = false;

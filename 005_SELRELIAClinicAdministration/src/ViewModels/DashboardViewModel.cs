@@ -147,10 +147,10 @@ public class DashboardViewModel : Screen
     /// </summary>
     public void Search(object sender, EventArgs args)
     {
-        string temp = (sender as System.Windows.Controls.TextBox).Text;
+        string searchText = (sender as System.Windows.Controls.TextBox).Text;
         PractitionersSearch = new BindableCollection<Employee>(Practitioners.Where(
-            x => (x.FirstName.ToUpper().Contains(temp.ToUpper()) 
-           || x.LastName.ToUpper().Contains(temp.ToUpper()))));
+            x => (x.FirstName.ToUpper().Contains(searchText.ToUpper()) 
+           || x.LastName.ToUpper().Contains(searchText.ToUpper()))));
     }
     #region Clinic Section
 
