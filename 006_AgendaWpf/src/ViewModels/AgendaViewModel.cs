@@ -2231,7 +2231,7 @@ namespace AgendaWpf.ViewModels
         public async Task PasteAppointment(int column, int row, int rowSpan, DateTime targetDate)
         {
             this.CalculateNewControlPositionApp(column, row, rowSpan, targetDate);
-            var         temp = new AppointmentViewModel(this, this.CurrentAppVM.Appointment, this.CurrentMode, ViewType.Appointment);
+            var pastedViewModel = new AppointmentViewModel(this, this.CurrentAppVM.Appointment, this.CurrentMode, ViewType.Appointment);
             if (this.IsCut == true)
             {
                 await this._endpointFactory.AppointmentEndpoint.Update(this.CurrentAppVM.Appointment);
@@ -2239,15 +2239,15 @@ namespace AgendaWpf.ViewModels
             else
             {
                 var newApp = await this._endpointFactory.AppointmentEndpoint.Insert(this.CurrentAppVM.Appointment);
-                temp.Appointment = newApp;
+                pastedViewModel.Appointment = newApp;
             }
-            this.WorkingGrid.Children.Add(temp.appView);
+            this.WorkingGrid.Children.Add(pastedViewModel.appView);
         }
 
         public async Task PasteAgendaRemark(int column, int row, int rowSpan, DateTime targetDate)
         {
             this.CalculateNewControlPosition(column, row, rowSpan, targetDate);
-            var         temp = new AppointmentViewModel(this, this.CurrentAppVM.AgendaRemark, this.CurrentMode, ViewType.Remark);
+            var pastedViewModel = new AppointmentViewModel(this, this.CurrentAppVM.AgendaRemark, this.CurrentMode, ViewType.Remark);
             if (this.IsCut == true)
             {
                 await this._endpointFactory.AgendaRemarkEndpoint.UpdateAgendaRemark(this.CurrentAppVM.AgendaRemark);
@@ -2257,9 +2257,9 @@ namespace AgendaWpf.ViewModels
                 var newRem = await this._endpointFactory.AgendaRemarkEndpoint.InsertAgendaRemark(this.CurrentAppVM.AgendaRemark);
                 // Only the new id is taken over from the insert result. The remaining fields come
                 // from the pasted remark.
-                temp.AgendaRemark.IdAgendaRemark = newRem.IdAgendaRemark;
+                pastedViewModel.AgendaRemark.IdAgendaRemark = newRem.IdAgendaRemark;
             }
-            this.WorkingGrid.Children.Add(temp.appView);
+            this.WorkingGrid.Children.Add(pastedViewModel.appView);
         }
 
         /// <summary>

@@ -315,15 +315,15 @@ namespace AgendaWpf.ViewModels
         public async Task LoadAppointments()
         {
             int loadId = ++_appointmentsLoadId;
-            var temp = await SharedData.EndpointFactory.AppointmentEndpoint.GetAll(new AppointmentsRequest() { From = SelectedDate, To = SelectedDateTo, IdClinic = SharedData.SelectedClinic.IdClinic });
+            var appointments = await SharedData.EndpointFactory.AppointmentEndpoint.GetAll(new AppointmentsRequest() { From = SelectedDate, To = SelectedDateTo, IdClinic = SharedData.SelectedClinic.IdClinic });
             if (loadId != _appointmentsLoadId)
             {
                 return;
             }
             // Keeps only appointments before the day after SelectedDateTo: with To 10.05, anything
             // up to 10.05 23:59 stays, so the end day is included in full.
-            temp = temp.Where(a => a.Date < SelectedDateTo.AddDays(1)).ToList();
-            Appointments = new Caliburn.Micro.BindableCollection<Appointment>(temp);
+            appointments = appointments.Where(a => a.Date < SelectedDateTo.AddDays(1)).ToList();
+            Appointments = new Caliburn.Micro.BindableCollection<Appointment>(appointments);
             // AppText is only set here when the list is empty and is not cleared when appointments
             // are found.
             if((Appointments == null || Appointments.Count == 0 ))
