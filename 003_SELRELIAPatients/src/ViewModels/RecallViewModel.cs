@@ -560,14 +560,14 @@ namespace SELRELIA.Patients.ViewModels
         {
             var recall = (Recall)sender;
             var person = await _endpointFactory.PersonEndpoint.GetPersonById(recall.IdPerson);
-            var vm = new PatientDashboardView();
-            var view = new PatientDashboardViewModel(SharedData.CurrentUser, _endpointFactory, SharedData.SelectedClinic, person, "", _liveUpdateService, "", null);
-            view.CameFromRecall = true;
-            view.CameFromReminder = false;
-            view.CameFromWaitingList = false;
-            ViewModelBinder.Bind(view, vm, null);
-            vm.Owner = _ownerWindow;
-            vm.ShowDialog();
+            var view = new PatientDashboardView();
+            var viewModel = new PatientDashboardViewModel(SharedData.CurrentUser, _endpointFactory, SharedData.SelectedClinic, person, "", _liveUpdateService, "", null);
+            viewModel.CameFromRecall = true;
+            viewModel.CameFromReminder = false;
+            viewModel.CameFromWaitingList = false;
+            ViewModelBinder.Bind(viewModel, view, null);
+            view.Owner = _ownerWindow;
+            view.ShowDialog();
             // The person is fetched again after the modal dashboard closes, so edits made there
             // reach the three lists without regenerating them.
             person = await _endpointFactory.PersonEndpoint.GetPersonById(recall.IdPerson);
