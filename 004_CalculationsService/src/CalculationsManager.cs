@@ -21,7 +21,7 @@ namespace CalculationsService
             if (treatmentLines != null)
             {
                 // Points count only tariff lines, weighted by quantity.
-                TreatmentTotals.TotalPoints = (decimal)treatmentLines.Where(l => l.IdPriceType == (int)PriceType.Points).Sum(l => l.Points * Convert.ToDecimal(l.Quantity));
+                TreatmentTotals.TotalPoints = treatmentLines.Where(l => l.IdPriceType == (int)PriceType.Points).Sum(l => l.Points * Convert.ToDecimal(l.Quantity));
                 TreatmentTotals.TotalServices = treatmentLines.Where(l => l.IdPriceType == (int)PriceType.Points).Sum(l => l.Total);
                 TreatmentTotals.TotalOther = treatmentLines.Where(l => l.IdPriceType == (int)PriceType.Price).Sum(l => l.Total);
                 TreatmentTotals.TotalNoDiscount = TreatmentTotals.TotalServices + TreatmentTotals.TotalOther;
@@ -157,13 +157,13 @@ namespace CalculationsService
 
                 //any service does not have points - they have prices
                 line.PointValue = 1;
-                total = (decimal)line.Quantity * line.Price;
+                total = line.Quantity * line.Price;
 
                 //any tariff treatment is quantity * points * point value
             }
             else
             {
-                total = (decimal)line.Quantity * line.Points * line.PointValue;
+                total = line.Quantity * line.Points * line.PointValue;
             }
             return total;
         }
