@@ -71,7 +71,7 @@ namespace CalculationsService
                 IdEmployee = treatment.IdEmployee,
                 IdPersonGuarantor = treatment.IdPerson,
                 IdPersonGuarantorInt = treatment.IdPersonInt,
-                IdRecipientType = 1,
+                IdRecipientType = (int)RecipientType.Person,
                 BillAtText = "",
                 DateFrom = DateTime.Now,
                 DateTo = DateTime.Now,
