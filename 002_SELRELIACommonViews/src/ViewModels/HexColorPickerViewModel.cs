@@ -376,8 +376,8 @@ public class HexColorPickerViewModel : Screen
             SelectedColor = Color.FromArgb((Byte)AlphaSlider.Value, pixels[2], pixels[1], pixels[0]);
              
             // Set Picked Position 
-            EllipsePixel.SetValue(Canvas.LeftProperty, (double)(Mouse.GetPosition(CanvImage).X - 5));
-            EllipsePixel.SetValue(Canvas.TopProperty, (double)(Mouse.GetPosition(CanvImage).Y - 5));
+            EllipsePixel.SetValue(Canvas.LeftProperty, Mouse.GetPosition(CanvImage).X - 5);
+            EllipsePixel.SetValue(Canvas.TopProperty, Mouse.GetPosition(CanvImage).Y - 5);
 
         }
         catch (Exception ex)

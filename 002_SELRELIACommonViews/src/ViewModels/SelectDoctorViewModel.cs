@@ -135,11 +135,11 @@ namespace SELRELIA.CommonViews.ViewModels
                     ListViewItem lvi = selectedItem as ListViewItem;
                     if (ClinicView)
                     {
-                        SelectedClinic = ((FrameworkElement)lvi).DataContext as Clinic;
+                        SelectedClinic = lvi.DataContext as Clinic;
                     }
                     else
                     {
-                        SelectedDoctor = ((FrameworkElement)lvi).DataContext as Employee;
+                        SelectedDoctor = lvi.DataContext as Employee;
                     }
 
                     // Closing with true reports a completed choice to the caller, which can then
@@ -234,8 +234,8 @@ namespace SELRELIA.CommonViews.ViewModels
                     Image image = ImageManager.GetPractitionerImageFast(employee, SharedData.AllEmployees);
                     if (image != null)
                     {
-                        ((FrameworkElement)image).Width = 50;
-                        ((FrameworkElement)image).Height = 50;
+                        image.Width = 50;
+                        image.Height = 50;
                         stackpanel.Children.Add(image);
                     }
                     else
@@ -254,8 +254,8 @@ namespace SELRELIA.CommonViews.ViewModels
                     // The row style comes from the view's resources, so this only works once the
                     // view is attached, which is true when it is called from Loaded.
                     Style? resource =
-                        ((FrameworkElement)(GetView() as SelectDoctorView)).Resources["ListViewItemColumnNoStyle"] as Style;
-                    ((FrameworkElement)lvi).Style = resource;
+                        (GetView() as SelectDoctorView).Resources["ListViewItemColumnNoStyle"] as Style;
+                    lvi.Style = resource;
                     PractitionerListView.Items.Add(lvi);
                 }
 
@@ -334,8 +334,8 @@ namespace SELRELIA.CommonViews.ViewModels
                     stackpanel.Children.Add(textblock);
                     lvi.Content = stackpanel;
                     Style? resource =
-                        ((FrameworkElement)(GetView() as SelectDoctorView)).Resources["ListViewItemColumnNoStyle"] as Style;
-                    ((FrameworkElement)lvi).Style = resource;
+                        (GetView() as SelectDoctorView).Resources["ListViewItemColumnNoStyle"] as Style;
+                    lvi.Style = resource;
                     PractitionerListView.Items.Add(lvi);
                 }
 

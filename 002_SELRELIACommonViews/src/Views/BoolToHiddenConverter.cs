@@ -15,7 +15,7 @@ namespace SELRELIA.CommonViews.Views
           object parameter,
           System.Globalization.CultureInfo culture)
         {
-            return !(value is bool) || !(bool)value ? (object)Visibility.Visible : (object)Visibility.Hidden;
+            return !(value is bool) || !(bool)value ? Visibility.Visible : Visibility.Hidden;
         }
 
         public object ConvertBack(
