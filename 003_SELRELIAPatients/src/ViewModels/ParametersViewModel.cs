@@ -473,7 +473,7 @@ public class ParametersViewModel : Screen
             // clears them on the patient.
             Person.IdTariffType = TariffType;
             Person.Discount = Discount;
-            if ((bool)Factoring)
+            if (Factoring)
             {
                 Person.IsFactoring = true;
             }
