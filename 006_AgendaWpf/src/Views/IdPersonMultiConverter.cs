@@ -23,7 +23,7 @@ public class IdPersonMultiConverter : IMultiValueConverter
 
         // The first match wins, and an unknown id gives an empty string.
         var person = persons.FirstOrDefault(p => p.IdPerson == idPerson);
-        return person != null ? $"{person.FirstName} {person.LastName} ({person.PersonNo})" : (object)string.Empty;
+        return person != null ? $"{person.FirstName} {person.LastName} ({person.PersonNo})" : string.Empty;
     }
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

@@ -23,7 +23,7 @@ public class IdPractitionerMultiConverter : IMultiValueConverter
 
         // The first matching employee is used; when none matches, the text is empty, not an error.
         var employee = employees.FirstOrDefault(e => e.IdEmployee == idEmployee);
-        return employee != null ? $"{employee.FirstName} {employee.LastName}" : (object) string.Empty;
+        return employee != null ? $"{employee.FirstName} {employee.LastName}" : string.Empty;
     }
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
