@@ -54,7 +54,7 @@ public class ParametersViewModel : Screen
         CreditCheckStatuses = credit;
         // Only tariff modes with price type 1 are offered. If the patient's stored mode has
         // another price type, SelectedTarifMode stays null and Save keeps the old IdTariffMode.
-        TariffModes = new BindableCollection<TariffMode>(SharedData.TariffModes.Where(tm => tm.IdPriceType == 1));
+        TariffModes = new BindableCollection<TariffMode>(SharedData.TariffModes.Where(tm => tm.IdPriceType == (int)Enums.PriceType.Points));
         if (TariffModes != null)
         {
             SelectedTarifMode = TariffModes.FirstOrDefault(tm => tm.IdTariffMode == selectedPerson.IdTariffMode);
@@ -69,8 +69,8 @@ public class ParametersViewModel : Screen
         {
             // Function 1 marks dentists and function 3 hygienists. A stored employee outside these
             // lists gives a null selection, and Save then leaves the stored id as it was.
-            PractitionersDentist = Practitioners.Where(p => p.IdEmployeeFunction == 1).ToList();
-            PractitionersDH = Practitioners.Where(p => p.IdEmployeeFunction == 3).ToList();
+            PractitionersDentist = Practitioners.Where(p => p.IdEmployeeFunction == (int)Enums.EmployeeFunction.Dentist).ToList();
+            PractitionersDH = Practitioners.Where(p => p.IdEmployeeFunction == (int)Enums.EmployeeFunction.DH).ToList();
             SelectedDentist = PractitionersDentist.Where(p => p.IdEmployee == Person.IdEmployeeDentist).FirstOrDefault();
             SelectedDH = PractitionersDH.Where(p => p.IdEmployee == Person.IdEmployeeDH).FirstOrDefault();
         }

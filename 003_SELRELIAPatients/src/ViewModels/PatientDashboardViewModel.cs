@@ -2046,7 +2046,7 @@ namespace SELRELIA.Patients.ViewModels
             // Any salutation id other than 2 is written as "Mrs.", and any gender id other than 1
             // is written as "F". This includes a null id.
             var salutation = Person.IdSalutation == 2 ? "Mr." : "Mrs.";
-            var gender = (Person.IdGender == 1) ? "M" : "F";
+            var gender = (Person.IdGender == (int)Library.Constants.Gender.Male) ? "M" : "F";
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("[PATIENT]");
             sb.AppendLine("PVS=BrimeLor");

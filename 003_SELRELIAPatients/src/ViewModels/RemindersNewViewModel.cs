@@ -658,7 +658,7 @@ namespace SELRELIA.Patients.ViewModels
         /// </summary>
         private async Task CreateBooking(Invoice invoice, Reminder rem)
         {
-            Booking booking = PelleZo.Mapper.BookingMapper.MapToApiResponse(SharedData.BookingFactory.BookingReminder(PelleZo.Mapper.InvoiceMapper.MapToCalcModel(invoice), rem.NewReminderCost, SharedData.BookingCases.First(b => b.IdBookingCase == 3).Name));
+            Booking booking = PelleZo.Mapper.BookingMapper.MapToApiResponse(SharedData.BookingFactory.BookingReminder(PelleZo.Mapper.InvoiceMapper.MapToCalcModel(invoice), rem.NewReminderCost, SharedData.BookingCases.First(b => b.IdBookingCase == (int)Enums.BookingCase.REMINDER).Name));
 
             booking = await _endpointFactory.BookingEndpoint.InsertBookingAndUpdateInvoice(booking);
 
@@ -746,7 +746,7 @@ namespace SELRELIA.Patients.ViewModels
                 {
                     if (SelectInvoices.Any())
                     {
-                        _ = (await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(_clinic.IdClinic, 1, 4)).FirstOrDefault()?.Text;
+                        _ = (await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(_clinic.IdClinic, (int)Enums.MessageTypes.Sms, (int)Enums.MessageCategory.Reminder)).FirstOrDefault()?.Text;
                         // For SMS and e-mail, invoices are grouped by patient and BillAtText
                         // rather than by recipient type, so one message goes out per patient and
                         // billing addressee.
@@ -794,7 +794,7 @@ namespace SELRELIA.Patients.ViewModels
                                 string publicReminderUrl = await _endpointFactory.DocumentEndpoint.UploadFileForDownloadAsync(pdfAttactment.Attachment, pdfAttactment.FileName, "pdf");
                                 if (!string.IsNullOrWhiteSpace(publicReminderUrl))
                                 {
-                                    var texts = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(_clinic.IdClinic, 1, 4);
+                                    var texts = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(_clinic.IdClinic, (int)Enums.MessageTypes.Sms, (int)Enums.MessageCategory.Reminder);
                                     // Placeholders are filled from the patient, even when the text
                                     // is sent to the guarantor. This line throws if the clinic has
                                     // no SMS standard text for type 1, category 4.
@@ -936,7 +936,7 @@ namespace SELRELIA.Patients.ViewModels
                             // The e-mail text is fetched for every group; it uses type 2, category
                             // 4. messageText is null if the clinic has none, and building the
                             // message then throws.
-                            var messageTextsForReminder = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(_clinic.IdClinic, 2, 4);
+                            var messageTextsForReminder = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(_clinic.IdClinic, (int)Enums.MessageTypes.Email, (int)Enums.MessageCategory.Reminder);
                             var messageText = messageTextsForReminder.FirstOrDefault();
 
                             DocumentRequest request = new DocumentRequest

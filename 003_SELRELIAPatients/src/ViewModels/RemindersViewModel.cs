@@ -297,7 +297,7 @@ namespace SELRELIA.Patients.ViewModels
                         sms.IdClinic = _clinic.IdClinic;
                         // get StCliMessage Type 1 (SMS) Cat 4 (Reminder)
                         List<ClinicMessageStandardText> list = await _endpointFactory.MessagesEndPoint
-                           .GetClinicMessageStandardTextByTypeAndCategory(_clinic.IdClinic, 1, 4);
+                           .GetClinicMessageStandardTextByTypeAndCategory(_clinic.IdClinic, (int)Enums.MessageTypes.Sms, (int)Enums.MessageCategory.Reminder);
                         // The first clinic standard text of type 1 (SMS) and category 4 (reminder)
                         // is used for every selected invoice.
                         string MessageText = list.FirstOrDefault().Text;
@@ -555,7 +555,7 @@ namespace SELRELIA.Patients.ViewModels
             Booking boo = BookingMapper.MapToApiResponse
              (SharedData.BookingFactory.BookingReminder(InvoiceMapper
              .MapToCalcModel(invoice), rem.NewReminderCost, SharedData.BookingCases
-             .First(b => b.IdBookingCase == 3).Name));
+             .First(b => b.IdBookingCase == (int)Enums.BookingCase.REMINDER).Name));
 
             // The endpoint both inserts the booking and updates the invoice. A null result skips
             // the removal and the re-filter below.
