@@ -1667,20 +1667,20 @@ namespace SELRELIA.ClinicAdministration.ViewModels
 
         /// <summary>
         /// Uploads only when Logo exists and the clinic has an id. Otherwise Logo keeps its unsaved
-        /// document, without an IdDocument. The literal 011 is decimal 11 in C#.
+        /// document, without an IdDocument.
         /// </summary>
         private async Task UploadLogo(Clinic clinic)
         {
             if (Logo is not null && clinic is not null && !string.IsNullOrEmpty(clinic.IdClinic))
             {
 
-                DocumentCategory Category = await _endpointFactory.DocumentEndpoint.GetDocumentCategoryById(011);
+                DocumentCategory Category = await _endpointFactory.DocumentEndpoint.GetDocumentCategoryById((int)Enums.DocumentCategory.ClinicLogo);
                 Document archivedocument = new Document()
                 {
                     Extension = "png",
                     Title = clinic.Name + "_Logo_" + System.DateTime.Now.ToShortDateString(),
                     IdClinic = clinic.IdClinic,
-                    IdDocumentCategory = 011,
+                    IdDocumentCategory = (int)Enums.DocumentCategory.ClinicLogo,
                     FileBytes = LogoFileBytes,
                     EntryDate = DateTime.Now,
                     FileName = "logo uploaded",
@@ -1697,7 +1697,7 @@ namespace SELRELIA.ClinicAdministration.ViewModels
             if (LogoHeader is not null && clinic is not null && !string.IsNullOrEmpty(clinic.IdClinic))
             {
 
-                DocumentCategory Category = await _endpointFactory.DocumentEndpoint.GetDocumentCategoryById(011);
+                DocumentCategory Category = await _endpointFactory.DocumentEndpoint.GetDocumentCategoryById((int)Enums.DocumentCategory.ClinicLogo);
                 Document archivedocument = new Document()
                 {
                     Extension = "png",

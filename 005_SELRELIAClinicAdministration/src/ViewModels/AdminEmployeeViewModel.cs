@@ -1056,14 +1056,14 @@ namespace SELRELIA.ClinicAdministration.ViewModels
         {
             if (ImageByteArray != null && Practitioner != null && !string.IsNullOrEmpty(Practitioner.IdEmployee))
             {
-                var category = await _endpointFactory.DocumentEndpoint.GetDocumentCategoryById(18);
+                var category = await _endpointFactory.DocumentEndpoint.GetDocumentCategoryById((int)Enums.DocumentCategory.PractitionerProfile);
 
                 Document documentEntity = new Document
                 {
                     Extension = "png",
                     Title = $"{Practitioner.FirstName} {Practitioner.LastName} {DateTime.Now.ToShortDateString()}",
                     IdEmployee = Practitioner.IdEmployee,
-                    IdDocumentCategory = 18,
+                    IdDocumentCategory = (int)Enums.DocumentCategory.PractitionerProfile,
                     FileBytes = ImageByteArray,
                     EntryDate = DateTime.Now,
                     FileName = "filled on server",
