@@ -2569,7 +2569,7 @@ namespace AgendaWpf.ViewModels
         /// </summary>
         private void SetVisibleGridRange()
         {
-            this.ScrollToHour(minAppStartHour > 8 ? 8 : minAppStartHour);
+            this.ScrollToHour(minAppStartHour > _startWorkingHour ? _startWorkingHour : minAppStartHour);
             this.SetColumsVisible(WorkingTimeExtensions.MaxDayOfWeekWithWorkingTime(this.WorkingTimes, this.Apps, this.AgendaRemarks));
         }
 
