@@ -583,7 +583,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 ImageExistingVisibility = Visibility.Collapsed;
                 PersonImageExistingVisibility = Visibility.Collapsed;
                 PrefixPhone1 = SharedData.Countries.GetSwitzerland().PhonePrefix;
-                Person.IdPatientStatus = 1;
+                Person.IdPatientStatus = (int)Library.Constants.PatientRecallStatus.Active;
                 // If the given clinic id is not among the user's clinics, SelectedClinic is null
                 // and the next line throws.
                 SelectedClinic = Clinics.Where(c => c.IdClinic == idSelectedClinic).FirstOrDefault();
@@ -618,12 +618,12 @@ namespace SELRELIA.CommonViews.ViewModels
                 // itself.
                 ObjectCopyManager.CopyProperties(person, Person);
                 IsPatient = Person.IsPatient;
-                if (Person.IdGender == 1)
+                if (Person.IdGender == (int)Library.Constants.Gender.Male)
                 {
                     IsMale = true;
                 }
-                else if (Person.IdGender == 2) { IsFemale = true; }
-                else if (Person.IdGender == 3) { IsDiverse = true; }
+                else if (Person.IdGender == (int)Library.Constants.Gender.Female) { IsFemale = true; }
+                else if (Person.IdGender == (int)Library.Constants.Gender.Divers) { IsDiverse = true; }
                 
                 SelectedClinic = Clinics.Where(c => c.IdClinic == Person.IdClinic).FirstOrDefault();
                 SelectedSalutation = SharedData.Salutations.Where(s => s.IdSalutation == Person.IdSalutation).FirstOrDefault();
@@ -965,7 +965,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 {
                     Title = $"{Person.FirstName} {Person.LastName} {DateTime.Now.ToShortDateString()}",
                     IdPerson = Person.IdPerson,
-                    IdDocumentCategory = 1,
+                    IdDocumentCategory = (int)Enums.DocumentCategory.PatientProfile,
                     FileBytes = bytes,
                     Extension = "png",
                     EntryDate = DateTime.Now,
@@ -995,7 +995,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 Person.EntryDate = DateTime.Now;
                 // The gender ids map as male 1, female 2 and diverse 3. With no gender selected it
                 // is null.
-                Person.IdGender = IsMale == true ? 1 : IsFemale == true ? 2 : IsDiverse == true ? 3 : null;
+                Person.IdGender = IsMale == true ? (int)Library.Constants.Gender.Male : IsFemale == true ? (int)Library.Constants.Gender.Female : IsDiverse == true ? (int)Library.Constants.Gender.Divers : null;
                 Person.IsPatient = IsPatient;
                 Person.PersonNo = PatNo;
                 Person.Birthday = DateManager.ParseDate(BirthdayString);

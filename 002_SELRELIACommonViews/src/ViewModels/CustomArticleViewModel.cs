@@ -202,7 +202,7 @@ namespace SELRELIA.CommonViews.ViewModels
             // Editing follows the main group, but articles with IdArticleSource 1 are always
             // read-only, whatever their group allows.
             AllowedEditig = articleMainGroup.IsEditable;
-            if (article.IdArticleSource == 1)
+            if (article.IdArticleSource == (int)Enums.ArticleSource.OFFICIAL)
             {
                 AllowedEditig = false;
             }
@@ -260,7 +260,7 @@ namespace SELRELIA.CommonViews.ViewModels
                     ArticleGroupsAll.Where(g => g.IdArticleMainGroup == CustomArticle.IdArticleMainGroup)
                     );
             CustomArticle.IdArticleGroup = ArticleGroups.Where(g => g.IdArticleMainGroup == CustomArticle.IdArticleMainGroup).FirstOrDefault()?.IdArticleGroup;
-            CustomArticle.IdArticleCatalog = 1;
+            CustomArticle.IdArticleCatalog = (int)Enums.ArticleCatalogs.DENTOTAR;
             AllowedChangingMain = false;
             ArticleT = "ADDING MATERIAL TO ";
             IsOfficialCatalog = Visibility.Visible;
@@ -280,7 +280,7 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             // Source 1 is shown as an official view, and any other source as a custom article that
             // can be edited.
-            if (CustomArticle.IdArticleSource == 1)
+            if (CustomArticle.IdArticleSource == (int)Enums.ArticleSource.OFFICIAL)
             {
                 ArticleT = "VIEW OF OFFICIAL ";
             }
@@ -497,7 +497,7 @@ namespace SELRELIA.CommonViews.ViewModels
             CustomArticle.ModificationDate = DateTime.Today;
             // Articles created here are always stored with source 2, so they never count as source
             // 1.
-            CustomArticle.IdArticleSource = 2;
+            CustomArticle.IdArticleSource = (int)Enums.ArticleSource.CUSTOM;
             CustomArticle = await _endpointFactory.ArticleEndPoint.InsertCustomArticle(CustomArticle);
         }        
 
@@ -718,7 +718,7 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             try
             {
-                if (CustomArticle.IdArticleCatalog == 4 &&
+                if (CustomArticle.IdArticleCatalog == (int)Enums.ArticleCatalogs.DHTarif &&
                     string.IsNullOrEmpty(CustomArticle.IdArticle))
                 {
                     CustomArticle.No = await GetNextDHArticleNoAsync();
@@ -726,14 +726,14 @@ namespace SELRELIA.CommonViews.ViewModels
                     NotifyOfPropertyChange(()=>CustomArticle);
                 }
 
-                if(CustomArticle.IdArticleCatalog == 1 &&
+                if(CustomArticle.IdArticleCatalog == (int)Enums.ArticleCatalogs.DENTOTAR &&
                     string.IsNullOrEmpty(CustomArticle.IdArticle) &&
                     group != null)
                 {
                     FillArticleNoDependingOnArticleGroup(group);
                 }
 
-                if(CustomArticle.IdArticleCatalog == 6 &&
+                if(CustomArticle.IdArticleCatalog == (int)Enums.ArticleCatalogs.Artikel &&
                     string.IsNullOrEmpty(CustomArticle.IdArticle))
                 {
                     CustomArticle.No = await GetNextCustomArticleNoAsync();

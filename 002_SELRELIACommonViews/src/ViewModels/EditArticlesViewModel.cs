@@ -667,7 +667,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 CanContainMaterial = mainGroup.CanContainMaterial.ToVisibility();
             }
 
-            CanBeDeleted = (SelectedArticle.IdArticleSource == 2).ToVisibility();
+            CanBeDeleted = (SelectedArticle.IdArticleSource == (int)Enums.ArticleSource.CUSTOM).ToVisibility();
         }
 
         /// <summary>
@@ -1019,7 +1019,7 @@ namespace SELRELIA.CommonViews.ViewModels
 
                     // In catalog 1, dependent main groups are removed from the choices, so new
                     // articles there cannot be created under them.
-                    if (_selectedClinicArticleCatalog.IdArticleCatalog == 1) articleMainGroups = new BindableCollection<ArticleMainGroup>(articleMainGroups.Where(x => !x.IsDependent));
+                    if (_selectedClinicArticleCatalog.IdArticleCatalog == (int)Enums.ArticleCatalogs.DENTOTAR) articleMainGroups = new BindableCollection<ArticleMainGroup>(articleMainGroups.Where(x => !x.IsDependent));
 
                     BindableCollection<ArticleGroup> articleGroups = ArticleGroupsAll;
 

@@ -1099,7 +1099,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 var reminderSettingsResult = await _endpointFactory.ReminderEndpoint.GetReminderSettingssByClinic(Clinic.IdClinic);
                 ReminderSettings = new BindableCollection<ReminderSettings>(reminderSettingsResult);
 
-                var getClinicMessageStandardTextResult = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(Clinic.IdClinic, 1, 11);
+                var getClinicMessageStandardTextResult = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(Clinic.IdClinic, (int)Enums.MessageTypes.Sms, (int)Enums.MessageCategory.AOConfirmation);
                 ReminderSMS = getClinicMessageStandardTextResult.FirstOrDefault();
                 #endregion
 
@@ -1380,7 +1380,7 @@ namespace SELRELIA.CommonViews.ViewModels
         /// </summary>
         public async Task MessageSettingsConfirmation(object source)
         {
-            var getClinicMessageStandardTextResult = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(Clinic.IdClinic, 1, 11);
+            var getClinicMessageStandardTextResult = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(Clinic.IdClinic, (int)Enums.MessageTypes.Sms, (int)Enums.MessageCategory.AOConfirmation);
             var message = getClinicMessageStandardTextResult.FirstOrDefault();
             await MessageSettings(source, message);
         }

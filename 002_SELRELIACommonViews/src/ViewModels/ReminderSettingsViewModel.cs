@@ -476,9 +476,9 @@ namespace SELRELIA.CommonViews.ViewModels
                 await SettingsManagment.LoadSettings(_endpointFactory, clinic.IdClinic);
                 List<ReminderSettings> ReminderSettingsList = await _endpointFactory.ReminderEndpoint.GetReminderSettingssByClinic(clinic.IdClinic);
                 ReminderSettings = new BindableCollection<ReminderSettings>(ReminderSettingsList);
-                // The 1 and 4 are the message type and category arguments of this call. Only the
+                // The call asks for the SMS standard text of the reminder category. Only the
                 // first result is used, and an empty result leaves ReminderSMS null.
-                var ReminderSMSList = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(clinic.IdClinic, 1, 4);
+                var ReminderSMSList = await _endpointFactory.MessagesEndPoint.GetClinicMessageStandardTextByTypeAndCategory(clinic.IdClinic, (int)Enums.MessageTypes.Sms, (int)Enums.MessageCategory.Reminder);
                 ReminderSMS = ReminderSMSList.FirstOrDefault();
 
               

@@ -68,7 +68,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 messageLog.Text = text;
                 messageLog.Date = DateTime.Now;
                 messageLog.Delivered = true;
-                messageLog.IdMessageCategory = 13;
+                messageLog.IdMessageCategory = (int)Enums.MessageCategory.General;
                 messageLog.IdPractitoner = "";
 
                 await _endpointFactory.MessagesEndPoint.InsertMessageLog(messageLog);

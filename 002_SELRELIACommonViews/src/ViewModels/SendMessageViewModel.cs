@@ -724,7 +724,7 @@ namespace SELRELIA.CommonViews.ViewModels
                         DateToDo = DateTime.Now,
                         EntryDate = DateTime.Now,
                         IdClinicNoteType = types.First().IdClinicNoteType,
-                        IdPriority = 3,
+                        IdPriority = (int)Enums.Priority.High,
                         Text = "Sample test",
                         UserInitials = "TU"
                     });

@@ -47,7 +47,7 @@ namespace SELRELIA.CommonViews.ViewModels
             StandardMessages = new BindableCollection<ClinicMessageStandardText>(SharedData.StandardMessages.OrderBy(m => m.MessageCategoryName));
             // Message type 3 is never offered here. The first remaining type is selected at once,
             // so at least one other type must exist or indexing throws.
-            MessageTypes = new BindableCollection<MessageType>(SharedData.MessageTypes.Where(t => t.IdMessageType != 3));
+            MessageTypes = new BindableCollection<MessageType>(SharedData.MessageTypes.Where(t => t.IdMessageType != (int)Enums.MessageTypes.Letter));
             SelectedMessageType = MessageTypes[0];
         }
 
@@ -85,7 +85,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 _selectedMessageType = value;
                 // The email subject is shown only for message type 2. The list is re-filtered
                 // before the change notification is raised.
-                EmailSubjectVisibility = _selectedMessageType.IdMessageType == 2 ? Visibility.Visible : Visibility.Collapsed;
+                EmailSubjectVisibility = _selectedMessageType.IdMessageType == (int)Enums.MessageTypes.Email ? Visibility.Visible : Visibility.Collapsed;
                 FilterStandardMessages();
                 NotifyOfPropertyChange(() => SelectedMessageType);
             }
@@ -126,7 +126,7 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             // Only messages in category 1 can be deleted. If none are selected, a warning is shown
             // that stays open until closed, and nothing is removed.
-            var standardMessages = SelectedStandardMessages.Where(m => m.IdMessageCategory == 1).ToList();
+            var standardMessages = SelectedStandardMessages.Where(m => m.IdMessageCategory == (int)Enums.MessageCategory.Individual).ToList();
             if (!standardMessages.Any())
             {
                 DisplayInfoHelper.ShowShortInfoMessage(Resources.individualMessages, false, InfoType.Warning);
