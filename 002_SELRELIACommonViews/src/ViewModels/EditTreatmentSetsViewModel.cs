@@ -199,10 +199,10 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             if (SelectedTreatmentSetSubGroup.OrderNo > 1)
             {
-                int temp = SelectedTreatmentSetSubGroup.OrderNo;
+                int orderNo = SelectedTreatmentSetSubGroup.OrderNo;
                 // Moving up swaps the selected entry with the neighbour whose OrderNo is one
                 // lower. This relies on the numbers running 1..n without gaps.
-                var otherGroup = TreatmentSetSubGroups.FirstOrDefault(x => x.OrderNo == temp - 1);
+                var otherGroup = TreatmentSetSubGroups.FirstOrDefault(x => x.OrderNo == orderNo - 1);
                 SelectedTreatmentSetSubGroup.OrderNo--;
                 otherGroup.OrderNo = otherGroup.OrderNo + 1;
                 // The list is rebuilt in sorted order and assigned through the property, so the
@@ -227,10 +227,10 @@ namespace SELRELIA.CommonViews.ViewModels
             {
                 if (SelectedTreatmentSetSubGroup.OrderNo < MaxVal)
                 {
-                    int temp = SelectedTreatmentSetSubGroup.OrderNo;
+                    int orderNo = SelectedTreatmentSetSubGroup.OrderNo;
                     // Moving down swaps the selected entry with the neighbour whose OrderNo is one
                     // higher. The entry that already holds the maximum stays where it is.
-                    var otherGroup = TreatmentSetSubGroups.FirstOrDefault(x => x.OrderNo == temp + 1);
+                    var otherGroup = TreatmentSetSubGroups.FirstOrDefault(x => x.OrderNo == orderNo + 1);
                     SelectedTreatmentSetSubGroup.OrderNo++;
                     otherGroup.OrderNo = otherGroup.OrderNo - 1;
                     TreatmentSetSubGroups = new BindableCollection<TreatmentSetSubGroup>(TreatmentSetSubGroups.OrderBy(x => x.OrderNo));
@@ -257,14 +257,14 @@ namespace SELRELIA.CommonViews.ViewModels
                     // shown and it stays on the server, so it comes back in the reload at the end.
                     if (list.Count == 0)
                     {
-                        int temp = tsg.OrderNo;
+                        int orderNo = tsg.OrderNo;
                         await _endpointFactory.TreatmentSetEndpoint.DeleteTreatmentSetSubGroup(tsg);
                         // Later subgroups close the gap left by the deletion and are saved at
                         // once. Example: when 2 is deleted from 1..4, the old 3 becomes 2 and the
                         // old 4 becomes 3.
                         foreach (var item in TreatmentSetSubGroups)
                         {
-                            if (item.OrderNo > temp)
+                            if (item.OrderNo > orderNo)
                             {
                                 item.OrderNo--;
                                 await _endpointFactory.TreatmentSetEndpoint.UpdateTreatmentSetSubGroup(item);
@@ -340,8 +340,8 @@ namespace SELRELIA.CommonViews.ViewModels
             }
             if (SelectedTreatmentSet.OrderNo > 1)
             {
-                int temp = SelectedTreatmentSet.OrderNo;
-                var otherGroup = TreatmentSets.FirstOrDefault(x => x.OrderNo == temp - 1);
+                int orderNo = SelectedTreatmentSet.OrderNo;
+                var otherGroup = TreatmentSets.FirstOrDefault(x => x.OrderNo == orderNo - 1);
                 SelectedTreatmentSet.OrderNo--;
                 otherGroup.OrderNo = otherGroup.OrderNo + 1;
                 TreatmentSets = new BindableCollection<TreatmentSet>(TreatmentSets.OrderBy(x => x.OrderNo));
@@ -366,8 +366,8 @@ namespace SELRELIA.CommonViews.ViewModels
             {
                 if (SelectedTreatmentSet.OrderNo < MaxVal)
                 {
-                    int temp = SelectedTreatmentSet.OrderNo;
-                    var otherGroup = TreatmentSets.FirstOrDefault(x => x.OrderNo == temp + 1);
+                    int orderNo = SelectedTreatmentSet.OrderNo;
+                    var otherGroup = TreatmentSets.FirstOrDefault(x => x.OrderNo == orderNo + 1);
                     SelectedTreatmentSet.OrderNo++;
                     otherGroup.OrderNo = otherGroup.OrderNo - 1;
                     TreatmentSets = new BindableCollection<TreatmentSet>(TreatmentSets.OrderBy(x => x.OrderNo));

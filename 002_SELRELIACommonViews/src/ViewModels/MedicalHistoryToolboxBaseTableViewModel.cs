@@ -97,11 +97,11 @@ namespace SELRELIA.CommonViews.ViewModels
         public void ChangeMhGroup(Label source, RoutedEventArgs e)
         {
             // The clicked label's DataContext is the group. If it is not a ClinicMHToolboxGroup,
-            // temp is null and the filter throws.
-            ClinicMHToolboxGroup temp = source.DataContext as ClinicMHToolboxGroup;
+            // the group is null and the filter throws.
+            ClinicMHToolboxGroup mhGroup = source.DataContext as ClinicMHToolboxGroup;
 
             CurrentMhSubgroups = new BindableCollection<ClinicMHToolboxItem>(
-                MhSubGroups.Where(msg => msg.IdClinicMHTooboxGroup == temp.IdClinicMHToolboxGroup));
+                MhSubGroups.Where(msg => msg.IdClinicMHTooboxGroup == mhGroup.IdClinicMHToolboxGroup));
 
             if (CurrentMhSubgroups.Count > 0)
             {
