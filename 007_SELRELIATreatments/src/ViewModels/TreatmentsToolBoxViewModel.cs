@@ -1927,7 +1927,7 @@ namespace SELRELIA.Treatments.ViewModels
                         // collected so far are dropped, and no event is raised.
                         if (article == null)
                             return;
-                        var t = CreateTreatmentLineA(article, set.Quantity);
+                        var t = CreateTreatmentLine(article, set.Quantity);
                         // All lines from a set get the tooth currently selected in the toolbox.
                         t.ToothNo = SelectedTooth;
                         treatmentLines.Add(t);
@@ -2057,7 +2057,7 @@ namespace SELRELIA.Treatments.ViewModels
         {
             try
             {
-                TreatmentLine = CreateTreatmentLineA(ArticleToAdd, 1);
+                TreatmentLine = CreateTreatmentLine(ArticleToAdd, 1);
                 // Price type 1 shows the line's points in the price box. Other types show the
                 // money price.
                 Price = TreatmentLine.IdPriceType == 1 ? TreatmentLine.Points : TreatmentLine.Price;
@@ -2068,7 +2068,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
         }
 
-        public TreatmentLine CreateTreatmentLineA(Article article, int quantity)
+        public TreatmentLine CreateTreatmentLine(Article article, int quantity)
         {
             TreatmentLine result = null;
             // Articles with IdPriceType 1 are priced with the tariff mode chosen in the toolbox.
