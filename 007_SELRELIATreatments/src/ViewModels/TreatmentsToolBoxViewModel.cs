@@ -2152,7 +2152,7 @@ namespace SELRELIA.Treatments.ViewModels
                     points = selreliaPrice.Price;
                     // This is the same points formula as RecalculateTreatmentLine. For example,
                     // quantity 3 × 12 points × 0.9 gives 32.4 before rounding.
-                    var total = FinanceCalcManager.RoundTreatmentLineAmount((decimal)TreatmentLine.Quantity * points * _pointValue);
+                    var total = FinanceCalcManager.RoundTreatmentLineAmount(TreatmentLine.Quantity * points * _pointValue);
                     TreatmentLine.Points = points;
                     TreatmentLine.IdTariffMode = tarifMode;
                     TreatmentLine.Total = total;
@@ -2186,7 +2186,7 @@ namespace SELRELIA.Treatments.ViewModels
                 {
                     TreatmentLine.Points = 0;
                     TreatmentLine.Price = Price;
-                    total = (decimal)TreatmentLine.Quantity * TreatmentLine.Price;
+                    total = TreatmentLine.Quantity * TreatmentLine.Price;
                 }
 
                 // Rounding happens only once, on the final total, so Points and Price keep the
@@ -2299,7 +2299,7 @@ namespace SELRELIA.Treatments.ViewModels
             {
                 SelectTeethViewModel content = new SelectTeethViewModel(_endpointFactory, SelectedTooth);
                 var view = new SelectTeethView();
-                ViewModelBinder.Bind((object)content, (DependencyObject)view, (object)null);
+                ViewModelBinder.Bind(content, view, null);
                 view.ShowDialog();
                 SelectedTooth = content.SelectedTeeth;
             }

@@ -40,7 +40,7 @@ namespace SELRELIA.Treatments.Views
             }
             else
             {
-                return (object)parameter;
+                return parameter;
             }
         }
 
