@@ -2148,8 +2148,7 @@ namespace SELRELIA.Treatments.ViewModels
 
                 if (selreliaPrice != null)
                 {
-                    var points = default(decimal);
-                    points = selreliaPrice.Price;
+                    var points = selreliaPrice.Price;
                     // This is the same points formula as RecalculateTreatmentLine. For example,
                     // quantity 3 × 12 points × 0.9 gives 32.4 before rounding.
                     var total = FinanceCalcManager.RoundTreatmentLineAmount(TreatmentLine.Quantity * points * _pointValue);
