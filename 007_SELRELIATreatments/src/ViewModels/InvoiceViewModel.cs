@@ -419,7 +419,7 @@ namespace SELRELIA.Treatments.ViewModels
         /// </summary>
         public void SetInvoiceAccessability()
         {
-            IsInvoiceEditingEnabled = Invoice.IdInvoiceStatus == 6 ? true : false;
+            IsInvoiceEditingEnabled = Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork ? true : false;
         }
 
         
@@ -767,7 +767,7 @@ namespace SELRELIA.Treatments.ViewModels
         {
             foreach (TreatmentLine item in TreatmentLines)
             {
-                if (item.IdPriceType == 1)
+                if (item.IdPriceType == (int)Enums.PriceType.Points)
                 {
                     item.PointValue = pointValue;
                     item.Total = SharedData.CalculationsManager.GetLineTotalRounded2Dec(LineMapper.MapToCalcModel(item));
@@ -848,7 +848,7 @@ namespace SELRELIA.Treatments.ViewModels
                         return false;
                     }
                 }
-                if (Invoice.IdInvoiceStatus == 6 || Invoice.IdInvoiceStatus == 1)
+                if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint)
                 {
                     SetInvoiceTextData();
                     await SaveInvoiceData();
@@ -1215,7 +1215,7 @@ namespace SELRELIA.Treatments.ViewModels
                     return;
                 }
                 
-                if (Invoice.IdInvoiceStatus == 6 || Invoice.IdInvoiceStatus == 1)
+                if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint)
                 {
                     SelectPaymentMethodView view = new SelectPaymentMethodView();
                     SelectPaymentMethodViewModel vm = new SelectPaymentMethodViewModel(_endpointFactory);
@@ -1260,7 +1260,7 @@ namespace SELRELIA.Treatments.ViewModels
                     return;
                 }
 
-                if (Invoice.IdInvoiceStatus == 6)
+                if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork)
                 {
                     SharedData.treatmentChangedSelfSource = true;
 
@@ -1407,7 +1407,7 @@ namespace SELRELIA.Treatments.ViewModels
             decimal pointValue;
             try
             {
-                pointValue = (Invoice.IdTariffType == 1) 
+                pointValue = (Invoice.IdTariffType == (int)Enums.TarifType.PraxisTariff) 
                     ? practitionerPointValues.Where(cac => cac.IdArticleCatalog == SelectedArticleCatalog.IdArticleCatalog).FirstOrDefault().PointValue 
                     : clinic_ArticleCatalogs.Where(cac => cac.IdArticleCatalog == SelectedArticleCatalog.IdArticleCatalog).FirstOrDefault().PointValue;
             }
