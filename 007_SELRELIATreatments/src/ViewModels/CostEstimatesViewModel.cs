@@ -163,7 +163,7 @@ namespace SELRELIA.Treatments.ViewModels
                 // Status id 1 is the default filter when it exists; otherwise the first status in
                 // the shared list is used. With an empty shared list this is null, and LoadData
                 // would then throw on the status id.
-                SelectedCEStatus = CostEstimateStatusList.FirstOrDefault(s => s.IdCostEstimateStatus == 1) ??
+                SelectedCEStatus = CostEstimateStatusList.FirstOrDefault(s => s.IdCostEstimateStatus == (int)Enums.CostEstimateStatuses.Open) ??
                     CostEstimateStatusList.FirstOrDefault();
 
                 Practitioners = new BindableCollection<Employee>(SharedData.CompanyPractitioners);

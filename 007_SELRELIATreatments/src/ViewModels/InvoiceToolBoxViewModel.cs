@@ -193,7 +193,7 @@ namespace SELRELIA.Treatments.ViewModels
 			{
 				// Status 6 counts only for real invoices. Cost estimates are judged by
 				// IdCostEstimateStatus instead.
-				return Invoices.Where(i => i.IdInvoiceStatus == 6 && i.IsCostEstimate == false).Any();
+				return Invoices.Where(i => i.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork && i.IsCostEstimate == false).Any();
 			}
 
 			return false;
@@ -203,7 +203,7 @@ namespace SELRELIA.Treatments.ViewModels
 		{
 			if (Invoices != null)
 			{
-				return Invoices.Where(i => i.IdCostEstimateStatus == 1 && i.IsCostEstimate == true).Any();
+				return Invoices.Where(i => i.IdCostEstimateStatus == (int)Enums.CostEstimateStatuses.Open && i.IsCostEstimate == true).Any();
 			}
 
 			return false;
@@ -211,14 +211,14 @@ namespace SELRELIA.Treatments.ViewModels
 		
 		public bool IsInvoiceInWork()
 		{
-			return Invoice != null && Invoice.IsCostEstimate == false && Invoice.IdInvoiceStatus == 6;
+			return Invoice != null && Invoice.IsCostEstimate == false && Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork;
 		}
 
 		public bool IsSelectedCEOpen()
 		{
 			if (Invoice != null && Invoice.IsCostEstimate)
 			{
-				return Invoice.IdCostEstimateStatus == 1;
+				return Invoice.IdCostEstimateStatus == (int)Enums.CostEstimateStatuses.Open;
 			}
 
 			return false;
@@ -308,14 +308,14 @@ namespace SELRELIA.Treatments.ViewModels
 				PelleZo.ApiResponse.Invoice? invoice = null;
 				// Statuses 1 and 5 go through UpdateInvoice, while status 2 needs
 				// PrintedStatusChange. Every other status is left alone.
-				if (Invoice.IdInvoiceStatus == 1 || Invoice.IdInvoiceStatus == 5)
+				if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Waiting)
 				{
-					invoice = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice,   6);
+					invoice = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice,   (int)Enums.InvoiceStatuses.InWork);
 
 				}
-				else if (Invoice.IdInvoiceStatus == 2)
+				else if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Printed)
 				{
-					invoice = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, 6);
+					invoice = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, (int)Enums.InvoiceStatuses.InWork);
 				}
                 else
                 {
@@ -341,16 +341,16 @@ namespace SELRELIA.Treatments.ViewModels
 				PelleZo.ApiResponse.Invoice? invoice = null;
 				// Moving an invoice that is in work (6) forward goes through the edit dialog
 				// instead of a direct status update.
-				if (Invoice.IdInvoiceStatus == 6)
+				if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork)
 				{
 					await EditInvoiceButtonClick();
 					return;
 
 				}
-				else if (Invoice.IdInvoiceStatus == 5)
+				else if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Waiting)
 				{
 					// From waiting (5), the invoice is moved to status 1.
-					invoice = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, 1);
+					invoice = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.InvoiceStatuses.ReadyToPrint);
 					ReplaceInvoiceInCollection(invoice);
 				}
 			}
@@ -367,14 +367,14 @@ namespace SELRELIA.Treatments.ViewModels
 				treatmentChangedSelfSource = true;
 
 				PelleZo.ApiResponse.Invoice? invoice = null;
-				if (Invoice.IdInvoiceStatus == 2)
+				if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.Printed)
 				{
-					invoice = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, 5);
+					invoice = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, (int)Enums.InvoiceStatuses.Waiting);
 
 				}
-				else if (Invoice.IdInvoiceStatus == 1 || Invoice.IdInvoiceStatus == 6)
+				else if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork)
 				{
-					invoice = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, 5);
+					invoice = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.InvoiceStatuses.Waiting);
                 }
 				// No request was sent for any other status, so there is nothing to replace.
 				if (invoice == null)

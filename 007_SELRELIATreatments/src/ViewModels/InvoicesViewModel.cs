@@ -300,7 +300,7 @@ namespace SELRELIA.Treatments.ViewModels
                  InvoiceStatusList.Add(all);
                 // Statuses whose IdInvoiceStatus is 6 are never shown as menu items, even though
                 // they remain in InvoiceStatusList.
-                foreach (var status in InvoiceStatusList.Where(s => s.IdInvoiceStatus != 6))
+                foreach (var status in InvoiceStatusList.Where(s => s.IdInvoiceStatus != (int)Enums.InvoiceStatuses.InWork))
                 {
 
                     var item = new ListViewItem();
