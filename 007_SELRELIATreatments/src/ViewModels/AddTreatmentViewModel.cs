@@ -801,7 +801,7 @@ namespace SELRELIA.Treatments.ViewModels
             Treatment.DateFrom = _appointmentDate ?? DateTime.Today;
             Treatment.DateTo = _appointmentDate ?? DateTime.Today;
             Treatment.CreationDate = DateTime.Now;
-            Treatment.IdTariffType = 1;
+            Treatment.IdTariffType = (int)Enums.TarifType.PraxisTariff;
             Treatment.TreatmentTitle = "";
             Treatment.Remarks = "";
             Treatment.PointValue = 0;
@@ -834,7 +834,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             else
             {
-                var defaultPractitioners = Practitioners.Where(p => p.IdEmployeeFunction == 1);
+                var defaultPractitioners = Practitioners.Where(p => p.IdEmployeeFunction == (int)Enums.EmployeeFunction.Dentist);
                 // Practitioners with function 1 are preferred. Otherwise the first practitioner in
                 // short-name order is taken.
                 SelectedPractitioner = defaultPractitioners.Any() ? defaultPractitioners.FirstOrDefault() : Practitioners.FirstOrDefault();
@@ -905,7 +905,7 @@ namespace SELRELIA.Treatments.ViewModels
 
                 // Only tariff modes with price type 1 are offered. EditExistingTreatment relies on
                 // this list.
-                TariffModes = new BindableCollection<TariffMode>(SharedData.TariffModes.Where(tm => tm.IdPriceType == 1));
+                TariffModes = new BindableCollection<TariffMode>(SharedData.TariffModes.Where(tm => tm.IdPriceType == (int)Enums.PriceType.Points));
 
                 LoadTitles();
 
@@ -1087,7 +1087,7 @@ namespace SELRELIA.Treatments.ViewModels
                 // Tariff type 1 takes the point value from the practitioner's contract for the
                 // selected catalog. Every other tariff type takes the clinic's value for that
                 // catalog.
-                if (Treatment.IdTariffType == 1)
+                if (Treatment.IdTariffType == (int)Enums.TarifType.PraxisTariff)
                 {
                     return practitionerPointValues?.Where(cac => cac.IdArticleCatalog == SelectedCatalog?.IdArticleCatalog).FirstOrDefault()?.PointValue ?? Treatment.PointValue;
                 }
@@ -1127,7 +1127,7 @@ namespace SELRELIA.Treatments.ViewModels
             {
                 // Only unlocked lines with price type 1 follow the treatment point value. Locked
                 // lines keep their price, and so do lines with other price types.
-                if (line.IsLocked == false && line.IdPriceType == 1)
+                if (line.IsLocked == false && line.IdPriceType == (int)Enums.PriceType.Points)
                 {
                     line.PointValue = pointValue;
                     // The line total is recalculated at once with two-decimal rounding, so the
@@ -1273,7 +1273,7 @@ namespace SELRELIA.Treatments.ViewModels
             Treatment.Status = TreatmentStatusList.Where(s => s.IdTreatmentStatus == Treatment.IdTreatmentStatus).FirstOrDefault();
             // Only status 1 counts as in work. The positions and medical-history tool boxes open
             // only in that state.
-            IsTreatmentInWork = Treatment.IdTreatmentStatus == 1;
+            IsTreatmentInWork = Treatment.IdTreatmentStatus == (int)Enums.TreatmentStatuses.Open;
         }
 
         public void PositionsActivated()
@@ -1954,10 +1954,10 @@ namespace SELRELIA.Treatments.ViewModels
             {
                 IdClinic = Treatment.IdClinic,
                 IdPerson = Treatment.IdPerson,
-                IdInvoiceStatus = 6,
+                IdInvoiceStatus = (int)Enums.InvoiceStatuses.InWork,
                 IdEmployee = Treatment.IdEmployee,
                 IdPersonGuarantor = Treatment.IdPerson,
-                IdRecipientType = 1,
+                IdRecipientType = (int)Enums.RecipientType.Person,
                 Person = Person,
                 BillAtText = Person.FirstName + " " + Person.LastName, //ist standardmäßig gleich dem Namen des zugehörigen Patienten
                 DateFrom = DateTime.Now,
@@ -1970,7 +1970,7 @@ namespace SELRELIA.Treatments.ViewModels
                 Remarks = Treatment.Remarks,
                 InvoiceNumber = 0,
                 PointValue = Treatment.PointValue,
-                Status = SharedData.InvoiceStatuses.Where(s => s.IdInvoiceStatus == 6).First()
+                Status = SharedData.InvoiceStatuses.Where(s => s.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork).First()
             };
             return newInvoice;
         }
@@ -2132,11 +2132,11 @@ namespace SELRELIA.Treatments.ViewModels
             {
                 // Status 2 is reopened to 1 after confirmation. Any other status is closed to 2,
                 // and only when every line is locked.
-                if (this.Treatment.IdTreatmentStatus == 2)
+                if (this.Treatment.IdTreatmentStatus == (int)Enums.TreatmentStatuses.Closed)
                 {
                     if (YesNoHelper.AskYesNo(Translations.Resources.openTreatment, Translations.Resources.areYouSure))
                     {
-                        Treatment.IdTreatmentStatus = 1;
+                        Treatment.IdTreatmentStatus = (int)Enums.TreatmentStatuses.Open;
                         await SaveTreatment();
                     }
                 }
@@ -2149,7 +2149,7 @@ namespace SELRELIA.Treatments.ViewModels
                     }
                     if (YesNoHelper.AskYesNo(Translations.Resources.closeTreatment, Translations.Resources.areYouSure))
                     {
-                        Treatment.IdTreatmentStatus = 2;
+                        Treatment.IdTreatmentStatus = (int)Enums.TreatmentStatuses.Closed;
                         await SaveTreatment();
                     }
                 }
