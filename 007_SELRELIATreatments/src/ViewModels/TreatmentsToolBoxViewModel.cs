@@ -820,18 +820,18 @@ namespace SELRELIA.Treatments.ViewModels
             ArtGroups = new BindableCollection<ArticleGroup>(SharedData.ArtGroups);
             // Each catalogue tab gets the main groups of one catalogue id. Custom groups come from
             // a separate list.
-            ArtMainGroups = new BindableCollection<ArticleMainGroup>(SharedData.ArtMainGroups.Where(g => g.IdArticleCatalog == 1));
-            DentMainGroups = new BindableCollection<ArticleMainGroup>(SharedData.ArtMainGroups.Where(g => g.IdArticleCatalog == 2));
-            LaborMainGroups = new BindableCollection<ArticleMainGroup>(SharedData.ArtMainGroups.Where(g => g.IdArticleCatalog == 5));
-            DHMainGroups = new BindableCollection<ArticleMainGroup>(SharedData.ArtMainGroups.Where(g => g.IdArticleCatalog == 4));
+            ArtMainGroups = new BindableCollection<ArticleMainGroup>(SharedData.ArtMainGroups.Where(g => g.IdArticleCatalog == (int)Enums.ArticleCatalogs.DENTOTAR));
+            DentMainGroups = new BindableCollection<ArticleMainGroup>(SharedData.ArtMainGroups.Where(g => g.IdArticleCatalog == (int)Enums.ArticleCatalogs.DENTTarif));
+            LaborMainGroups = new BindableCollection<ArticleMainGroup>(SharedData.ArtMainGroups.Where(g => g.IdArticleCatalog == (int)Enums.ArticleCatalogs.LaborTarif));
+            DHMainGroups = new BindableCollection<ArticleMainGroup>(SharedData.ArtMainGroups.Where(g => g.IdArticleCatalog == (int)Enums.ArticleCatalogs.DHTarif));
             SearchArtList = new BindableCollection<Article>(SharedData.Articles);
             ArticleCatalogs = new BindableCollection<ArticleCatalog>(SharedData.ArticleCatalogs);
             Practitioners = new BindableCollection<Employee>(SharedData.ActivePractitioners);
             Laboratories = new BindableCollection<Laboratory>(SharedData.Laboratories);
             // Only tariff modes with IdPriceType 1 are offered.
-            TariffModes = new BindableCollection<TariffMode>(SharedData.TariffModes.Where(m => m.IdPriceType == 1));
+            TariffModes = new BindableCollection<TariffMode>(SharedData.TariffModes.Where(m => m.IdPriceType == (int)Enums.PriceType.Points));
             CustomArtGroups = new BindableCollection<CustomArticleGroup>(SharedData.CustomArtGroups);
-            CustomArtMainGroups = new BindableCollection<CustomArticleMainGroup>(SharedData.CustomArtMainGroups.Where(g => g.IdArticleCatalog == 6));
+            CustomArtMainGroups = new BindableCollection<CustomArticleMainGroup>(SharedData.CustomArtMainGroups.Where(g => g.IdArticleCatalog == (int)Enums.ArticleCatalogs.Artikel));
 
             // The initial date is kept so that ResetCalendar can return to it after each add.
             selectedDateApp = selectedDate ?? DateTime.Today;
@@ -889,8 +889,8 @@ namespace SELRELIA.Treatments.ViewModels
 
             // The laboratory and custom tabs appear only when the clinic's catalogue list contains
             // ids 5 and 6. A null list hides both.
-            LaborVis = clinic_ArticleCatalogs != null && clinic_ArticleCatalogs.Any(c => c.IdArticleCatalog == 5) ? Visibility.Visible : Visibility.Collapsed;
-            ArtVis = clinic_ArticleCatalogs != null && clinic_ArticleCatalogs.Any(c => c.IdArticleCatalog == 6) ? Visibility.Visible : Visibility.Collapsed;
+            LaborVis = clinic_ArticleCatalogs != null && clinic_ArticleCatalogs.Any(c => c.IdArticleCatalog == (int)Enums.ArticleCatalogs.LaborTarif) ? Visibility.Visible : Visibility.Collapsed;
+            ArtVis = clinic_ArticleCatalogs != null && clinic_ArticleCatalogs.Any(c => c.IdArticleCatalog == (int)Enums.ArticleCatalogs.Artikel) ? Visibility.Visible : Visibility.Collapsed;
 
             // This is set on every call, whatever the catalogue.
             if (LaborGroupTabControl != null)
@@ -2060,7 +2060,7 @@ namespace SELRELIA.Treatments.ViewModels
                 TreatmentLine = CreateTreatmentLine(ArticleToAdd, 1);
                 // Price type 1 shows the line's points in the price box. Other types show the
                 // money price.
-                Price = TreatmentLine.IdPriceType == 1 ? TreatmentLine.Points : TreatmentLine.Price;
+                Price = TreatmentLine.IdPriceType == (int)Enums.PriceType.Points ? TreatmentLine.Points : TreatmentLine.Price;
             }
             catch (Exception e)
             {
@@ -2099,8 +2099,8 @@ namespace SELRELIA.Treatments.ViewModels
 
         private int GetTarifModeForArticle(Article article)
         {
-            int tarifMode = 6;
-            if (article.IdPriceType == 1)
+            int tarifMode = (int)Enums.TarifMode.SellingPrice;
+            if (article.IdPriceType == (int)Enums.PriceType.Points)
                 tarifMode = SelectedTarifMode.IdTariffMode;
             return tarifMode;
         }
@@ -2110,7 +2110,7 @@ namespace SELRELIA.Treatments.ViewModels
             // Articles with price type 2 get a point value of 1, so Points × PointValue equals the
             // price. Other articles use the value from SetPointValue, which stays 0 until that
             // method is called.
-            decimal pointValue = article.IdPriceType == 2 ? 1 : _pointValue;
+            decimal pointValue = article.IdPriceType == (int)Enums.PriceType.Price ? 1 : _pointValue;
 
             // DateManager.ParseDate(DateString).Value throws when the date text does not parse.
             // Both Points and Price start from the same price row, and RecalculateTreatmentLine
@@ -2141,7 +2141,7 @@ namespace SELRELIA.Treatments.ViewModels
         {
             // Only points-priced lines depend on the tariff mode. Lines priced in money keep their
             // price when the mode changes.
-            if (TreatmentLine?.IdPriceType == 1)
+            if (TreatmentLine?.IdPriceType == (int)Enums.PriceType.Points)
             {
                 int tarifMode = SelectedTarifMode.IdTariffMode;
                 var selreliaPrice = SharedData.Prices.Where(p => p.IdArticle == TreatmentLine.IdArticle && p.IdTarifMode == tarifMode).First();
@@ -2164,7 +2164,7 @@ namespace SELRELIA.Treatments.ViewModels
 
         public void RecalculatePrice()
         {
-            Price = TreatmentLine.IdPriceType == 1 ? TreatmentLine.Points : TreatmentLine.Price;
+            Price = TreatmentLine.IdPriceType == (int)Enums.PriceType.Points ? TreatmentLine.Points : TreatmentLine.Price;
         }
 
         public void RecalculateTreatmentLine()
@@ -2175,7 +2175,7 @@ namespace SELRELIA.Treatments.ViewModels
                 // For price type 1 the entered Price counts as points and the line's Price is
                 // zeroed. For example, 2 × 10 points × point value 1.5 gives 30 before rounding.
                 // For other types the points are zeroed and the total is quantity × price.
-                if (TreatmentLine.IdPriceType == 1)
+                if (TreatmentLine.IdPriceType == (int)Enums.PriceType.Points)
                 {
                     TreatmentLine.Points = Price;
                     TreatmentLine.Price = 0;
