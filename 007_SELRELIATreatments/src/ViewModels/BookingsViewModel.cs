@@ -481,12 +481,12 @@ namespace SELRELIA.Treatments.ViewModels
         /// </summary>
         public Caliburn.Micro.BindableCollection<Booking> GetInvoiceMovements(List<Booking> lines)
         {
-            var cashIncommings = lines.Where(b => b.IdAccountCode1 == 10).ToList();
+            var cashIncommings = lines.Where(b => b.IdAccountCode1 == (int)Enums.AccountCode.PATIENT_ADVANCE_payment).ToList();
             if (cashIncommings.Any())
             {
                 // SingleOrDefault throws if more than one line has IdBookingCase 1; the exception
                 // is caught by LoadBookingsForInvoice.
-                var latestBooking = lines.Where(b => b.IdBookingCase == 1).SingleOrDefault();
+                var latestBooking = lines.Where(b => b.IdBookingCase == (int)Enums.BookingCase.TREATMENT).SingleOrDefault();
                 if (latestBooking != null)
                     latestBooking.Balance -= cashIncommings.Sum(b => b.Amount);
                 lines.Remove(cashIncommings.First());
