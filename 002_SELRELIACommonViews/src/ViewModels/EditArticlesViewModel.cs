@@ -624,14 +624,14 @@ namespace SELRELIA.CommonViews.ViewModels
         }
 
         /// <summary>
-        /// Uses SelectedCatalog (the ListView selection), not SelectedClinicArticleCatalog. The
-        /// single "|" evaluates both operands, so ArticleMainGroups must not be null here.
+        /// Uses SelectedClinicArticleCatalog, which is set before the lists are built. For a custom
+        /// catalog, ArticleMainGroups is not read.
         /// </summary>
         private void SetVisibilityForSelectedCatalog()
         {
             // AddNew is only ever switched on here, never off. IsEditable always ends up Visible
             // after this method.
-            if (SelectedCatalog.IsCustom | ArticleMainGroups.Where(g => g.IsEditable).Any())
+            if (_selectedClinicArticleCatalog.IsCustom || ArticleMainGroups.Where(g => g.IsEditable).Any())
             {
                 AddNew = Visibility.Visible;
             }
@@ -1121,7 +1121,8 @@ namespace SELRELIA.CommonViews.ViewModels
                 // With no catalog selected, the list is left unchanged.
                 if (_selectedClinicArticleCatalog != null)
                 {
-                    RefreshArticles();
+                    if (_selectedClinicArticleCatalog.IsCustom) RefreshCustomArticles();
+                    else RefreshArticles();
                 }
             }
         }
