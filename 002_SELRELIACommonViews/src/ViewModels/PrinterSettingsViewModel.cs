@@ -103,9 +103,12 @@ namespace SELRELIA.CommonViews.ViewModels
         {
             try
             {
-                // Reloads from the currently selected clinic, which may differ from the clinic
-                // this screen was opened with.
+                // Drops the unsaved edits of the printer settings by reading the stored ones
+                // again. Reloads from the currently selected clinic, which may differ from the
+                // clinic this screen was opened with, and sets ClinicId back to it.
+                ClientSettingsManager.LoadSettings();
                 await SettingsManagment.LoadSettings(_endpointFactory, SharedData.SelectedClinic.IdClinic);
+                SettingsManagment.ClinicId = SharedData.SelectedClinic.IdClinic;
             }
             catch (Exception ex)
             {
