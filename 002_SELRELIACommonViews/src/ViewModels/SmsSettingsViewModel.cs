@@ -108,13 +108,14 @@ namespace SELRELIA.CommonViews.ViewModels
         }
         /// <summary>
         /// Reloads the shared settings for the globally selected clinic, which may differ from the
-        /// clinic this dialog was opened with.
+        /// clinic this dialog was opened with, and sets ClinicId back to it.
         /// </summary>
         public async Task DiscardModificatons()
         {
             try
             {
                 await SettingsManagment.LoadSettings(_endpointFactory, SharedData.SelectedClinic.IdClinic);
+                SettingsManagment.ClinicId = SharedData.SelectedClinic.IdClinic;
             }
             catch (Exception ex)
             {
@@ -138,19 +139,26 @@ namespace SELRELIA.CommonViews.ViewModels
             }
         }
         /// <summary>
-        /// The test uses the globally selected clinic. Only a reply whose text before the first
-        /// colon is exactly "Credits" counts as correct settings.
+        /// The test uses the clinic this dialog was opened with. Only a reply whose text before the
+        /// first colon is exactly "Credits" counts as correct settings.
         /// </summary>
         public async Task TestSmsSettings()
         {
-            var result = await _endpointFactory.MessagesEndPoint.CheckCredits(SELRELIA.Library.Classes.SharedData.SelectedClinic.IdClinic);
-            if (result.Split(':')[0] == "Credits")
+            try
             {
-                DisplayInfoHelper.ShowShortInfoMessage(SELRELIA.Translations.Resources.SMSSettingsCorrect, true, InfoType.Info);
+                var result = await _endpointFactory.MessagesEndPoint.CheckCredits(Clinics[0].IdClinic);
+                if (result.Split(':')[0] == "Credits")
+                {
+                    DisplayInfoHelper.ShowShortInfoMessage(SELRELIA.Translations.Resources.SMSSettingsCorrect, true, InfoType.Info);
+                }
+                else
+                {
+                    DisplayInfoHelper.ShowShortInfoMessage(SELRELIA.Translations.Resources.incorrectSMSSettings, true, InfoType.Warning);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                DisplayInfoHelper.ShowShortInfoMessage(SELRELIA.Translations.Resources.incorrectSMSSettings, true, InfoType.Warning);
+                ExceptionHelper.ErrorHandling(ex, "Testing SMS settings failed");
             }
 
         }
