@@ -140,6 +140,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 // Discarding reloads settings for SharedData.SelectedClinic, which may differ from
                 // the clinic passed to the constructor.
                 await SettingsManagment.LoadSettings(_endpointFactory, SharedData.SelectedClinic.IdClinic);
+                SettingsManagment.ClinicId = SharedData.SelectedClinic.IdClinic;
 
             }
             catch (Exception ex)

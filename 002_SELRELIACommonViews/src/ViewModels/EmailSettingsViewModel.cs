@@ -103,6 +103,7 @@ public class EmailSettingsViewModel : Screen
         try
         {
             await SettingsManagment.LoadSettings(_endpointFactory, SharedData.SelectedClinic.IdClinic);
+            SettingsManagment.ClinicId = SharedData.SelectedClinic.IdClinic;
         }
         catch (Exception ex)
         {

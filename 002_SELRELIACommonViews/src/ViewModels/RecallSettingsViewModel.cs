@@ -387,6 +387,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 // constructor; the two may differ. Recall types fetched into this view model are
                 // not reloaded here.
                 await SettingsManagment.LoadSettings(_endpointFactory, SharedData.SelectedClinic.IdClinic);
+                SettingsManagment.ClinicId = SharedData.SelectedClinic.IdClinic;
             }
             catch (Exception ex)
             {

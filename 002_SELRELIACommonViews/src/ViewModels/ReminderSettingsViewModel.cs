@@ -565,6 +565,7 @@ namespace SELRELIA.CommonViews.ViewModels
             try
             {
                 await SettingsManagment.LoadSettings(_endpointFactory, SharedData.SelectedClinic.IdClinic);
+                SettingsManagment.ClinicId = SharedData.SelectedClinic.IdClinic;
             }
             catch (Exception ex)
             {
