@@ -506,9 +506,9 @@ namespace SELRELIA.Patients.ViewModels
                     {
                         // The number is built as prefix plus the local number with its leading
                         // zeros stripped, so a prefix "+41" and a local "079..." become
-                        // "+4179...". A null PersonPhone1 throws here and the whole check falls
-                        // into the catch.
-                        string phone = recall.PersonPrefixPhone1 + recall.PersonPhone1.TrimStart('0');
+                        // "+4179...". A missing PersonPhone1 leaves the prefix alone, which
+                        // is not a valid number.
+                        string phone = recall.PersonPrefixPhone1 + recall.PersonPhone1?.TrimStart('0');
                         var country = SharedData.Countries.FirstOrDefault(x => x.PhonePrefix == recall.PersonPrefixPhone1);
                         // When no country matches the stored prefix, the number is validated as if
                         // it were Swiss ("CH").
@@ -592,7 +592,7 @@ namespace SELRELIA.Patients.ViewModels
                 // The prefixed number and country are read before the fields below are
                 // overwritten, so the phone check uses the values held before the dashboard
                 // opened, not the person's new ones.
-                phoneNrPrefix = itemToUpdate.PersonPrefixPhone1 + itemToUpdate.PersonPhone1.TrimStart('0');
+                phoneNrPrefix = itemToUpdate.PersonPrefixPhone1 + itemToUpdate.PersonPhone1?.TrimStart('0');
                 string country = SharedData.Countries.Find(x => x.PhonePrefix == itemToUpdate.PersonPrefixPhone1)?.Code2Letters;
                 if (country == null)
                 {
@@ -646,6 +646,7 @@ namespace SELRELIA.Patients.ViewModels
                 //Remove item from list
                 SelectRecalls.Remove(recall);
                 Recalls.Remove(recall);
+                RecallsOrig.Remove(recall);
                 Count = SelectRecalls.Count;
             }
             catch (Exception exe)
@@ -695,6 +696,7 @@ namespace SELRELIA.Patients.ViewModels
                 SelectRecalls.Remove(recall);
                 Count = SelectRecalls.Count;
                 Recalls.Remove(recall);
+                RecallsOrig.Remove(recall);
             }
             catch (Exception exe)
             {
@@ -726,6 +728,7 @@ namespace SELRELIA.Patients.ViewModels
                 SelectRecalls.Remove(item);
                 Count = SelectRecalls.Count;
                 Recalls.Remove(item);
+                RecallsOrig.Remove(item);
             }
             catch (Exception exe)
             {
@@ -757,6 +760,7 @@ namespace SELRELIA.Patients.ViewModels
             await InsertMH(recall, Resources.recallLetterSent);
             await _endpointFactory.RecallEndpoint.UpdateRecall(recall);
             Recalls.Remove(recall);
+            RecallsOrig.Remove(recall);
             SelectRecalls.Remove(recall);
             Count = SelectRecalls.Count;
         }
@@ -785,6 +789,7 @@ namespace SELRELIA.Patients.ViewModels
                 await _endpointFactory.RecallEndpoint.UpdateRecall(recall);
             }
             Recalls.RemoveRange(SelectRecalls.Where(x => !x.AddressNotValid));
+            RecallsOrig.RemoveRange(SelectRecalls.Where(x => !x.AddressNotValid));
             // ToList snapshots the matches before removal, because SelectRecalls is changed while
             // it is enumerated.
             SelectRecalls.RemoveRange(SelectRecalls.Where(x => !x.AddressNotValid).ToList());
@@ -870,6 +875,7 @@ namespace SELRELIA.Patients.ViewModels
                 //Remove item from lists
                 SelectRecalls.Remove(recall);
                 Recalls.Remove(recall);
+                RecallsOrig.Remove(recall);
                 IsDarkMode = false;
                 Count = SelectRecalls.Count;
                 return true;
@@ -954,6 +960,7 @@ namespace SELRELIA.Patients.ViewModels
                     await _endpointFactory.RecallEndpoint.UpdateRecall(recall);
                 }
                 Recalls.Remove(recall);
+                RecallsOrig.Remove(recall);
                 SelectRecalls.Remove(recall);
                 Count = SelectRecalls.Count;
                 return true;
