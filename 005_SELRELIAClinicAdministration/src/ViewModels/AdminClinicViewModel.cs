@@ -837,9 +837,15 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                         if (clinic.IdRegion != null)
                         {
                             // Regions was loaded for the first country in the list. A region of
-                            // another country yields null here, and the next line then throws and
-                            // lands in the catch.
+                            // another country is fetched by its id, and that country's regions are
+                            // loaded in place of the first one's.
                             this.SelectedRegion = this.Regions.Where(x => x.IdRegion == clinic.IdRegion).FirstOrDefault();
+                            if (SelectedRegion is null)
+                            {
+                                Region region = await _endpointFactory.RegionEndpoint.GetRegionById(clinic.IdRegion.ToString());
+                                this.Regions = new(await _endpointFactory.RegionEndpoint.GetRegionForCountry(region.IdCountry));
+                                this.SelectedRegion = this.Regions.Where(x => x.IdRegion == clinic.IdRegion).FirstOrDefault();
+                            }
                             this.Country = SelectedRegion.IdCountry;
                         }
                         else
