@@ -989,6 +989,8 @@ namespace SELRELIA.Treatments.ViewModels
         {
             NotifyOfPropertyChange(() => AcceptedButtonVisibility);
 			NotifyOfPropertyChange(() => SentButtonVisibility);
+			NotifyOfPropertyChange(() => RejectedButtonVisibility);
+			NotifyOfPropertyChange(() => ConnectedButtonVisibility);
         }
 
 		public async Task RejectedCE_ButtonClicked()
@@ -1284,8 +1286,7 @@ namespace SELRELIA.Treatments.ViewModels
 
         /// <summary>
         /// ReadyToPrint and Waiting move to InWork through UpdateInvoice, while Printed needs
-        /// PrintedStatusChange. For any other status invoiceUpdated stays null and Invoice is set
-        /// to null.
+        /// PrintedStatusChange. Any other status is left as it is.
         /// </summary>
         public async Task InWorkClicked(object source, EventArgs args)
         {
@@ -1308,6 +1309,10 @@ namespace SELRELIA.Treatments.ViewModels
                 {
                     invoiceUpdated = await _endpointFactory.InvoiceEndpoint.PrintedStatusChange(Invoice, (int)Enums.InvoiceStatuses.InWork);
                    
+                }
+                else
+                {
+                    return;
                 }
                 Invoice = invoiceUpdated;
                 StatusHasChanged = true;
@@ -1339,7 +1344,7 @@ namespace SELRELIA.Treatments.ViewModels
 
         /// <summary>
         /// This mirrors InWorkClicked. Printed goes through PrintedStatusChange, while ReadyToPrint
-        /// and InWork use UpdateInvoice. Any other status leaves Invoice null.
+        /// and InWork use UpdateInvoice. Any other status is left as it is.
         /// </summary>
         public async Task WaitingClicked(object source, EventArgs args)
         {
@@ -1360,6 +1365,10 @@ namespace SELRELIA.Treatments.ViewModels
                 else if (Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.ReadyToPrint || Invoice.IdInvoiceStatus == (int)Enums.InvoiceStatuses.InWork)
                 {
                     invoiceUpdated = await _endpointFactory.InvoiceEndpoint.UpdateInvoice(Invoice, (int)Enums.InvoiceStatuses.Waiting);
+                }
+                else
+                {
+                    return;
                 }
                 Invoice = invoiceUpdated;
 				StatusHasChanged = true;
