@@ -172,13 +172,12 @@ namespace SELRELIA.Treatments.Views
                 }
                 _selectRecallPeriodDEN = value;
 
-                // Once the previous period id is 1, picking any other period writes 1 back into
-                // the new object's IdRecallPeriod, so the selection cannot leave period 1 by id.
-                // The id is changed on the shared RecallPeriods item itself, so every later lookup
-                // of that period by id sees it.
-                if (_previousRecallPeriodIdDEN == 1 && _selectRecallPeriodDEN.IdRecallPeriod != 1)
+                // Leaving period 1 asks for confirmation from
+                // RecallHelper.RecalDentistSetUserConfirmation. When the user declines, period 1
+                // is selected again; the RecallPeriods items themselves are not changed.
+                if (_previousRecallPeriodIdDEN == 1 && _selectRecallPeriodDEN.IdRecallPeriod != 1 && !RecallHelper.RecalDentistSetUserConfirmation())
                 {
-                    _selectRecallPeriodDEN.IdRecallPeriod = _previousRecallPeriodIdDEN ?? 1;
+                    _selectRecallPeriodDEN = RecallPeriods.FirstOrDefault(x => x.IdRecallPeriod == _previousRecallPeriodIdDEN);
                 }
                 NotifyOfPropertyChange(() => SelectRecallPeriodDEN);
             }
@@ -197,12 +196,12 @@ namespace SELRELIA.Treatments.Views
                 }
                 _selectRecallPeriodDH = value;
 
-                // Same rule as the dentist setter, but the revert happens only when the user
-                // declines the confirmation from RecallHelper.RecalDHSetUserConfirmation. The
-                // confirmation is asked only when leaving period 1.
+                // Same rule as the dentist setter, with the confirmation from
+                // RecallHelper.RecalDHSetUserConfirmation. The confirmation is asked only when
+                // leaving period 1.
                 if (_previousRecallPeriodIdDH == 1 && _selectRecallPeriodDH.IdRecallPeriod != 1 && !RecallHelper.RecalDHSetUserConfirmation())
                 {
-                    _selectRecallPeriodDH.IdRecallPeriod = _previousRecallPeriodIdDH ?? 1;
+                    _selectRecallPeriodDH = RecallPeriods.FirstOrDefault(x => x.IdRecallPeriod == _previousRecallPeriodIdDH);
                 }
                
                 NotifyOfPropertyChange(() => SelectRecallPeriodDH);
@@ -576,7 +575,9 @@ namespace SELRELIA.Treatments.Views
             }
             catch (Exception ex)
             {
-                
+                // A half-loaded dialog would save default recalls, so it closes after the error.
+                ExceptionHelper.ErrorHandling(ex, "Loading recall settings failed");
+                TryCloseAsync(false);
             }
         }
 
