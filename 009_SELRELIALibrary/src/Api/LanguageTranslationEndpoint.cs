@@ -78,11 +78,11 @@ namespace SELRELIA.Library.Api
 
         /// <summary>
         /// Both ids go into the route and no body is sent, e.g. 2 and 5 give
-        /// "/api/languagetranslation/2Delete/5".
+        /// "/api/languagetranslation/2/Delete/5".
         /// </summary>
         public async Task DeleteLanguageTranslationById(int IdLanguageOrig, int IdLanguageTranslation)
         {
-            using (HttpResponseMessage response = await _apiCallManager.ApiClient.DeleteAsync("/api/languagetranslation/" + IdLanguageOrig.ToString() + "Delete/" + IdLanguageTranslation.ToString()))
+            using (HttpResponseMessage response = await _apiCallManager.ApiClient.DeleteAsync("/api/languagetranslation/" + IdLanguageOrig.ToString() + "/Delete/" + IdLanguageTranslation.ToString()))
             {
                 if (!response.IsSuccessStatusCode)
                 {
