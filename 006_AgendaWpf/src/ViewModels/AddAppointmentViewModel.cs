@@ -403,9 +403,9 @@ namespace AgendaWpf.ViewModels
                     if (value.Length == 8 || value.Length == 10)
                     {
                         DateBorder = DateTime.TryParseExact(DateString, "dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var parsedDate)? new SolidColorBrush(Colors.LightBlue): new SolidColorBrush(Colors.Red);
-                        // When parsing fails, parsedDate is DateTime.MinValue, so _selectedDate is
-                        // still overwritten even though the border turns red.
-                        _selectedDate = parsedDate;
+                        // When parsing fails, the border turns red and _selectedDate keeps the
+                        // last date that parsed.
+                        if (!IsBorderRed) _selectedDate = parsedDate;
                     }
                 if (value != null && (value.Length < 8 || value.Length == 9)) { DateBorder = new SolidColorBrush(Colors.Red); }
 
@@ -1187,13 +1187,13 @@ namespace AgendaWpf.ViewModels
         }
 
         /// <summary>
-        /// The SMS and card are sent only after the save returns, so they use the stored
+        /// The SMS and card are sent only after the save succeeds, so they use the stored
         /// appointment, including the id a new insert was given.
         /// </summary>
         private async Task SaveAndNotify(object sender)
         {
             // Save
-            await SaveAppointmentAsync();
+            if (!await SaveAppointmentAsync()) return;
 
             // Show notifications and messages
             if (IsSMSChecked)
@@ -1204,7 +1204,7 @@ namespace AgendaWpf.ViewModels
             if (IsAppCardChecked)
                 ShowAppointmentCard(sender);
         }
-        private async Task SaveAppointmentAsync()
+        private async Task<bool> SaveAppointmentAsync()
         {
             try
             {
@@ -1228,10 +1228,12 @@ namespace AgendaWpf.ViewModels
                 }
 
                 DisplayInfoHelper.ShowShortInfoMessage(Resources.appointmentSavedSuccessfully, true, InfoType.Success);
+                return true;
             }
             catch (Exception e)
             {
                 ExceptionHelper.ErrorHandling(e, "Error on saving Appointment");
+                return false;
             }
 
         }
