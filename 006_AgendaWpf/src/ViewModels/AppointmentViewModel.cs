@@ -1255,7 +1255,7 @@ namespace AgendaWpf.ViewModels
         /// <summary>
         /// Returns true when this block was fitted beside a neighbour and got a narrowed width.
         /// Returns false when it sits alone, and the caller then gives it the full day/room column.
-        /// The method always adds this view model to OccupationList under the column index, even on
+        /// The method adds this view model once to OccupationList under the column index, even on
         /// overlap, except on InEligable. There it returns early without adding. An "AppBlocked"
         /// exception propagates out before anything is added.
         /// </summary>
@@ -1284,7 +1284,7 @@ namespace AgendaWpf.ViewModels
                         }
                     }
                 }
-                OccupationList[column].Add(this);
+                if (!OccupationList[column].Contains(this)) OccupationList[column].Add(this);
             }
             else
             {
