@@ -193,7 +193,7 @@ namespace SELRELIA.CommonViews.ViewModels
                 int sourceIndex = listBox.Items.IndexOf(source);
                 int targetIndex = listBox.Items.IndexOf(target);
 
-                Move(source, sourceIndex, targetIndex);
+                Move(_items, source, sourceIndex, targetIndex);
             }
         }
 
@@ -258,11 +258,11 @@ namespace SELRELIA.CommonViews.ViewModels
                 Item source = e.Data.GetData(typeof(Item)) as Item;
                 Item target = ((ListBoxItem)sender).DataContext as Item;
 
-                // These indexes also come from the first list box.
-                int sourceIndex = listBox.Items.IndexOf(source);
-                int targetIndex = listBox.Items.IndexOf(target);
+                // Indexes come from the second list box, whose item order matches _items2.
+                int sourceIndex = listBox1.Items.IndexOf(source);
+                int targetIndex = listBox1.Items.IndexOf(target);
 
-                Move(source, sourceIndex, targetIndex);
+                Move(_items2, source, sourceIndex, targetIndex);
             }
         }
 
@@ -276,24 +276,24 @@ namespace SELRELIA.CommonViews.ViewModels
         /// ends at 3. Moving up from 3 to 1: insert at 1, and the old copy shifts to 4, which is
         /// removed.
         /// </summary>
-        private void Move(Item source, int sourceIndex, int targetIndex)
+        private void Move(Caliburn.Micro.BindableCollection<Item> items, Item source, int sourceIndex, int targetIndex)
         {
             if (sourceIndex < 0 || targetIndex < 0)
                 return;
             if (sourceIndex < targetIndex)
             {
-                _items.Insert(targetIndex + 1, source);
-                _items.RemoveAt(sourceIndex);
+                items.Insert(targetIndex + 1, source);
+                items.RemoveAt(sourceIndex);
             }
             else
             {
                 int removeIndex = sourceIndex + 1;
                 // Only goes ahead when the shifted removal index can exist once the insert is
                 // done.
-                if (_items.Count + 1 > removeIndex)
+                if (items.Count + 1 > removeIndex)
                 {
-                    _items.Insert(targetIndex, source);
-                    _items.RemoveAt(removeIndex);
+                    items.Insert(targetIndex, source);
+                    items.RemoveAt(removeIndex);
                 }
             }
         }
