@@ -76,8 +76,8 @@ namespace SELRELIA.CommonViews.ViewModels
             // Not awaited, so the constructor carries on once the fetch starts. Until the clinic's
             // templates arrive, StandardMessages holds only the "No template" entry, which is the
             // only entry the lookup below can find. When loading finishes, it sets
-            // SelectedStandardMessage again from idMessageCategory and rewrites SmsText through
-            // StandardMessageChanged.
+            // SelectedStandardMessage again from idMessageCategory and, unless messageText was
+            // given, rewrites SmsText through StandardMessageChanged.
             LoadStandardMessages();
             AttachmentList = new BindableCollection<Attachment>();
             IsEmailVisibility = Visibility.Hidden;
@@ -441,8 +441,10 @@ namespace SELRELIA.CommonViews.ViewModels
                     .FirstOrDefault();
 
                 // If the lookup finds nothing, the argument is null. StandardMessageChanged then
-                // throws on mst.IdMessageCategory, and the catch below shows that error.
-                StandardMessageChanged(SelectedStandardMessage);
+                // throws on mst.IdMessageCategory, and the catch below shows that error. Text the
+                // caller passed in is kept.
+                if (string.IsNullOrEmpty(SmsText))
+                    StandardMessageChanged(SelectedStandardMessage);
             }
             catch (Exception ex)
             {
