@@ -585,7 +585,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                 {
                     IdMainCategory = category.IdDocumentCategory == 0 ? category.IdDocumentMainCategory : 0,
                     IdCategory = category.IdDocumentCategory > 0 ? category.IdDocumentCategory : 0,
-                    IdPerson = Person.IdPerson,
+                    IdPerson = Person?.IdPerson,
                     WithContent = false
                 };
                 List<Document> docs = await _endpointFactory.DocumentEndpoint.GetForRequest(request);
@@ -1070,7 +1070,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                                 Extension = extension,
                                 FileBytes = fileBytes,
                                 FileSizeKB = sizeInKB,
-                                IdPerson = Person.IdPerson,
+                                IdPerson = Person?.IdPerson,
                                 Title = viewModel.Title,
                                 EntryDate = DateTime.Now,
                                 DocumentDate = viewModel.DocumentDate,
@@ -1395,7 +1395,7 @@ namespace SELRELIA.DocumentManagementUI.ViewModels
                                 Extension = extension,
                                 FileBytes = fileBytes,
                                 FileSizeKB = sizeInKB,
-                                IdPerson = Person.IdPerson,
+                                IdPerson = Person?.IdPerson,
                                 Title = viewModel.Title,
                                 EntryDate = DateTime.Now,
                                 DocumentDate = viewModel.DocumentDate,
