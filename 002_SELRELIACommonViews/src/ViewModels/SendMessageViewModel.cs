@@ -440,10 +440,9 @@ namespace SELRELIA.CommonViews.ViewModels
                 SelectedStandardMessage = StandardMessages.Where(sm => sm.IdMessageCategory == idMessageCategory)
                     .FirstOrDefault();
 
-                // If the lookup finds nothing, the argument is null. StandardMessageChanged then
-                // throws on mst.IdMessageCategory, and the catch below shows that error. Text the
-                // caller passed in is kept.
-                if (string.IsNullOrEmpty(SmsText))
+                // If the lookup finds nothing, no template is chosen and the text stays as it is.
+                // Text the caller passed in is kept.
+                if (string.IsNullOrEmpty(SmsText) && SelectedStandardMessage != null)
                     StandardMessageChanged(SelectedStandardMessage);
             }
             catch (Exception ex)
