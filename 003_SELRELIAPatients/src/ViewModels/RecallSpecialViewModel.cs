@@ -446,9 +446,9 @@ namespace SELRELIA.Patients.ViewModels
         public void SelectedDatesChanged()
         {
             IsCalendarOpen = false;
-            // The calendar must have been captured by CalendarLoaded, and a cleared selection
-            // (null SelectedDate) throws here.
-            DateOn = CalendarDateOn.SelectedDate.Value;
+            // The calendar must have been captured by CalendarLoaded. A cleared selection keeps
+            // the date shown.
+            DateOn = CalendarDateOn.SelectedDate ?? DateOn;
         }
 
         public void OpenCalendar()

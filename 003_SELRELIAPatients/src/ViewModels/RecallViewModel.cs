@@ -589,11 +589,10 @@ namespace SELRELIA.Patients.ViewModels
             {
                 string countryCode = "";
                 string phoneNrPrefix = "";
-                // The prefixed number and country are read before the fields below are
-                // overwritten, so the phone check uses the values held before the dashboard
-                // opened, not the person's new ones.
-                phoneNrPrefix = itemToUpdate.PersonPrefixPhone1 + itemToUpdate.PersonPhone1?.TrimStart('0');
-                string country = SharedData.Countries.Find(x => x.PhonePrefix == itemToUpdate.PersonPrefixPhone1)?.Code2Letters;
+                // The prefixed number and country are read from the person as the dashboard left
+                // it, so the phone check uses the new values.
+                phoneNrPrefix = p.PrefixPhone1 + p.Phone1?.TrimStart('0');
+                string country = SharedData.Countries.Find(x => x.PhonePrefix == p.PrefixPhone1)?.Code2Letters;
                 if (country == null)
                 {
                     countryCode = "CH";
@@ -1025,9 +1024,16 @@ namespace SELRELIA.Patients.ViewModels
         public async void SelectedDatesChanged()
         {
             IsCalendarOpen = false;
-            // SelectedDate.Value throws when the calendar has no date selected.
-            DateOn = CalendarDateOn.SelectedDate.Value;
-            await GenerateRecalls();
+            try
+            {
+                // A cleared selection keeps the date shown.
+                DateOn = CalendarDateOn.SelectedDate ?? DateOn;
+                await GenerateRecalls();
+            }
+            catch (Exception exe)
+            {
+                ExceptionHelper.ErrorHandling(exe, Resources.recallLoadDataError);
+            }
         }
         public void OpenCalendar()
         {
