@@ -173,6 +173,7 @@ namespace AgendaWpf.ViewModels
         private bool _isCalendarOpen = false;
         private bool _isCalendarToOpen = false;
         private Calendar _CalendarDateOn;
+        private Calendar _CalendarDateToOn;
         private bool _isBorderRed;
         private string _birthdayString;
         private SolidColorBrush _birthdayBorder;
@@ -394,6 +395,12 @@ namespace AgendaWpf.ViewModels
                 _CalendarDateOn = value;
                 NotifyOfPropertyChange(() => CalendarDateOn);
             }
+        }
+
+        public Calendar CalendarDateToOn
+        {
+            get { return _CalendarDateToOn; }
+            set { _CalendarDateToOn = value; NotifyOfPropertyChange(() => CalendarDateToOn); }
         }
 
         public bool IsBorderRed
@@ -839,7 +846,6 @@ namespace AgendaWpf.ViewModels
         public void SelectedDatesChanged()
         {
             IsCalendarOpen = false;
-            // Both handlers read the same calendar, the last one to raise Loaded.
             BirthdayString = CalendarDateOn.SelectedDate?.ToString("dd.MM.yyyy");
         }
 
@@ -847,12 +853,17 @@ namespace AgendaWpf.ViewModels
         {
             IsCalendarToOpen = false;
             // A cleared selection passes null, which leaves the border as it was.
-            BirthdayStringTo = CalendarDateOn.SelectedDate?.ToString("dd.MM.yyyy");
+            BirthdayStringTo = CalendarDateToOn.SelectedDate?.ToString("dd.MM.yyyy");
         }
 
         public void CalendarLoaded(object sender, EventArgs args)
         {
             CalendarDateOn = (sender as Calendar);
+        }
+
+        public void CalendarToLoaded(object sender, EventArgs args)
+        {
+            CalendarDateToOn = (sender as Calendar);
         }
 
         public void ResetCalendar()
