@@ -475,9 +475,9 @@ namespace SELRELIA.Treatments.ViewModels
         }
         /// <summary>
         /// Mutates the passed list: the Balance of the single line with IdBookingCase 1 is lowered
-        /// by the sum of all lines with account code 10, and then only the first such line is
-        /// removed. Example: an initial balance of 300 with cash lines of 100 and 50 gives a
-        /// balance of 150, and the 50 line stays in the list.
+        /// by the sum of all lines with account code 10, and then those lines are removed.
+        /// Example: an initial balance of 300 with cash lines of 100 and 50 gives a balance of
+        /// 150, and neither cash line stays in the list.
         /// </summary>
         public Caliburn.Micro.BindableCollection<Booking> GetInvoiceMovements(List<Booking> lines)
         {
@@ -489,7 +489,7 @@ namespace SELRELIA.Treatments.ViewModels
                 var latestBooking = lines.Where(b => b.IdBookingCase == (int)Enums.BookingCase.TREATMENT).SingleOrDefault();
                 if (latestBooking != null)
                     latestBooking.Balance -= cashIncommings.Sum(b => b.Amount);
-                lines.Remove(cashIncommings.First());
+                lines.RemoveAll(b => cashIncommings.Contains(b));
 
             }
             return new Caliburn.Micro.BindableCollection<Booking>(lines);
