@@ -649,6 +649,12 @@ namespace SELRELIA.Treatments.ViewModels
                         {
                             await BookNewContract();
                         }
+                        else
+                        {
+                            // Nothing was inserted, so there is no contract to print.
+                            SharedData.treatmentChangedSelfSource = false;
+                            return;
+                        }
                     }
                     else  
                     {
@@ -718,9 +724,8 @@ namespace SELRELIA.Treatments.ViewModels
         }
         private async Task UpdateExistingContract()
         {
-            // Saving an existing contract stamps PrintEZDate. A non-null PrintEZDate is what
-            // enables Storno and what shows the "can't be modified" message when the dialog opens.
-            PartlyPaymentContract.PrintEZDate = DateTime.Now;
+            // Saving leaves PrintEZDate as it is: only a booked contract has it set, which enables
+            // Storno and shows the "can't be modified" message when the dialog opens.
             PartlyPaymentContract = await _endpointFactory.PaymentEndpoint.UpdatePartlyPayment(PartlyPaymentContract);
         }
         private async Task StornoBookings()
