@@ -542,8 +542,9 @@ namespace SELRELIA.Treatments.Views
                                 TextActivDEN = TextActiv(SelectRecallDEN.IsStopped);
                                 // The previous-period tracker is reseeded from the loaded recall,
                                 // so the setter's revert rule compares against the saved period
-                                // rather than the default one.
-                                _previousRecallPeriodIdDEN = SelectRecallPeriodDEN.IdRecallPeriod;
+                                // rather than the default one. A period id not in the list leaves
+                                // it unset, and the fallback below selects period 1.
+                                _previousRecallPeriodIdDEN = SelectRecallPeriodDEN?.IdRecallPeriod;
                             }
                             else
                             {
@@ -556,7 +557,7 @@ namespace SELRELIA.Treatments.Views
                                 DHStart = SelectRecallDH.StartDate;
                                 NextRecallDateDH = SelectRecallDH.NextRecallDate;
                                 TextActivDH = TextActiv(SelectRecallDH.IsStopped);
-                                _previousRecallPeriodIdDH = SelectRecallPeriodDH.IdRecallPeriod;
+                                _previousRecallPeriodIdDH = SelectRecallPeriodDH?.IdRecallPeriod;
                             }
                         }
                     }
