@@ -27,6 +27,16 @@ namespace SELRELIA.Tests
         }
 
         [Fact]
+        public async Task PatientSearchSendsAnAmpersandAsTyped()
+        {
+            await _factory.PersonEndpoint.InsertPerson(new Person { IdClinic = "clinic-1", IdCompany = "company-1", LastName = "Gruber" });
+            var saved = await _factory.PersonEndpoint.InsertPerson(new Person { IdClinic = "clinic-1", IdCompany = "company-1", LastName = "Gruber&Sohn" });
+
+            var page = await _factory.PersonEndpoint.GetPagedPeople("company-1", 10, "Gruber&Sohn");
+            Assert.Equal(new[] { saved.IdPerson }, page.Items.Select(person => person.IdPerson));
+        }
+
+        [Fact]
         public async Task BookedAppointmentReadsBack()
         {
             var from = new DateTime(2025, 3, 4, 9, 30, 0);

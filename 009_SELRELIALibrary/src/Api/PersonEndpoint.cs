@@ -142,12 +142,12 @@ namespace SELRELIA.Library.Api
         }
 
         /// <summary>
-        /// Search is placed into the query string without escaping, so characters like &amp; or #
-        /// in the search text change the query the service sees.
+        /// Search is escaped for the query string, so characters like &amp; or # in the search
+        /// text reach the service as typed.
         /// </summary>
         public async Task<PagedResponse<Person>> GetPagedPeople(string idCompany,int pageSize, string search = "", int page = 1)
         {
-            var url = $"/api/persons?Search={search}&Page={page}&PageSize={pageSize}&IdCompany={idCompany}";
+            var url = $"/api/persons?Search={Uri.EscapeDataString(search ?? "")}&Page={page}&PageSize={pageSize}&IdCompany={idCompany}";
             using (HttpResponseMessage response = await _apiCallManager.ApiClient.GetAsync(url))
             {
                 if (response.IsSuccessStatusCode)
