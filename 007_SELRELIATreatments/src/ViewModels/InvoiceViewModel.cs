@@ -404,13 +404,14 @@ namespace SELRELIA.Treatments.ViewModels
 
         /// <summary>
         /// The selected practitioner is matched by IdEmployee. If none matches,
-        /// SelectedPractitioner is null and the point-value load throws.
+        /// SelectedPractitioner is null and no practitioner point values are loaded.
         /// </summary>
         public async void LoadPractitioners()
         {
             Practitioners = new BindableCollection<Employee>(SharedData.AllEmployees);
             SelectedPractitioner = Practitioners.Where(p => p.IdEmployee == Invoice.IdEmployee).FirstOrDefault();
-            await LoadPractPointValues();
+            if (SelectedPractitioner != null)
+                await LoadPractPointValues();
 		}
 
         /// <summary>
@@ -495,7 +496,7 @@ namespace SELRELIA.Treatments.ViewModels
             try 
 	        {
                 // This is not awaited. clinic_ArticleCatalogs may still be null when a point value
-                // is first requested, and GetPointValue then falls back to 0.
+                // is first requested, and GetPointValue then keeps the invoice's point value.
                 LoadClinicArticleCatalogs();
                 await LoadInvoice(invoice);
 
@@ -1408,8 +1409,8 @@ namespace SELRELIA.Treatments.ViewModels
 		/// <summary>
 		/// Returns the point value for the selected article catalog. Tariff type 1 takes it from
 		/// the practitioner's contract values, any other type from the clinic's active catalogs. If
-		/// the list is not loaded yet or holds no entry for the catalog, the exception is swallowed
-		/// and 0 is returned, so every point-priced line then totals zero.
+		/// the list is not loaded yet or holds no entry for the catalog, the invoice keeps its own
+		/// point value.
 		/// </summary>
 		public decimal GetPointValue()
         {
@@ -1422,7 +1423,7 @@ namespace SELRELIA.Treatments.ViewModels
             }
             catch
             {
-                pointValue = 0m;
+                pointValue = Invoice.PointValue;
             }
 
             return pointValue;
