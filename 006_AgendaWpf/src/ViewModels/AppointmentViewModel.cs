@@ -147,7 +147,10 @@ namespace AgendaWpf.ViewModels
                 // 1 of 3 rooms gives 7.
                 CalculatePlaceInGrid(Column * AgendaVM.NumberOfRooms + Room, Row);
                 PlaceControlInGrid(this);
-                SharedData.ReloadPerson += SharedData_ReloadPerson;
+                // Subscribed only while the view is shown, so an item that a reload clears from
+                // the grid is not kept alive by the static event.
+                appView.Loaded += (s, e) => SharedData.ReloadPerson += SharedData_ReloadPerson;
+                appView.Unloaded += (s, e) => SharedData.ReloadPerson -= SharedData_ReloadPerson;
 
                 _liveUpdateService = agendaVM.liveUpdateService;
             }
@@ -918,11 +921,10 @@ namespace AgendaWpf.ViewModels
                     diff = HeightOfAppointment + compDiff;
                     if (diff > (_heightOfRow * RowSpan))
                     {
-                        // When the height passes the current span, the span grows by the rounded
-                        // number of rows moved plus one. For example, RowSpan 4 (72 px) at height
-                        // 70 that moves 5 px becomes 75 px. Then 5/18 rounds to 0, so the span
-                        // becomes 5.
-                        RowSpan = RowSpan + (Convert.ToInt32(compDiff / (_heightOfRow)) + 1);
+                        // When the height passes the current span, the span grows to the rows
+                        // the new height reaches. For example, RowSpan 4 (72 px) at height 70
+                        // that moves 5 px becomes 75 px, so the span becomes 5.
+                        RowSpan = (int)Math.Ceiling(diff / _heightOfRow);
                         HeightOfAppointment = HeightOfAppointment + compDiff;
                     }
                     else
