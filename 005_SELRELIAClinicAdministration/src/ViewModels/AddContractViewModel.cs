@@ -778,12 +778,22 @@ namespace SELRELIA.ClinicAdministration.ViewModels
                     // The contract must be inserted before its appointment types are copied from
                     // the clinic, because the copy is keyed by the contract's employee and clinic.
                     // The types built in memory by SelectedPractitionerChanged are replaced by the
-                    // copied ones and are not sent.
+                    // copied ones, which first take the durations and active flags set in the dialog.
                     await _endpointFactory.PractitionerClinicEndpoint.InsertPractitionerClinic(SelectedContract);
 
                     await _endpointFactory.PractitionerClinicAppTypeEndPoint.CopyAllFromClinic(SelectedContract.IdEmployee, SelectedContract.IdClinic);
                     var result = await _endpointFactory.PractitionerClinicAppTypeEndPoint.
                         GetAllForPractitionerPerClinic(SelectedContract.IdEmployee, SelectedContract.IdClinic);
+                    foreach (var pcat in result)
+                    {
+                        var edited = PractitionerClinicAppointmentTypes.FirstOrDefault(x => x.IdClinicAppointmentType == pcat.IdClinicAppointmentType);
+                        if (edited != null && (edited.IsActive != pcat.IsActive || edited.Duration != pcat.Duration))
+                        {
+                            pcat.IsActive = edited.IsActive;
+                            pcat.Duration = edited.Duration;
+                            await _endpointFactory.PractitionerClinicAppTypeEndPoint.UpdatePractitionerClinicAppType(pcat);
+                        }
+                    }
 
                     PractitionerClinicAppointmentTypes = new BindableCollection<Practitioner_ClinicAppointmentType>(result);
                     
