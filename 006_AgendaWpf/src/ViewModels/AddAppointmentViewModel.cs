@@ -1244,11 +1244,12 @@ namespace AgendaWpf.ViewModels
             var ema = new AddNewPatientViewModel(_endpointFactory, null, SharedData.SelectedClinic.IdClinic);
 
             ViewModelBinder.Bind(ema, view, null);
-            view.ShowDialog();
-
-            // Set after the modal dialog closes, so the next ReloadPerson selects the newly added
-            // patient.
+            // Set while the modal dialog is open and kept only when it saved, so the ReloadPerson
+            // of the save selects the newly added patient, even when it comes before the dialog
+            // closes.
             isAddingOrEditingPatient = true;
+            if (view.ShowDialog() != true)
+                isAddingOrEditingPatient = false;
 
         }
 
@@ -1256,16 +1257,24 @@ namespace AgendaWpf.ViewModels
         {
             if (Person != null)
             {
-                // Reloads the patient before editing, so the dialog starts from current server
-                // data rather than the cached copy.
-                Person = await _endpointFactory.PersonEndpoint.GetPersonById(Person.IdPerson);
+                try
+                {
+                    // Reloads the patient before editing, so the dialog starts from current server
+                    // data rather than the cached copy.
+                    Person = await _endpointFactory.PersonEndpoint.GetPersonById(Person.IdPerson);
+                }
+                catch (Exception e)
+                {
+                    ExceptionHelper.ErrorHandling(e, "Error on loading Patient");
+                    return;
+                }
                 var view = new AddNewPatientView();
                 var patientViewModel = new AddNewPatientViewModel(_endpointFactory, Person, "");
 
                 ViewModelBinder.Bind(patientViewModel, view, null);
-                view.ShowDialog();
-
                 isAddingOrEditingPatient = true;
+                if (view.ShowDialog() != true)
+                    isAddingOrEditingPatient = false;
             }
         }
 
